@@ -5,7 +5,7 @@ using NorveVia;
 using GalleRel;
 using System.Linq;
 using ObsaVio;
-using ObsaVio.Enums;
+using static ObsaVio.Enums;
 using NorveVia.Tablas;
 using System.Collections;
 using System.Data.SqlClient;

@@ -1,4 +1,3 @@
-using ADOFramework;
 using NorveVia;
 using System;
 using System.Text;

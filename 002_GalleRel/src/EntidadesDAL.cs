@@ -182,8 +182,8 @@ order by Id_GrupoEntidad, OrdenEntidad ";
                 // properties of TVPIntegerDL and TVPEntidadValorDL must match, in number and
                 // order, the table types the procedure declares.
                 return base.ExcecuteProcedureWithParams("ObtenerEntidadesVisiblesV2",
-                    new StoredProcInTVPParam("@TIDsEntiades", SqlDbType.Structured, Pribevia_Helper.Helper.ListToDataTable<TVPIntegerDL>(idsEntidades)),
-                    new StoredProcInTVPParam("@TEntidadValorPreferente", SqlDbType.Structured, Pribevia_Helper.Helper.ListToDataTable<TVPEntidadValorDL>(entidadesValorPreferente)));
+                    new StoredProcInTVPParam("@TIDsEntiades", SqlDbType.Structured, Amikit_Helper.Helper.ListToDataTable<TVPIntegerDL>(idsEntidades)),
+                    new StoredProcInTVPParam("@TEntidadValorPreferente", SqlDbType.Structured, Amikit_Helper.Helper.ListToDataTable<TVPEntidadValorDL>(entidadesValorPreferente)));
             }
             catch (Exception ex)
             {
@@ -222,7 +222,7 @@ order by Id_GrupoEntidad, OrdenEntidad ";
                 // Only the entity and value pairs are sent to this procedure, with no separate id
                 // list.
                 return base.ExcecuteProcedureWithParams("ObtenerImagenesDeEntidadesV2",
-                   new StoredProcInTVPParam("@TEntidadValorPreferente", SqlDbType.Structured, Pribevia_Helper.Helper.ListToDataTable<TVPEntidadValorDL>(listaEntidadesValor)));
+                   new StoredProcInTVPParam("@TEntidadValorPreferente", SqlDbType.Structured, Amikit_Helper.Helper.ListToDataTable<TVPEntidadValorDL>(listaEntidadesValor)));
             }
             catch (Exception ex)
             {
@@ -1070,8 +1070,8 @@ order by Id_GrupoEntidad, OrdenEntidad ";
             try
             {
                 return base.ExcecuteProcedureWithParams("ObtenerValoresPreferentesEntidadesV2",
-                    new StoredProcInTVPParam("@TIDsEntiades", SqlDbType.Structured, Pribevia_Helper.Helper.ListToDataTable<TVPIntegerDL>(idsEntidades)),
-                    new StoredProcInTVPParam("@TEntidadValorPreferente", SqlDbType.Structured, Pribevia_Helper.Helper.ListToDataTable<TVPEntidadValorDL>(entidadesValorPreferente)));
+                    new StoredProcInTVPParam("@TIDsEntiades", SqlDbType.Structured, Amikit_Helper.Helper.ListToDataTable<TVPIntegerDL>(idsEntidades)),
+                    new StoredProcInTVPParam("@TEntidadValorPreferente", SqlDbType.Structured, Amikit_Helper.Helper.ListToDataTable<TVPEntidadValorDL>(entidadesValorPreferente)));
             }
             catch (Exception ex)
             {
@@ -1084,8 +1084,8 @@ order by Id_GrupoEntidad, OrdenEntidad ";
             try
             {
                 return base.ExcecuteProcedureWithParams("ObtenerValoresPreferentesEntidadesV3",
-                    new StoredProcInTVPParam("@TIDsEntiades", SqlDbType.Structured, Pribevia_Helper.Helper.ListToDataTable<TVPIntegerDL>(idsEntidades)),
-                    new StoredProcInTVPParam("@TEntidadValorPreferente", SqlDbType.Structured, Pribevia_Helper.Helper.ListToDataTable<TVPEntidadValorDL>(entidadesValorPreferente)));
+                    new StoredProcInTVPParam("@TIDsEntiades", SqlDbType.Structured, Amikit_Helper.Helper.ListToDataTable<TVPIntegerDL>(idsEntidades)),
+                    new StoredProcInTVPParam("@TEntidadValorPreferente", SqlDbType.Structured, Amikit_Helper.Helper.ListToDataTable<TVPEntidadValorDL>(entidadesValorPreferente)));
             }
             catch (Exception ex)
             {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Runtime.Serialization;
 using System.ComponentModel;
 using ObsaVio;
-using Amikit;
+
 
 namespace NorveVia
 {

@@ -10,7 +10,9 @@ namespace ObsaVio
         public enum IdEntidadEnum
         { 
             TipoCentro = 12,
-            NumTrafo = 18
+            NumTrafo = 18,
+            tipoMocadillo = 20,
+            nivelAguja = 21
 
         }
 
@@ -20,7 +22,35 @@ namespace ObsaVio
             Celda = 1,
             Edificio = 2,
             CBT = 5,
-            Trafo = 14
+            Trafo = 14,
+            // Mismos ids con otro nombre
+            Aparamenta = Celda,
+            CCTT = Edificio,
+            Materiales = Edificio,
+            Transformador = Trafo,
+            CableaboTubo = 3,
+            Potencia = 4,
+            Datos = 6,
+            TIPO_ASD = 7,
+            TIPO_ENERGIA = 8,
+            TIPO_MFUENTE17 = 9
+        }
+
+        public enum NecestidadEnum
+        {
+            // TorsaLia.Constantes.IDNecesidadEdificioTransformacion / IDNecesidadEdificioSeccionamiento
+            Edificio = 49,
+            EdificioEntradaSeccionamiento = 46
+        }
+
+        public enum EstadoRegistrosEnum
+        {
+            Normal = 1
+        }
+
+        public enum ADO_Net
+        {
+            Fila_sin_cambios = 1
         }
 
 
@@ -67,7 +97,9 @@ namespace ObsaVio
             Label = 3,
             TextBox = 4,
             ComboBox = 5,
-            Panel = 6
+            Panel = 6,
+            LabelSeccion = 7,
+            ParamEntidad = 8
         }
 
         public static class TipoEntidadEnumNombres
@@ -106,7 +138,14 @@ namespace ObsaVio
             Texto = 1,
             Numerico = 2,
             Enumerador = 3,
-            EnumeradoTexto = 4
+            EnumeradoTexto = 4,
+            // Nombres de la pantalla de parámetros: Int es el texto libre, String el numérico
+            // (combo editable), Double y Range los enumerados; Constante, las filas de grupo.
+            Int = Texto,
+            String = Numerico,
+            Double = Enumerador,
+            Range = EnumeradoTexto,
+            Constante = 5
         }
 
         public enum ModoAperturaEnum
@@ -119,7 +158,10 @@ namespace ObsaVio
         {
             Ninguna = 0,
             Presupuestos = 1,
-            Esquemas = 2
+            Esquemas = 2,
+            Seccionamiento = 3,
+            pantallaPresupuestos = Presupuestos,
+            pantallaEsquemas = Esquemas
         }
 
         #endregion IdEnums
@@ -140,7 +182,31 @@ namespace ObsaVio
             Precio,
             Texto,
             Planos,
-            Esquemas
+            Esquemas,
+
+            // Los mismos tipos con los nombres que usan las capas de datos y de negocio
+            Carrito = Opciones, Productos = Parametros, Usuario = Preferentes, Territorio = Imagen,
+            Hoy = Necesidad, Sesion = Material, Dispositivos = Caracteristica, Empresa = Precio,
+            Evento = Texto, Politica = Planos, Idioma = Esquemas,
+            T1C = Opciones, T1CP = Parametros, T1CSP = Preferentes, T1PC = Imagen, T1PD = Necesidad,
+            T1PS = Material, T1SPC = Caracteristica, T1SPD = Precio, T1SPS = Texto, T2C = Planos, T3C = Esquemas,
+            Elemento = Opciones, ElementoAC = Parametros, ElementoCATE = Preferentes, ElementoCAEN = Imagen,
+            NecesidadAR = Necesidad, NecesidadME = Material, CompuestoAR = Caracteristica, ReglaAMA = Precio,
+            MedicionTEAR = Texto, TEACCA = Planos, TEACTEVA = Esquemas,
+            ProfiloProyecto = Opciones, ProfiloPlanta = Parametros, Pais = Preferentes, Proyecto = Imagen,
+            EntidadMaterial = Material, Cubrir = Material, propiedad = Caracteristica, PreciosMaterial = Precio,
+            RelacionTextoConMaterial = Texto, AsociadoATextoIndividual = Texto,
+            RelacionMaterialConPlano = Planos, Plano_Select_Resultados = Planos,
+            RelacionMaterialConEsquema = Esquemas, PreEsq = Esquemas,
+            // Tipos cuyas condiciones pueden nombrar una característica, un elemento o un material
+            e_SiDoblaMenor = Precio, e_SiSeleccionEstaOCaracteristica = Texto,
+            e_SiSeleccionEstaYCaracteristica = Planos, e_SiSeleccionNoEstaOCaracteristica = Esquemas,
+            IgualElementoMarcado = Precio, NoIgualElementoMarcado = Texto, IncluidoNoCubierto = Planos, IncluidoCubierto = Esquemas,
+            STBAD = Precio, STBPD = Texto, STCCI = Planos, STCCD = Esquemas,
+            // Tipos cuyas condiciones pueden nombrar una necesidad o un grupo de necesidades
+            Necesidad_Compatibilidad_TipoMaterial = Material, Necesidad_Compatibilidad_Material = Caracteristica,
+            Necesidad_Compatibilidad_Material_TipoMaterial = Precio, Admision_Compatibilidad_Material_TipoMaterial = Texto,
+            Publicacion_Compatibilidad_Material_TipoMaterial = Planos, Necesidad_Compatibilidad_Grupos = Esquemas
         }
 
         /// <summary>
@@ -158,7 +224,11 @@ namespace ObsaVio
         public enum GridPresupuestosTipoFilaEnum
         {
             Titulo = 1,
-            Detalle
+            Detalle,
+            Capitulo = Titulo,
+            Material = Detalle,
+            TipoCapitulo = Titulo,
+            TipoNecesidad = Detalle
         }
 
         public enum FilaPantallaEsquemaEnum
@@ -181,7 +251,8 @@ namespace ObsaVio
             /// Same numeric value must match the property key stored in data, so it cannot be
             /// renumbered.
             /// </summary>
-            Tension_Nominal = 106
+            Tension_Nominal = 106,
+            Tension = Tension_Nominal
         }
 
 
@@ -189,7 +260,8 @@ namespace ObsaVio
         {
 
             Añadir = 1,
-            Sustituir = 2
+            Sustituir = 2,
+            Aniadir = Añadir
 
         }
     }
