@@ -206,7 +206,7 @@ CREATE TEMP VIEW information_schema_columns AS SELECT 'JaldetiaAmikit' AS TABLE_
                 case "alter": Alter(s.T); break;
                 case "drop": Drop(s.T); break;
                 case "tran": if (s.T[0].Is("BEGIN")) Begin(); else if (s.T[0].Is("COMMIT")) Commit(); else Rollback(); break;
-                case "bulk": PendingBulk = Norm(s.T.GetRange(2, s.T.Count - 2), sc)[0].Name; break;
+                case "bulk": PendingBulk = Norm(s.T.GetRange(2, s.T.Count - 2))[0].Name; break;
                 case "raise": Raise(s.T, sc); break;
             }
             return false;
@@ -334,7 +334,7 @@ CREATE TEMP VIEW information_schema_columns AS SELECT 'JaldetiaAmikit' AS TABLE_
             if (tab != null)
             {
                 c.Expr = false; c.BaseTable = tab; c.BaseCol = org;
-                if (Catalog.Tables.TryGetValue(tab, out var tb) && tb[org] is Col bc) { c.Identity = bc.Identity; c.Null = bc.Null; c.Key = bc.Key; }
+                if (Catalog.Tables.TryGetValue(tab, out var tb) && tb[org] is Col bc) { c.Identity = bc.Identity; c.Null = bc.Null || !FmtOnly; c.Key = bc.Key; }
             }
             cols.Add(c);
         }
@@ -403,7 +403,7 @@ CREATE TEMP VIEW information_schema_columns AS SELECT 'JaldetiaAmikit' AS TABLE_
                 }
                 else
                 {
-                    var pn = Norm(Lex.Tokens(name), null).Last(x => x.Id).Name;
+                    var pn = Norm(Lex.Tokens(name)).Last(x => x.Id).Name;
                     if (!Catalog.Procs.TryGetValue(pn, out var p)) throw new SqlErr(2812, $"Could not find stored procedure '{name}'.");
                     var sc = CallProc(p, args);
                     o.U8(0x79); o.I32(0);
@@ -491,7 +491,7 @@ CREATE TEMP VIEW information_schema_columns AS SELECT 'JaldetiaAmikit' AS TABLE_
     {
         int i = 1; Var ret = null;
         if (t0[i].T == TT.V && t0[i + 1].P("=")) { ret = sc[t0[i].S]; i += 2; }
-        var t = Norm(t0.GetRange(i, t0.Count - i), sc);
+        var t = Norm(t0.GetRange(i, t0.Count - i));
         var name = t[0].Name;
         if (name.StartsWith("sp_tablecollations", StringComparison.OrdinalIgnoreCase)) { Collations(Convert.ToString(Eval(t.GetRange(1, t.Count - 1), sc))); return; }
         if (!Catalog.Procs.TryGetValue(name, out var p)) throw new SqlErr(2812, $"Could not find stored procedure '{name}'.");
@@ -522,7 +522,7 @@ CREATE TEMP VIEW information_schema_columns AS SELECT 'JaldetiaAmikit' AS TABLE_
 
     void Collations(string table)
     {
-        var name = Norm(Lex.Tokens(table), null).Last(x => x.Id).Name;
+        var name = Norm(Lex.Tokens(table)).Last(x => x.Id).Name;
         if (!Catalog.Tables.TryGetValue(name, out var tb)) throw new SqlErr(208, $"Invalid object name '{table}'.");
         var cols = new List<OutCol> {
             new() { Name = "colid", Type = SqlType.Int }, new() { Name = "name", Type = SqlType.Of(K.Str, 128) },
@@ -640,7 +640,7 @@ CREATE TEMP VIEW information_schema_columns AS SELECT 'JaldetiaAmikit' AS TABLE_
         {
             if (t[a].Is("CONSTRAINT") || t[a].Is("PRIMARY") || t[a].Is("FOREIGN") || t[a].Is("UNIQUE") || t[a].Is("CHECK") || t[a].Is("INDEX"))
             {
-                if (!t[a].Is("INDEX")) cons.Add(Norm(t.GetRange(a, b - a).Where(x => !x.Is("CLUSTERED") && !x.Is("NONCLUSTERED")).ToList(), null));
+                if (!t[a].Is("INDEX")) cons.Add(Norm(t.GetRange(a, b - a).Where(x => !x.Is("CLUSTERED") && !x.Is("NONCLUSTERED")).ToList()));
                 continue;
             }
             var col = new Col { Name = t[a].Name };
@@ -660,7 +660,7 @@ CREATE TEMP VIEW information_schema_columns AS SELECT 'JaldetiaAmikit' AS TABLE_
                 {
                     int e = k + 1;
                     while (e < b && !IsAttr(t[e])) e = t[e].P("(") ? Lex.Close(t, e) + 1 : e + 1;
-                    var cl = Norm(t.GetRange(k + 1, e - k - 1), null);
+                    var cl = Norm(t.GetRange(k + 1, e - k - 1));
                     tail.Add(x.Is("DEFAULT") ? "DEFAULT (" + Lex.Text(cl) + ")" : x.S + " " + Lex.Text(cl));
                     k = e - 1;
                 }
@@ -693,7 +693,7 @@ CREATE TEMP VIEW information_schema_columns AS SELECT 'JaldetiaAmikit' AS TABLE_
     void CreateIndex(List<Tok> t)
     {
         int on = t.FindIndex(x => x.Is("ON")), op = t.FindIndex(on, x => x.P("("));
-        var nt = Norm(t.GetRange(on + 1, op - on - 1), null);
+        var nt = Norm(t.GetRange(on + 1, op - on - 1));
         Raw($"CREATE {(t[1].Is("UNIQUE") ? "UNIQUE " : "")}INDEX [{t[on - 1].Name}] ON [{nt.Last(x => x.Id).Name}] {Lex.Text(t.GetRange(op, Lex.Close(t, op) - op + 1))}");
     }
 
@@ -780,7 +780,7 @@ CREATE TEMP VIEW information_schema_columns AS SELECT 'JaldetiaAmikit' AS TABLE_
     {
         var what = t[1].S.ToUpperInvariant(); int j = 2; bool ifx = false;
         if (t[j].Is("IF")) { j += 2; ifx = true; }
-        var nt = Norm(t.GetRange(j, t.Count - j), null);
+        var nt = Norm(t.GetRange(j, t.Count - j));
         foreach (var (_, b) in Lex.Split(nt, 0, nt.Count))
         {
             var name = nt[b - 1].Name;
@@ -799,7 +799,7 @@ CREATE TEMP VIEW information_schema_columns AS SELECT 'JaldetiaAmikit' AS TABLE_
     void Alter(List<Tok> t)
     {
         if (!t[1].Is("TABLE") || t.Count < 4) return;
-        var nt = Norm(t.GetRange(2, t.Count - 2), null);
+        var nt = Norm(t.GetRange(2, t.Count - 2));
         int k = nt[1].P(".") ? 2 : 0;
         var name = nt[k].Name; var rest = nt.Skip(k + 1).ToList();
         if (rest.Exists(x => x.Is("NOCHECK"))) { Raw(TranCount == 0 ? "PRAGMA foreign_keys=OFF" : "PRAGMA defer_foreign_keys=ON"); return; }

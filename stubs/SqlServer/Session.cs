@@ -46,26 +46,33 @@ sealed class Session
     {
         var o = new TdsOut(); int size = PacketSize;
         if ((status & 0x18) != 0) E?.Reset((status & 0x10) != 0);
-        switch (type)
+        try
         {
-            case 0x12: Prelogin(o); break;
-            case 0x10:
-                E = new Engine(Path);
-                size = BitConverter.ToInt32(d, 8); if (size < 512) size = 4096;
-                o.EnvChange(1, "JaldetiaAmikit", "master");
-                o.EnvChange(7, TdsOut.Collation, Array.Empty<byte>());
-                o.LoginAck();
-                o.EnvChange(4, size.ToString(), PacketSize.ToString());
-                o.Done(0, 0, 0);
-                break;
-            case 0x01:
-                var r = new TdsIn(d); r.SkipAllHeaders();
-                E.Batch(Encoding.Unicode.GetString(d, r.P, d.Length - r.P), o);
-                break;
-            case 0x03: E.Rpc(d, o); break;
-            case 0x07: E.BulkLoad(new TdsIn(d), o); break;
-            case 0x0E: Transaction(d, o); break;
-            case 0x06: o.Done(0x20, 0, 0); break;
+            switch (type)
+            {
+                case 0x12: Prelogin(o); break;
+                case 0x10:
+                    E = new Engine(Path);
+                    size = BitConverter.ToInt32(d, 8); if (size < 512) size = 4096;
+                    o.EnvChange(1, "JaldetiaAmikit", "master");
+                    o.EnvChange(7, TdsOut.Collation, Array.Empty<byte>());
+                    o.LoginAck();
+                    o.EnvChange(4, size.ToString(), PacketSize.ToString());
+                    o.Done(0, 0, 0);
+                    break;
+                case 0x01:
+                    var r = new TdsIn(d); r.SkipAllHeaders();
+                    E.Batch(Encoding.Unicode.GetString(d, r.P, d.Length - r.P), o);
+                    break;
+                case 0x03: E.Rpc(d, o); break;
+                case 0x07: E.BulkLoad(new TdsIn(d), o); break;
+                case 0x0E: Transaction(d, o); break;
+                case 0x06: o.Done(0x20, 0, 0); break;
+            }
+        }
+        catch (Exception e) when (e is not IOException)
+        {
+            o = new TdsOut(); o.Error(e is SqlErr x ? x.Number : 50000, 16, e.Message); o.Done(2, 0, 0);
         }
         o.Send(S, PacketSize);
         PacketSize = size;
@@ -86,14 +93,10 @@ sealed class Session
     {
         var r = new TdsIn(d); r.SkipAllHeaders();
         int req = r.U16();
-        try
-        {
-            var id = BitConverter.GetBytes(TranId);
-            if (req == 5) { E.Begin(); id = BitConverter.GetBytes(++TranId); o.EnvChange(8, id, Array.Empty<byte>()); }
-            else if (req == 7) { E.Commit(); o.EnvChange(9, Array.Empty<byte>(), id); }
-            else if (req == 8) { E.Rollback(); o.EnvChange(10, Array.Empty<byte>(), id); }
-            o.Done(0, 0, 0);
-        }
-        catch (Exception e) { o.Error(3902, 16, e.Message); o.Done(2, 0, 0); }
+        var id = BitConverter.GetBytes(TranId);
+        if (req == 5) { E.Begin(); id = BitConverter.GetBytes(++TranId); o.EnvChange(8, id, Array.Empty<byte>()); }
+        else if (req == 7) { E.Commit(); o.EnvChange(9, Array.Empty<byte>(), id); }
+        else if (req == 8) { E.Rollback(); o.EnvChange(10, Array.Empty<byte>(), id); }
+        o.Done(0, 0, 0);
     }
 }

@@ -148,7 +148,7 @@ partial class Engine
     string Rewrite(List<Tok> t0, Scope sc, List<(string, object)> binds, out List<RCol> inf)
     {
         Ctes.Clear(); Sc = sc;
-        var t = Norm(t0, sc);
+        var t = Norm(t0);
         t = Structure(t);
         if (t.Count > 0 && t[0].Is("WITH")) CteScan(t, 0);
         StmtSrc = Sources(t, 0, t.Count, true);
@@ -189,7 +189,7 @@ partial class Engine
     }
 
     // Token-level renames: dbo. prefixes, ISNULL, CONVERT, SCOPE_IDENTITY, LEN, and inline table-valued functions.
-    List<Tok> Norm(List<Tok> t, Scope sc)
+    List<Tok> Norm(List<Tok> t)
     {
         var r = new List<Tok>();
         for (int i = 0; i < t.Count; i++)
@@ -215,7 +215,7 @@ partial class Engine
                     case "CONVERT":
                         var ps = Lex.Split(t, i + 2, c);
                         r.Add(W("CAST")); r.Add(O("("));
-                        r.AddRange(Norm(t.GetRange(ps[1].a, ps[1].b - ps[1].a), sc));
+                        r.AddRange(Norm(t.GetRange(ps[1].a, ps[1].b - ps[1].a)));
                         r.Add(W("AS")); r.AddRange(t.GetRange(ps[0].a, ps[0].b - ps[0].a)); r.Add(O(")"));
                         i = c; continue;
                 }
@@ -231,7 +231,7 @@ partial class Engine
                         if (pi < args.Count) body.AddRange(t.GetRange(args[pi].a, args[pi].b - args[pi].a)); else body.Add(W("NULL"));
                         body.Add(O(")"));
                     }
-                    r.Add(O("(")); r.AddRange(Norm(body, sc)); r.Add(O(")"));
+                    r.Add(O("(")); r.AddRange(Norm(body)); r.Add(O(")"));
                     i = c;
                     if (!(i + 1 < t.Count && (t[i + 1].Is("AS") || (t[i + 1].Id && !Lex.IsKw(t[i + 1]))))) { r.Add(W("AS")); r.Add(new Tok(TT.Q, "[" + f.Name + "]")); }
                     continue;
@@ -278,7 +278,7 @@ partial class Engine
             if (!t[i].Is("SELECT")) continue;
             int q = i + 1, d = 0;
             for (; q < t.Count; q++) { if (t[q].P("(")) d++; else if (t[q].P(")") && --d < 0) break; else if (d == 0 && t[q].T == TT.W && Array.Exists(ListEnd, w => t[q].Is(w))) break; }
-            var items = Lex.Split(t, i + 1, q);
+            var items = Lex.Split(t, i + 1 < q && t[i + 1].Is("DISTINCT") ? i + 2 : i + 1, q);
             for (int k = items.Count - 1; k >= 0; k--)
             {
                 var (x, y) = items[k];
