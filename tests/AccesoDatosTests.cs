@@ -97,6 +97,7 @@ namespace Enterprise.Tests
 
             DataRow[] filas = dal.SelectAll().Select("ID_Entidad = 9005");
             Assert.Equal("Entity9005.ID_Valor = 2", filas.Single()["whereQuery"]);
+            dal.EliminarEntidad(9005);
         }
 
         [Fact]

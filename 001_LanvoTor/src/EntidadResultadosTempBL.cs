@@ -856,7 +856,7 @@ namespace LanvoTor
                 strWhereReglas = string.Empty;
                 strTableNameAnt = string.Empty;
 
-                drCondiciones = dtCondiciones.Select("ID_Regla = " + drRegla["ID"] + " and Activo = 1", "Identidad, id asc");
+                drCondiciones = dtCondiciones.Select("ID_Regla = " + drRegla["ID"] + " and Activo = 1", "Id_entidad, id asc");
                 foreach (DataRow dr in drCondiciones)
                 {
                     if (dr["ID_ENTIDAD"].ToString() != string.Empty)
