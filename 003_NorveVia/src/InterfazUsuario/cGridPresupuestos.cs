@@ -133,7 +133,12 @@ namespace NorveVia.InterfazUsuario
             /// </summary>
             Ninguno = 1,
             Colapsado = 2,
-            Expandido = 3
+            Expandido = 3,
+            // Nombres de la pantalla de presupuesto
+            Cerrada = Colapsado,
+            Ocultado = Colapsado,
+            Abierta = Expandido,
+            Visible = Expandido
         }
         #endregion
 

@@ -151,7 +151,9 @@ namespace ObsaVio
         public enum ModoAperturaEnum
         {
             Nuevo = 1,
-            Abrir = 2
+            Abrir = 2,
+            aperturaDesdeNuevo = Nuevo,
+            aperturaDesdeAbrir = Abrir
         }
 
         public enum PantallaActivaEnum
