@@ -566,9 +566,13 @@ WHERE NOT EXISTS (SELECT 1 FROM dbo.ER er INNER JOIN dbo.Relaciones r ON r.ID = 
                   WHERE rc.ID_Entidad = e.ID_Entidad AND r.ID_Tipo_Relacion = 2)
 GO
 -- Entidades que ninguna relación del tipo tiene como objetivo (Opciones 1, Parametros 2, Preferentes 3, Imagen 4).
+-- Opciones: ni objetivo ni condición, porque la pantalla también la mira para la entidad que cambia.
 CREATE VIEW dbo.vEntitiesWithNoRulesOpciones AS
 SELECT e.ID_Entidad FROM dbo.Entidades e
 WHERE NOT EXISTS (SELECT 1 FROM dbo.Relaciones r WHERE r.ID_Entidad_Objetivo = e.ID_Entidad AND r.ID_Tipo_Relacion = 1)
+  AND NOT EXISTS (SELECT 1 FROM dbo.Reglas_Condiciones rc INNER JOIN dbo.Reglas g ON g.ID = rc.ID_Regla
+                  INNER JOIN dbo.Relaciones r ON r.ID = g.ID_Relacion
+                  WHERE rc.ID_Entidad = e.ID_Entidad AND r.ID_Tipo_Relacion = 1)
 GO
 CREATE VIEW dbo.vEntitiesWithNoRulesParametros AS
 SELECT e.ID_Entidad FROM dbo.Entidades e

@@ -1,5 +1,4 @@
 using Drarevel.Controles;
-using Drarevel.Tablas;
 using Ionic.Zip;
 using System;
 using System.Configuration;

@@ -11,7 +11,6 @@ namespace Drarevel
     using Drarevel.Controles.Esquema;
     using Drarevel.Controles.Presupuesto;
     using CAD;
-    using DotNetRtfWriter;
     using System;
     using System.Collections.Generic;
     using System.ComponentModel;

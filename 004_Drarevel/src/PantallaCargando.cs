@@ -51,7 +51,8 @@ namespace Drarevel
         public static void Cerrar()
         {
             // The form belongs to the splash thread, so Invoke runs the close there and waits for
-            // it.
+            // it. Invoke needs the window, which the splash thread may not have created yet.
+            while (splashForm == null || !splashForm.IsHandleCreated) Thread.Sleep(10);
             splashForm.Invoke(new CloseDelegate(CerraPantallaCargando));
         }
 

@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using Drarevel.Juego_de_colores;
 using NorveVia.InterfazUsuario;
 
 namespace Drarevel.Controles.Esquema

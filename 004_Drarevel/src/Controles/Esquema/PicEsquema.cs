@@ -1,6 +1,5 @@
 using NorveVia.InterfazUsuario;
 using Drarevel.Controles.Esquema;
-using Drarevel.Juego_de_colores;
 
 using System;
 using System.Drawing;

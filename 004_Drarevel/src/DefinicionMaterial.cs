@@ -1,0 +1,93 @@
+using Drarevel.Controles;
+using LanvoTor;
+using NorveVia;
+using NorveVia.InterfazUsuario;
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+
+namespace Drarevel
+{
+    /// <summary>
+    /// Definición de un material: cada característica con su elemento asignado, que se elige entre
+    /// los elementos que el catálogo tiene para ese material y esa característica. Aceptar entrega
+    /// a Event_Aceptar_DefinicionMaterial [0] la fila del material y [1] copias de todas sus
+    /// características con el elemento elegido; quien escucha las graba y recalcula, y la fila
+    /// queda con el nuevo importe del material. Sin cambios se cierra como Cancelar.
+    /// </summary>
+    public class DefinicionMaterial : Ventana
+    {
+        public DefinicionProyecto _definicionProyecto;
+        public event EventHandler Event_Aceptar_DefinicionMaterial;
+
+        private readonly cGridPresupuestos seleccionado;
+        private readonly BindingList<cGridDefinicionMaterialUI> filas = new BindingList<cGridDefinicionMaterialUI>();
+        private readonly DataGridView grid = new DataGridView { AllowUserToAddRows = false, AllowUserToDeleteRows = false, RowHeadersVisible = false, AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.Fill, EditMode = DataGridViewEditMode.EditOnEnter };
+
+        public DefinicionMaterial(cGridPresupuestos seleccionado, List<TVPEntidadValorDL> preferentes, List<cGridPresupuestos> presupuesto) : base("Material: " + seleccionado.NOMBREMATERIAL, 240)
+        {
+            this.seleccionado = seleccionado;
+            Text = "Definición de Material";
+            ClientSize = new Size(560, ClientSize.Height);
+            MaterialDL material = seleccionado.Material;
+            if (material != null && material.LstMaterialCaracteristicaDL != null && material.LstMaterialCaracteristicaDL.Count > 0)
+            {
+                List<ElementoDL> elementos = new ElementoBL().ElementosDeMaterialesCaracteristicas(material) ?? new List<ElementoDL>();
+                foreach (MaterialCaracteristicaDL itemMaterialCaracteristica in material.LstMaterialCaracteristicaDL)
+                {
+                    CaracteristicaDL caracteristica = itemMaterialCaracteristica.Caracteristica;
+                    List<ElementoDL> posibles = elementos.Where(el => el.ID_Caracteristica == caracteristica.ID_Caracteristica).ToList();
+                    if (!posibles.Exists(el => el.ID_Elemento == caracteristica.ElementoAsignado.ID_Elemento))
+                        posibles.Insert(0, caracteristica.ElementoAsignado);
+                    filas.Add(new cGridDefinicionMaterialUI(caracteristica, posibles));
+                }
+            }
+            grid.Columns.Add(new DataGridViewTextBoxColumn { HeaderText = "Característica", ReadOnly = true });
+            grid.Columns.Add(new DataGridViewComboBoxColumn { HeaderText = "Elemento", FlatStyle = FlatStyle.Flat });
+            foreach (cGridDefinicionMaterialUI fila in filas)
+            {
+                DataGridViewRow row = grid.Rows[grid.Rows.Add()];
+                DataGridViewComboBoxCell celda = (DataGridViewComboBoxCell)row.Cells[1];
+                celda.Items.AddRange(fila.Caracteristica.Elementos.Select(Texto).ToArray());
+                row.Cells[0].Value = fila.NombreCaracteristica;
+                celda.Value = Texto(fila.Caracteristica.ElementoAsignado);
+            }
+            Centro(grid);
+            Button btnAceptar = Boton("Aceptar", DialogResult.None);
+            btnAceptar.Enabled = filas.Count > 0;
+            btnAceptar.Click += (s, e) => Aceptar();
+            CancelButton = Boton("Cancelar", DialogResult.Cancel);
+        }
+
+        private static string Texto(ElementoDL elemento)
+        {
+            return elemento.ValTXTCaracteristica ?? elemento.ValNumCaracteristica?.ToString("0.##") ?? "";
+        }
+
+        private void Aceptar()
+        {
+            grid.EndEdit();
+            bool cambiado = false;
+            for (int i = 0; i < filas.Count; i++)
+            {
+                CaracteristicaDL caracteristica = filas[i].Caracteristica;
+                DataGridViewComboBoxCell celda = (DataGridViewComboBoxCell)grid.Rows[i].Cells[1];
+                // Sólo cambia si cambia el texto: con textos repetidos se queda el elemento asignado.
+                if ((string)celda.Value != Texto(caracteristica.ElementoAsignado))
+                {
+                    caracteristica.ElementoAsignado = caracteristica.Elementos[celda.Items.IndexOf(celda.Value)];
+                    cambiado = true;
+                }
+            }
+            if (cambiado)
+            {
+                Event_Aceptar_DefinicionMaterial?.Invoke(new List<object> { seleccionado, filas }, EventArgs.Empty);
+                seleccionado.IMPORTEORIGINAL = seleccionado.IMPORTE = seleccionado.Material.ImporteTotal;
+            }
+            DialogResult = cambiado ? DialogResult.OK : DialogResult.Cancel;
+        }
+    }
+}
