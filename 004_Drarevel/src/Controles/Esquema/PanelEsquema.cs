@@ -57,8 +57,8 @@ namespace Drarevel.Controles.Esquema
         public Label lblPrecioValueAbajo = new Label { AutoSize = true };
         private Label lblEdificioSuperior = new Label { AutoSize = true };
         private Label lblEdificioInferior = new Label { AutoSize = true };
-        private FlowLayoutPanel cabeceraSuperior = new FlowLayoutPanel { AutoSize = true };
-        private FlowLayoutPanel cabeceraInferior = new FlowLayoutPanel { AutoSize = true };
+        private FlowLayoutPanel cabeceraSuperior = new FlowLayoutPanel { AutoSize = true, WrapContents = false };
+        private FlowLayoutPanel cabeceraInferior = new FlowLayoutPanel { AutoSize = true, WrapContents = false };
 
         private List<PicEsquema> _celdas = new List<PicEsquema>();
         private Dictionary<string, Image> _imagenes = new Dictionary<string, Image>();
@@ -227,7 +227,7 @@ namespace Drarevel.Controles.Esquema
                 pic.Event_Click_PicEsquema_Definicion += Celda_Definicion;
                 pic.Event_Click_PicEsquema_Sustitucion += Celda_Sustitucion;
                 pic.Event_Click_PicEsquema_Borrado += Celda_Borrado;
-                pic.Tag = new Label { Text = item.NOMBREMATERIAL, Size = new Size(90, 42), TextAlign = ContentAlignment.TopCenter };
+                pic.Tag = new Label { Text = item.NOMBREMATERIAL, Size = new Size(90, 56), TextAlign = ContentAlignment.TopCenter };
                 _celdas.Add(pic);
             }
 
