@@ -287,6 +287,11 @@ namespace NorveVia
             get { return _esManual; }
             set { _esManual = value; }
         }
+
+        /// <summary>
+        /// Mono's grid combo ignores the cell's DisplayMember: its editing box shows and commits this text.
+        /// </summary>
+        public override string ToString() { return _idValor.ToString(); }
         #endregion
         #region constructores DL
         public ValorPosibleDL() { }

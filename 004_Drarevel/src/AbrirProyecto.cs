@@ -94,7 +94,9 @@ namespace Drarevel
                 }
                 else
                 {
-                    ((DataTable)gridProyectos.DataSource).Clear();
+                    // An empty copy: clearing the bound table could empty dtProyectos, and an
+                    // import would then write an index holding only its own row.
+                    gridProyectos.DataSource = dtProyectos.Clone();
                 }
 
             }
@@ -421,7 +423,7 @@ namespace Drarevel
 
                 if (!string.IsNullOrEmpty(folderGuardarProyecto))
                 {
-                    string folderProyecto = Path.Combine(Global.folderProyectos, ConfigurationManager.AppSettings["NombreFichero"] + idProyecto.ToString()) + @"\Proyecto.xml";
+                    string folderProyecto = Path.Combine(Global.folderProyectos, ConfigurationManager.AppSettings["NombreFichero"] + idProyecto.ToString(), "Proyecto.xml");
                     string[] extensiones = { "*.rtf", "*.dxf", "*.docx" };
                     if (File.Exists(folderProyecto))
                     {
@@ -435,18 +437,18 @@ namespace Drarevel
                                 }
                             }
                             zip.AddFile(folderProyecto, "");
-                            folderProyecto = Path.Combine(Global.folderProyectos, ConfigurationManager.AppSettings["NombreFichero"] + idProyecto.ToString()) + @"\Proyecto_presu.xml";
+                            folderProyecto = Path.Combine(Global.folderProyectos, ConfigurationManager.AppSettings["NombreFichero"] + idProyecto.ToString(), "Proyecto_presu.xml");
                             if (File.Exists(folderProyecto))
                             {
                                 zip.AddFile(folderProyecto, "");
                             }
-                            folderProyecto = Path.Combine(Global.folderProyectos, ConfigurationManager.AppSettings["NombreFichero"] + idProyecto.ToString()) + @"\Proyecto.dat";
+                            folderProyecto = Path.Combine(Global.folderProyectos, ConfigurationManager.AppSettings["NombreFichero"] + idProyecto.ToString(), "Proyecto.dat");
                             if (File.Exists(folderProyecto))
                             {
                                 zip.AddFile(folderProyecto, "");
                             }
 
-                            folderProyecto = folderGuardarProyecto + "\\" + "Proyecto_" + idProyecto.ToString() + "_" + tituloProyecto + ".zip"; 
+                            folderProyecto = Path.Combine(folderGuardarProyecto, "Proyecto_" + idProyecto.ToString() + "_" + tituloProyecto + ".zip"); 
                             zip.Save(folderProyecto);
                             // The same variable is reused for the message, with the folder and the
                             // file name on separate lines.
@@ -535,7 +537,7 @@ namespace Drarevel
                         {
                             string filepath = ifileVer;
                             //playing with fileName string
-                            int i = filepath.LastIndexOf('\\', filepath.Length - 1);
+                            int i = filepath.LastIndexOf(Path.DirectorySeparatorChar, filepath.Length - 1);
                             fileName = filepath.Substring(i + 1);
                             // The part of the file name between underscores is swapped for the new
                             // project number. If it yields "12" for "Proyecto_12_plano.dxf" and id

@@ -416,6 +416,8 @@ namespace Drarevel
             {
                 Parent.Text = "Amikit.NET";
                 Global.proyectoCambiado = false;
+                // The read-only mode of an old-version project ends with it.
+                Global.proyectoEstado = EstadoProyecto.nuevo;
                 this.flowLayoutPanelDatos.Controls.Clear();         // Limpiar todos los controles
                 this.lblNumero.Text = string.Empty;
                 this.txtTituloProyecto.Text = string.Empty;
@@ -445,6 +447,7 @@ namespace Drarevel
                 this._presupuesto = null;
                 this._esquema = null;
                 this.BindingcGridPresupuestos = null;
+                this.MaterialesPresupuesto = null;
                 // A project that was never saved has its folder removed on close.
                 if (this.ParametrizacionProyecto.esNuevoProyecto)
                 {
@@ -696,14 +699,16 @@ namespace Drarevel
                 return;
             }
             btnGuardar.Focus();
-            decimal decPresupuestoAjuste = 1;
-            int idImprevistos = 0;
+            // Without the budget view, the values loaded from Proyecto.dat (or set by Construir) are kept.
+            decimal decPresupuestoAjuste = ajustePrecios;
+            int idImprevistos = imprevistos;
             if (_presupuesto != null)
             {
                 decPresupuestoAjuste = Convert.ToDecimal(_presupuesto.txtAjuste.Text);
                 idImprevistos = Convert.ToInt16(_presupuesto.txtImprevistos.Text);
             }
-            this.ParametrizacionProyecto.btnGuardar_Click(_bindingcGridPresupuestos, decPresupuestoAjuste, idImprevistos);
+            // A built project has its materials even when no result view has built the grid yet.
+            this.ParametrizacionProyecto.btnGuardar_Click(MaterialesPresupuesto != null ? BindingcGridPresupuestos : null, decPresupuestoAjuste, idImprevistos);
             btnMemoria.Enabled = true;
             btnMemoria.Image = global::Drarevel.Properties.Resources.memoria;
         }
@@ -1137,6 +1142,7 @@ namespace Drarevel
         private void txtTituloProyecto_TextChanged(object sender, EventArgs e)
         {
             ParametrizacionProyecto.txtTituloProyecto_TextChanged(sender, e);
+            Global.proyectoCambiado = true;
         }
         /// <summary>
         /// Any parameter change invalidates the built results, so the views stay hidden until the
@@ -2549,7 +2555,7 @@ namespace Drarevel
             errores.Append("Material: (" + plano1.ID_Material + ") " + plano1.Nombre + Environment.NewLine);
 
             string folderProyecto = DirPathProyecto;
-            string pathPlanos = Path.Combine(Global.commonApplicationData, ConfigurationManager.AppSettings["Planos"]);
+            string pathPlanos = Path.Combine(Global.commonApplicationData, ConfigurationManager.AppSettings["Planos"]) + Path.DirectorySeparatorChar;
             string file1 = plano1.Nombre;
 
             CADDXF planoDxf1 = new CADDXF(pathPlanos, file1);
@@ -3431,7 +3437,7 @@ namespace Drarevel
             this.linkLabelAcercaDe.TabStop = true;
             this.linkLabelAcercaDe.Text = "Acerca de";
             this.linkLabelAcercaDe.TextAlign = System.Drawing.ContentAlignment.TopRight;
-            this.linkLabelAcercaDe.Visible = false;
+            this.linkLabelAcercaDe.Visible = true;
             this.linkLabelAcercaDe.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.linkLabelAcercaDe_LinkClicked);
             // 
             // picFooter

@@ -582,7 +582,7 @@ namespace Drarevel
 
             try
             {
-                using (Stream output = File.OpenWrite(rutaDoc))
+                using (Stream output = File.Create(rutaDoc))
                 {
                     providerDocx.Export(documentFinal, output);
                 }
@@ -750,7 +750,7 @@ namespace Drarevel
 
             try
             {
-                using (Stream output = File.OpenWrite(rutaDoc))
+                using (Stream output = File.Create(rutaDoc))
                 {
                     providerDocx.Export(documentFinal, output);
                 }

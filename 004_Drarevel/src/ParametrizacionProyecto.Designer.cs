@@ -117,7 +117,7 @@ namespace Drarevel
 	        this.btnVerOcultos.TabIndex = 1117;
 	        this.btnVerOcultos.Text = "Ver Ocultos";
 	        this.btnVerOcultos.UseVisualStyleBackColor = false;
-	        this.btnVerOcultos.Visible = false;
+	        this.btnVerOcultos.Visible = true;
 	        this.btnVerOcultos.Click += new System.EventHandler(this.btnVerOcultos_Click);
 	        // 
 	        // pictureBoxRefresh
@@ -290,7 +290,7 @@ namespace Drarevel
 	        this.Opciones.FillWeight = 5.050193F;
 	        this.Opciones.HeaderText = "Opciones";
 	        this.Opciones.Name = "Opciones";
-	        this.Opciones.ReadOnly = true;
+	        this.Opciones.ReadOnly = false;
 	        this.Opciones.Resizable = System.Windows.Forms.DataGridViewTriState.False;
 	        this.Opciones.SortMode = System.Windows.Forms.DataGridViewColumnSortMode.NotSortable;
 	        // 

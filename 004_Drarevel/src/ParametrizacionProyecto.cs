@@ -194,6 +194,8 @@ namespace Drarevel
 	        pathImagenes = Path.Combine(Global.commonApplicationData,ConfigurationManager.AppSettings["Dibujos"]);
 
             Dock = DockStyle.Fill;
+            // Mono lo crea al editar la primera celda combo y, al crearlo, termina esa edición con el texto vacío.
+            BindingContext = new BindingContext();
 
             // Only backgroundWorker1 has a completion handler. It restores the grid after options
             // are recalculated. The image fetch needs no UI update.
@@ -851,7 +853,7 @@ namespace Drarevel
                         colName = ((Enums.TipoElementoEnum)Enums.TipoElementoEnum.ParamEntidad).ToString() + "_TextBox_" + entidad.TipoEntidad + "_EntidadID_" + entidad.IDEntidad;
                         rowIndex = parametrosDataGrid.Rows.Add(idSeccion, idGrupo, entidad.IDEntidad, colName, entidad.EnumTipoEntidad, espacioVacio + entidad.Nombre, string.Empty, 0);
                         cell = new DataGridViewTextBoxCell();
-                        parametrosDataGrid[opcioncolumnIndex, rowIndex] = cell;
+                        PonerCeldaOpciones(rowIndex, cell);
                         // An Int row starts with the description of the entity's first possible
                         // value, if any.
                         if (listaValoresPosibles.Where(val => val.IDEntidad == entidad.IDEntidad).FirstOrDefault() != null)
@@ -889,7 +891,7 @@ namespace Drarevel
                             cellcombo.DisplayMember = "Descripcion";
                             cellcombo.ValueMember = "IDValor";
                             rowIndex = parametrosDataGrid.Rows.Add(idSeccion, idGrupo, entidad.IDEntidad, colName, entidad.EnumTipoEntidad, espacioVacio + entidad.Nombre, string.Empty, 0);
-                            parametrosDataGrid[opcioncolumnIndex, rowIndex] = cellcombo;
+                            PonerCeldaOpciones(rowIndex, cellcombo);
                             if (item != null)
                             {
 	                            parametrosDataGrid.Rows[rowIndex].Cells[opcioncolumnIndex].Value = item.IDValor;
@@ -928,7 +930,7 @@ namespace Drarevel
                                 cellcombo.DisplayMember = "Valor";
                                 cellcombo.ValueMember = "Valor";
                                 rowIndex = parametrosDataGrid.Rows.Add(idSeccion, idGrupo, entidad.IDEntidad, colName, entidad.EnumTipoEntidad, espacioVacio + entidad.Nombre, string.Empty, 0);
-                                parametrosDataGrid[opcioncolumnIndex, rowIndex] = cellcombo;
+                                PonerCeldaOpciones(rowIndex, cellcombo);
 
                                 if (item != null)
                                 {
@@ -975,6 +977,17 @@ namespace Drarevel
             }
         }
         #region Funciones auxiliares
+
+        /// <summary>
+        /// Pone la celda en la columna Opciones. En Mono el indexador de las celdas inserta en vez
+        /// de sustituir y empuja la celda anterior a EsManual, así que se quita la celda empujada.
+        /// </summary>
+        private void PonerCeldaOpciones(int rowIndex, DataGridViewCell celda)
+        {
+            parametrosDataGrid[opcioncolumnIndex, rowIndex] = celda;
+            if (parametrosDataGrid.Rows[rowIndex].Cells.Count > parametrosDataGrid.ColumnCount)
+                parametrosDataGrid.Rows[rowIndex].Cells.RemoveAt(opcioncolumnIndex + 1);
+        }
 
         /// <summary>
         /// Añadimos una ventana con mensaje de aviso
@@ -1469,6 +1482,9 @@ namespace Drarevel
                     comboBox.Tag = Enums.TipoEntidadEnum.String;
                     comboBox.DrawMode = DrawMode.Normal;
                     comboBox.DropDownStyle = ComboBoxStyle.DropDown;
+                    // Mono no copia de la celda el miembro que se muestra ni el valor actual
+                    comboBox.DisplayMember = "Valor";
+                    comboBox.Text = Convert.ToString(parametrosDataGrid.CurrentCell.Value);
                     // Añadimos este evento para que por cada pulsación de tecla comprobemos si el numero es correcto.
                     comboBox.KeyPress += comboBox_KeyPress;
                 }
@@ -1583,9 +1599,10 @@ namespace Drarevel
                         }
                         else
                         {
-	                        // The edit is not cancelled. Only the later handling in
-	                        // CellValueChanged is suppressed while this flag is false.
+	                        // The edit is cancelled (Mono would commit text that is not an item, which .NET
+	                        // refuses), and CellValueChanged is suppressed while this flag is false.
 	                        validarResultado = false;
+	                        e.Cancel = true;
 							VentanaFallo ventanaFallo = new VentanaFallo(msj);
 							ventanaFallo.ShowDialog(this);
                         }
@@ -1756,8 +1773,8 @@ namespace Drarevel
                 }
                 // WriteSchema keeps the column types in the file, so a later ReadXml gets
                 // IDProyecto back as int. ObtenerNuevoIdProyect depends on that for Field<int>.
-                DTindice.WriteXml(Global.folderProyectos + @"\" +
-                        ConfigurationManager.AppSettings["ProyectoIndice"], XmlWriteMode.WriteSchema);
+                DTindice.WriteXml(Path.Combine(Global.folderProyectos,
+                        ConfigurationManager.AppSettings["ProyectoIndice"]), XmlWriteMode.WriteSchema);
                 //// Fin de guardar en el archivo indice los datos del proyecto
 
                 DataTable dt = new DataTable("DatosEntidades");

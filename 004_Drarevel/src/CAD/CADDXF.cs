@@ -437,7 +437,7 @@ namespace CAD
             // The last line collected before ENDSEC is its "  0" group code. Removing 5 characters
             // drops that "  0" plus a two-character Environment.NewLine. headerSectionEnd puts the
             // "  0" back, so write() reproduces the original text.
-            tempStr.Remove(tempStr.Length - 5, 5); //Environment.NewLine + lines[i]  (ENDSEC) ULTIMO ELEMENTO
+            tempStr.Remove(tempStr.Length - 3 - Environment.NewLine.Length, 3 + Environment.NewLine.Length); //Environment.NewLine + lines[i]  (ENDSEC) ULTIMO ELEMENTO
             headers = tempStr.ToString();
             headerSectionEnd = "  0" + Environment.NewLine + lines[pos] + Environment.NewLine;
             pos++;
@@ -2047,7 +2047,7 @@ namespace CAD
                     indexOut = input.IndexOf(" 30" + Environment.NewLine, index + 6);
                     indexOut = input.IndexOf(Environment.NewLine, indexOut + 6);
                     ret = input.Substring(index, indexOut - index + 2);
-                    input = input.Substring(0, index) + newValue + input.Substring(indexOut + 2);
+                    input = input.Substring(0, index) + newValue + input.Substring(indexOut + Environment.NewLine.Length);
                 }
             }
             return ret;

@@ -128,6 +128,9 @@ namespace Drarevel.Controles.Presupuesto
 
             lblTotalTexto.DataBindings.Add(new Binding("Text", _cUIData, "TotalPresupuestoFormated", false, DataSourceUpdateMode.OnPropertyChanged));
 
+            // Mono's Binding does not follow INotifyPropertyChanged, so the labels read their value again on each change.
+            _cUIData.PropertyChanged += (s, ev) => { lblSumaTexto.DataBindings[0].ReadValue(); lblImprevistosTexto.DataBindings[0].ReadValue(); lblTotalTexto.DataBindings[0].ReadValue(); };
+
             _cUIData.AjustePrecio = _constAjustePrecioInicial;
             _cUIData.Imprevistos = _constImprevistosInicial;
 
@@ -155,6 +158,9 @@ namespace Drarevel.Controles.Presupuesto
             // Overrides the designer's ReadOnly = true. The name columns are then locked one by
             // one, leaving only IMPORTE editable; CellFormatting also locks it on chapter rows.
             gridPresupuesto.ReadOnly = false;
+
+            // Mono names an auto-generated column after the property's DisplayName, not its name.
+            foreach (DataGridViewColumn columna in gridPresupuesto.Columns) { string cabecera = columna.HeaderText; columna.Name = columna.DataPropertyName; columna.HeaderText = cabecera; }
 
             gridPresupuesto.Columns["ABRIRCERRAR"].DefaultCellStyle.NullValue = null;
             gridPresupuesto.Columns["ABRIRCERRAR"].HeaderText = string.Empty;
@@ -694,15 +700,16 @@ namespace Drarevel.Controles.Presupuesto
 
         private void txtAjuste_KeyPress(object sender, KeyPressEventArgs e)
         {
-            // Se controla que solo se puedan meter caracteres numericos y comas
-            if (!char.IsControl(e.KeyChar) && !char.IsDigit(e.KeyChar) && (e.KeyChar != ','))
+            // Se controla que solo se puedan meter caracteres numericos y el separador decimal de la cultura (la coma en español)
+            char separador = System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator[0];
+            if (!char.IsControl(e.KeyChar) && !char.IsDigit(e.KeyChar) && (e.KeyChar != separador))
             {
                 e.Handled = true;
             }
             // Solo se puede meter una coma como separador de decimales
             TextBox textBox = sender as TextBox;
 
-            if ((e.KeyChar == ',') && (textBox.Text.IndexOf(',') > -1))
+            if ((e.KeyChar == separador) && (textBox.Text.IndexOf(separador) > -1))
             {
                 e.Handled = true;
             }
