@@ -4,11 +4,11 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
-using System.Xml.Linq;
 using Drarevel;
 using Drarevel.Controles;
-using Ionic.Zip;
+using DocumentFormat.OpenXml.Packaging;
 using Xunit;
+using W = DocumentFormat.OpenXml.Wordprocessing;
 
 namespace Enterprise.Tests
 {
@@ -31,16 +31,12 @@ namespace Enterprise.Tests
             }
         }
 
-        /// <summary>Los párrafos del .docx (texto y estilo), que debe abrirse como zip con word/document.xml.</summary>
+        /// <summary>Los párrafos del .docx (texto y estilo), que debe abrirse como documento de Word.</summary>
         static List<Tuple<string, string>> Parrafos(string documento)
         {
-            XNamespace w = "http://schemas.openxmlformats.org/wordprocessingml/2006/main";
-            var xml = new MemoryStream();
-            using (ZipFile zip = ZipFile.Read(Path.Combine(Global.folderProyectos, "Proyecto" + Global.idProyectoActual, documento + "_" + Global.idProyectoActual + ".docx")))
-                zip["word/document.xml"].Extract(xml);
-            xml.Position = 0;
-            return XDocument.Load(xml).Descendants(w + "p").Select(p => Tuple.Create(string.Concat(p.Descendants(w + "t").Select(t => t.Value)),
-                (string)p.Descendants(w + "pStyle").Select(s => s.Attribute(w + "val")).FirstOrDefault())).ToList();
+            using (WordprocessingDocument docx = WordprocessingDocument.Open(Path.Combine(Global.folderProyectos, "Proyecto" + Global.idProyectoActual, documento + "_" + Global.idProyectoActual + ".docx"), false))
+                return docx.MainDocumentPart.Document.Body.Descendants<W.Paragraph>().Select(p => Tuple.Create(p.InnerText,
+                    p.ParagraphProperties == null || p.ParagraphProperties.ParagraphStyleId == null ? null : p.ParagraphProperties.ParagraphStyleId.Val.Value)).ToList();
         }
 
         [Fact]
@@ -48,14 +44,17 @@ namespace Enterprise.Tests
         {
             DefinicionProyecto definicion = Programa.Definicion;
             Global.commonApplicationData = Path.Combine(BaseDatosFixture.Raiz, "Datos");
+            // Las pantallas se cargan al mostrarse (Load), como en el programa.
+            Programa.Ventana.Show();
             Pulsar(definicion, "btnCerrar_Click");
             Pulsar(definicion, "btnNuevo_Click");
-            foreach (var x in definicion.ParametrizacionProyecto.ObtenerListaPreferentes()) Console.WriteLine("DBG " + x.IDEntidad + " " + x.IDValorPreferente + " " + x.Valor + " " + x.ValorNumerico);
+            Application.DoEvents();
             Pulsar(definicion, "btnConstruir_Click");
-            definicion.txtTituloProyecto.Text = "Centro de la plaza Mayor";
+            const string titulo = "Centro de transformación de la plaza Mayor, calle Real 14, Villanueva del Río";
+            definicion.txtTituloProyecto.Text = titulo;
             Pulsar(definicion, "btnMemoria_Click");
+            Application.DoEvents();
             Memoria memoria = definicion.Controls.Find("Memoria", true).OfType<Memoria>().Single();
-            Pulsar(memoria, "PanelEsquema_Load");
             TreeView arbol = memoria.Controls.Find("tvMemoria", true).OfType<TreeView>().Single();
             arbol.Nodes["ProyectoCompleto"].Checked = arbol.Nodes[1].Nodes["Memoria"].Checked = arbol.Nodes[1].Nodes["Calculos"].Checked = true;
             Pulsar(memoria, "btnGenerar_Click");
@@ -66,7 +65,7 @@ namespace Enterprise.Tests
                 "Protección con interruptor automático", "Transformador", "Edificio", "Normativa" };
             Assert.Equal(titulos, textos.Where(titulos.Contains));
             Assert.DoesNotContain(textos, t => t == "Protección con fusibles" || t == "Conjunto compacto" || t == "Edificio de seccionamiento");
-            Assert.Contains("El presente proyecto, «Centro de la plaza Mayor», define las condiciones técnicas y económicas de un centro de transformación situado en Sin definir.", textos);
+            Assert.Contains("El presente proyecto, «" + titulo + "», define las condiciones técnicas y económicas de un centro de transformación situado en Sin definir.", textos);
             Assert.Contains("Tipo de centro: Centro prefabricado de superficie.", textos);
             Assert.Contains("Número de transformadores: 2, de 630 kVA; potencia asignada del transformador: 630 kVA; potencia instalada: 1260 kVA.", textos);
             Assert.Contains("2 x Transformador de distribución en aceite 24 kV/B2, de 630 kVA, 20 kV/400 V.", textos);
@@ -77,7 +76,7 @@ namespace Enterprise.Tests
             Assert.Contains("Electrodo de protección: Electrodo en anillo de 8,1 x 4,4 m sin picas.", calculos);
 
             List<Tuple<string, string>> proyecto = Parrafos("Proyecto");
-            Assert.Equal("Centro de la plaza Mayor", proyecto[1].Item1);
+            Assert.Equal(titulo, proyecto[1].Item1);
             Assert.Equal(new[] { "MEMORIA", "CÁLCULOS", "PLIEGO DE CONDICIONES", "PRESUPUESTO", "LISTADO DE PLANOS", "ESTUDIO BÁSICO DE SEGURIDAD Y SALUD" },
                 proyecto.Where(p => p.Item2 == "Heading1").Select(p => p.Item1));
             Assert.Equal(textos.Where(t => t.Length > 0).Concat(calculos.Where(t => t.Length > 0)),

@@ -125,6 +125,8 @@ namespace Enterprise.Tests
             DefinicionProyecto definicion = Cerrado();
             definicion.btnNuevo_Click(null, EventArgs.Empty);
             Assert.Contains(Mensajes.Diccionario["IndicarTitulo"], Responder(() => Pulsar(definicion, "btnGuardar_Click")));
+            FilaEmplazamiento(definicion).Cells["Opciones"].Value = "";
+            Assert.Contains("Debe rellenar todos los parametros.", Responder(() => Pulsar(definicion, "btnGuardar_Click")));
             Assert.False(File.Exists(Path.Combine(Carpeta(Global.idProyectoActual), "Proyecto.xml")));
 
             string titulo = "Guardado " + Guid.NewGuid().ToString("N").Substring(0, 6);

@@ -25,9 +25,9 @@ namespace Drarevel
 
         private readonly cGridPresupuestos seleccionado;
         private readonly BindingList<cGridDefinicionMaterialUI> filas = new BindingList<cGridDefinicionMaterialUI>();
-        private readonly DataGridView grid = new DataGridView { AllowUserToAddRows = false, AllowUserToDeleteRows = false, RowHeadersVisible = false, AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.Fill, EditMode = DataGridViewEditMode.EditOnEnter };
+        private readonly List<ComboBox> combos = new List<ComboBox>();
 
-        public DefinicionMaterial(cGridPresupuestos seleccionado, List<TVPEntidadValorDL> preferentes, List<cGridPresupuestos> presupuesto) : base("Material: " + seleccionado.NOMBREMATERIAL, 240)
+        public DefinicionMaterial(cGridPresupuestos seleccionado, List<TVPEntidadValorDL> preferentes, List<cGridPresupuestos> presupuesto) : base("Material: " + seleccionado.NOMBREMATERIAL, 200)
         {
             this.seleccionado = seleccionado;
             Text = "Definición de Material";
@@ -45,17 +45,21 @@ namespace Drarevel
                     filas.Add(new cGridDefinicionMaterialUI(caracteristica, posibles));
                 }
             }
-            grid.Columns.Add(new DataGridViewTextBoxColumn { HeaderText = "Característica", ReadOnly = true });
-            grid.Columns.Add(new DataGridViewComboBoxColumn { HeaderText = "Elemento", FlatStyle = FlatStyle.Flat });
+            // Una fila por característica: su nombre y el desplegable de sus elementos. (El desplegable
+            // de un DataGridView de Mono pierde el valor de la celda al empezar a editarla.)
+            TableLayoutPanel tabla = new TableLayoutPanel { ColumnCount = 2, AutoScroll = true, Padding = new Padding(12, 0, 12, 0) };
+            tabla.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 50));
+            tabla.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 50));
             foreach (cGridDefinicionMaterialUI fila in filas)
             {
-                DataGridViewRow row = grid.Rows[grid.Rows.Add()];
-                DataGridViewComboBoxCell celda = (DataGridViewComboBoxCell)row.Cells[1];
-                celda.Items.AddRange(fila.Caracteristica.Elementos.Select(Texto).ToArray());
-                row.Cells[0].Value = fila.NombreCaracteristica;
-                celda.Value = Texto(fila.Caracteristica.ElementoAsignado);
+                ComboBox combo = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Dock = DockStyle.Fill };
+                combo.Items.AddRange(fila.Caracteristica.Elementos.Select(Texto).ToArray());
+                combo.SelectedIndex = fila.Caracteristica.Elementos.FindIndex(el => el.ID_Elemento == fila.Caracteristica.ElementoAsignado.ID_Elemento);
+                tabla.Controls.Add(new Label { Text = fila.NombreCaracteristica, AutoSize = true, Padding = new Padding(0, 4, 0, 0) });
+                tabla.Controls.Add(combo);
+                combos.Add(combo);
             }
-            Centro(grid);
+            Centro(tabla);
             Button btnAceptar = Boton("Aceptar", DialogResult.None);
             btnAceptar.Enabled = filas.Count > 0;
             btnAceptar.Click += (s, e) => Aceptar();
@@ -69,16 +73,14 @@ namespace Drarevel
 
         private void Aceptar()
         {
-            grid.EndEdit();
             bool cambiado = false;
             for (int i = 0; i < filas.Count; i++)
             {
                 CaracteristicaDL caracteristica = filas[i].Caracteristica;
-                DataGridViewComboBoxCell celda = (DataGridViewComboBoxCell)grid.Rows[i].Cells[1];
-                // Sólo cambia si cambia el texto: con textos repetidos se queda el elemento asignado.
-                if ((string)celda.Value != Texto(caracteristica.ElementoAsignado))
+                ElementoDL elegido = caracteristica.Elementos[combos[i].SelectedIndex];
+                if (elegido.ID_Elemento != caracteristica.ElementoAsignado.ID_Elemento)
                 {
-                    caracteristica.ElementoAsignado = caracteristica.Elementos[celda.Items.IndexOf(celda.Value)];
+                    caracteristica.ElementoAsignado = elegido;
                     cambiado = true;
                 }
             }

@@ -124,7 +124,7 @@ namespace Drarevel
                         // This keeps the name from the last backslash on, including that
                         // backslash. For example, "C:\P\X7\Memoria_7.docx" gives
                         // "\Memoria_7.docx".
-                        int len = file.LastIndexOf(@"\", file.Count() - 1) - 1;
+                        int len = file.LastIndexOf(Path.DirectorySeparatorChar, file.Count() - 1) - 1;
                         string fileSubstring = file.Substring(len + 1, file.Length - 1 - len);
 
                         //mostrar los pictureBox y label solo si existen documentos de ellos en la carpeta del proyecto

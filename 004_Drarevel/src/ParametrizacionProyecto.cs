@@ -2175,7 +2175,8 @@ namespace Drarevel
                     {
                         if (!entidad.Visible)
                         {
-                            fila.DefaultCellStyle.BackColor = Color.LightSalmon;
+                            // Copia propia: en Mono las filas creadas desde RowTemplate comparten su estilo.
+                            fila.DefaultCellStyle = new DataGridViewCellStyle(fila.DefaultCellStyle) { BackColor = Color.LightSalmon };
                         }
                         fila.Visible = true;
                     }

@@ -1,0 +1,239 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Drarevel;
+using Drarevel.Controles;
+using NorveVia;
+using Xunit;
+using Timer = System.Windows.Forms.Timer;
+
+namespace Enterprise.Tests
+{
+    /// <summary>
+    /// La pantalla de parámetros de un proyecto nuevo con el catálogo de Database/03 (las reglas de la
+    /// entidad 12 sobre 18, 22 y 60, el rango de 22; /work/notes/catalogue-notes.md), por sus manejadores.
+    /// </summary>
+    [Collection("BaseDatos")]
+    public class ParametrizacionTests
+    {
+        const BindingFlags Privado = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
+
+        static object Invocar(object objeto, string metodo, params object[] args)
+        {
+            return objeto.GetType().GetMethod(metodo, Privado).Invoke(objeto, args);
+        }
+
+        static object Campo(object objeto, string nombre)
+        {
+            return objeto.GetType().GetField(nombre, Privado).GetValue(objeto);
+        }
+
+        /// <summary>
+        /// Hace de hilo de la ventana para los BackgroundWorker de la pantalla: recoge sus avisos de fin
+        /// y los ejecuta en el hilo de la prueba.
+        /// </summary>
+        sealed class HiloVentana : SynchronizationContext, IDisposable
+        {
+            readonly BlockingCollection<Action> pendientes = new BlockingCollection<Action>();
+            readonly SynchronizationContext anterior = Current;
+
+            public HiloVentana() { SetSynchronizationContext(this); }
+
+            public override void Post(SendOrPostCallback d, object state) { pendientes.Add(() => d(state)); }
+
+            /// <summary>Espera a que terminen los dos trabajos en segundo plano de la pantalla.</summary>
+            public void Esperar(ParametrizacionProyecto pantalla)
+            {
+                DateTime limite = DateTime.Now.AddSeconds(20);
+                while (new[] { "backgroundWorker1", "backgroundWorker2" }.Any(b => ((BackgroundWorker)Campo(pantalla, b)).IsBusy))
+                {
+                    Assert.True(DateTime.Now < limite, "un BackgroundWorker no termina");
+                    Action fin;
+                    if (pendientes.TryTake(out fin, 50)) fin();
+                    Application.DoEvents();
+                }
+            }
+
+            public void Dispose() { SetSynchronizationContext(anterior); }
+        }
+
+        /// <summary>
+        /// Ejecuta la acción aceptando cada ventana modal del programa; devuelve sus textos.
+        /// </summary>
+        static List<string> Responder(Action accion)
+        {
+            var textos = new List<string>();
+            using (var timer = new Timer { Interval = 50 })
+            {
+                timer.Tick += (s, e) =>
+                {
+                    foreach (Ventana ventana in Application.OpenForms.OfType<Ventana>().ToList())
+                    {
+                        textos.Add(ventana.Controls.OfType<Label>().First().Text);
+                        ventana.DialogResult = DialogResult.OK;
+                    }
+                };
+                timer.Start();
+                accion();
+            }
+            return textos;
+        }
+
+        /// <summary>Cierra lo abierto y pulsa Nuevo, como en la ventana; la pantalla se carga al mostrarse.</summary>
+        static ParametrizacionProyecto Nuevo(HiloVentana hilo)
+        {
+            Programa.Ventana.Show();
+            DefinicionProyecto definicion = Programa.Definicion;
+            Responder(() => Invocar(definicion, "btnCerrar_Click", definicion, EventArgs.Empty));
+            definicion.btnNuevo_Click(definicion, EventArgs.Empty);
+            Application.DoEvents();
+            hilo.Esperar(definicion.ParametrizacionProyecto);
+            return definicion.ParametrizacionProyecto;
+        }
+
+        static DataGridViewRow Fila(ParametrizacionProyecto pantalla, int idEntidad)
+        {
+            return pantalla.GetGridData().Rows.Cast<DataGridViewRow>().Single(f => (int)f.Cells["EntidadID"].Value == idEntidad);
+        }
+
+        static object Valor(ParametrizacionProyecto pantalla, int idEntidad)
+        {
+            return Fila(pantalla, idEntidad).Cells["Opciones"].Value;
+        }
+
+        static List<int> Opciones(ParametrizacionProyecto pantalla, int idEntidad)
+        {
+            return ((DataGridViewComboBoxCell)Fila(pantalla, idEntidad).Cells["Opciones"]).Items.Cast<ValorPosibleDL>().Select(v => v.IDValor).ToList();
+        }
+
+        /// <summary>Elige un valor en el combo de la entidad como en la pantalla: celda actual y su valor (CellValueChanged).</summary>
+        static void Elegir(HiloVentana hilo, ParametrizacionProyecto pantalla, int idEntidad, object valor)
+        {
+            DataGridViewCell celda = Fila(pantalla, idEntidad).Cells["Opciones"];
+            pantalla.GetGridData().CurrentCell = celda;
+            Responder(() => celda.Value = valor);
+            hilo.Esperar(pantalla);
+        }
+
+        /// <summary>Escribe el texto en el combo (KeyPress pide la comprobación del rango) y valida la celda; deja los avisos.</summary>
+        static DataGridViewCellValidatingEventArgs Validar(ParametrizacionProyecto pantalla, DataGridViewCell celda, string texto, List<string> avisos)
+        {
+            Invocar(pantalla, "comboBox_KeyPress", new ComboBox(), new KeyPressEventArgs(texto[0]));
+            var e = (DataGridViewCellValidatingEventArgs)Activator.CreateInstance(typeof(DataGridViewCellValidatingEventArgs), Privado, null,
+                new object[] { celda.ColumnIndex, celda.RowIndex, texto }, null);
+            avisos.AddRange(Responder(() => Invocar(pantalla, "parametrosDataGrid_CellValidating", pantalla.GetGridData(), e)));
+            return e;
+        }
+
+        static string Rtf(string texto)
+        {
+            return string.Concat(texto.Select(c => c > 127 ? @"\u" + (int)c + "?" : c.ToString()));
+        }
+
+        [Fact]
+        public void Nuevo_MuestraSeccionesGruposYEntidadesConSusValoresPreferentes()
+        {
+            using (var hilo = new HiloVentana())
+            {
+                ParametrizacionProyecto pantalla = Nuevo(hilo);
+                List<DataGridViewRow> filas = pantalla.GetGridData().Rows.Cast<DataGridViewRow>().ToList();
+
+                Assert.Equal(new[] { "DATOS GENERALES", "- Emplazamiento", "Emplazamiento", "CENTRO DE TRANSFORMACIÓN", "- Tipo de centro", "Tipo de centro",
+                    "- Transformadores", "Número de transformadores", "Potencia del transformador (kVA)", "- Protecciones", "Protección de los transformadores" },
+                    filas.Select(f => f.Cells["Parametros"].Value.ToString().Trim()));
+                Assert.True(filas.All(f => f.Visible));
+                Assert.Equal("Sin definir", Valor(pantalla, 1));
+                Assert.Equal(651, Valor(pantalla, 12));
+                Assert.Equal(182, Valor(pantalla, 18));
+                Assert.Equal(new[] { 181, 182 }, Opciones(pantalla, 18));
+                // Cada combo muestra el preferente de la lista del proyecto (el id, o el texto en los numéricos).
+                foreach (TVPEntidadValorDL preferente in pantalla.ObtenerListaPreferentes().Where(p => p.IDEntidad != 1))
+                    Assert.Equal(preferente.IDEntidad == 22 ? (object)preferente.Valor : preferente.IDValorPreferente, Valor(pantalla, preferente.IDEntidad));
+            }
+        }
+
+        [Fact]
+        public void ElegirTipoDeCentro_CambiaLoQueDicenSusReglas()
+        {
+            using (var hilo = new HiloVentana())
+            {
+                ParametrizacionProyecto pantalla = Nuevo(hilo);
+
+                Elegir(hilo, pantalla, 12, 652);
+                Assert.Equal(new object[] { 181, "400", 601 }, new[] { Valor(pantalla, 18), Valor(pantalla, 22), Valor(pantalla, 60) });
+                Assert.Equal(new[] { 181 }, Opciones(pantalla, 18));
+                Assert.True(Fila(pantalla, 22).Visible);
+                var imagenes = (List<EntidadImagenValorDL>)Campo(pantalla, "listaEntidadesImagen");
+                Assert.Equal("potencia_400_compacto.png", imagenes.Single(i => i.IDEntidad == 22).NombreImagen);
+                Assert.Equal(222, imagenes.Single(i => i.IDEntidad == 22).IDValor);
+
+                Elegir(hilo, pantalla, 12, 653);
+                Assert.Equal(180, Valor(pantalla, 18));
+                Assert.Equal(new[] { 180 }, Opciones(pantalla, 18));
+                Assert.False(Fila(pantalla, 22).Visible);
+
+                Elegir(hilo, pantalla, 12, 651);
+                Assert.True(Fila(pantalla, 22).Visible);
+                Assert.Equal(new[] { 181, 182 }, Opciones(pantalla, 18));
+                // La regla de función: 2 x 630 kVA > 1000 pide interruptor automático.
+                Elegir(hilo, pantalla, 22, "630");
+                Assert.Equal(602, Valor(pantalla, 60));
+            }
+        }
+
+        [Fact]
+        public void PotenciaFueraDeRango_MuestraElErrorDelRangoYNoSeAcepta()
+        {
+            using (var hilo = new HiloVentana())
+            {
+                ParametrizacionProyecto pantalla = Nuevo(hilo);
+                DataGridViewComboBoxCell celda = (DataGridViewComboBoxCell)Fila(pantalla, 22).Cells["Opciones"];
+                pantalla.GetGridData().CurrentCell = celda;
+                string preferente = pantalla.ObtenerListaPreferentes().Single(p => p.IDEntidad == 22).Valor;
+                var avisos = new List<string>();
+
+                Assert.True(Validar(pantalla, celda, "1200", avisos).Cancel);
+                Assert.Equal(new[] { "La potencia del transformador debe estar entre 100 y 1000 kVA." }, avisos);
+                Assert.Equal(preferente, pantalla.ObtenerListaPreferentes().Single(p => p.IDEntidad == 22).Valor);
+                Assert.DoesNotContain("1200", celda.Items.Cast<ValorPosibleDL>().Select(v => v.Valor));
+
+                avisos.Clear();
+                Assert.False(Validar(pantalla, celda, "500", avisos).Cancel);
+                Assert.Empty(avisos);
+                Assert.Contains("500", celda.Items.Cast<ValorPosibleDL>().Select(v => v.Valor));
+            }
+        }
+
+        [Fact]
+        public void ExportarRtf_EscribeCadaParametroConSuValor()
+        {
+            using (var hilo = new HiloVentana())
+            {
+                ParametrizacionProyecto pantalla = Nuevo(hilo);
+                ((TextBox)Campo(Programa.Definicion, "txtTituloProyecto")).Text = "Parámetros RTF";
+                string fichero = Path.Combine(Global.folderMyDocuments, "Parámetros RTF.rtf");
+                File.Delete(fichero);
+
+                // Sin visor para Process.Start el programa avisa y sigue.
+                Responder(() => Invocar(pantalla, "btnExportToRTF_Click", null, EventArgs.Empty));
+
+                string rtf = File.ReadAllText(fichero);
+                Assert.Contains(@"Proyecto Par\u225?metros RTF", rtf);
+                Assert.Contains(@"CENTRO DE TRANSFORMACI\u211?N", rtf);
+                foreach (int idEntidad in new[] { 1, 12, 18, 22, 60 })
+                {
+                    DataGridViewRow fila = Fila(pantalla, idEntidad);
+                    Assert.Contains(Rtf(fila.Cells["Parametros"].Value.ToString()) + @"}\cell" + Environment.NewLine + @"\pard\intbl\ql{\fs20 "
+                        + Rtf(fila.Cells["Opciones"].FormattedValue.ToString()) + @"}\cell", rtf);
+                }
+                Assert.Contains(@"Emplazamiento}\cell" + Environment.NewLine + @"\pard\intbl\ql{\fs20 Sin definir}\cell", rtf);
+            }
+        }
+    }
+}
