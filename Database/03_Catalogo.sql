@@ -1,6 +1,6 @@
 -- Catálogo mínimo de la pantalla de parámetros: secciones, grupos, entidades, valores, rangos, reglas
 -- de tipo Opciones (1), Parametros (2), Preferentes (3) e Imagen (4), mensajes y las consultas de reglas
--- (EntidadRelacionesQuery). Qué efecto da cada fila: /work/notes/catalogue-notes.md.
+-- (EntidadRelacionesQuery). Qué efecto da cada fila lo dicen los comentarios de cada bloque.
 -- Los id de entidad 12, 18 y 22 son los de TorsaLia.Constantes y ObsaVio.Enums.IdEntidadEnum.
 
 -- Secciones y grupos

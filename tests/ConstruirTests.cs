@@ -14,7 +14,7 @@ namespace Enterprise.Tests
 {
     /// <summary>
     /// Construir, la vista de presupuesto y el borrado de capítulos con el catálogo de Database/05 y 06
-    /// (juegos de parámetros de /work/notes/construir-notes.md).
+    /// (dos juegos de parámetros con sus materiales e importes).
     /// </summary>
     [Collection("BaseDatos")]
     public class ConstruirTests

@@ -3437,7 +3437,7 @@ namespace Drarevel
             this.linkLabelAcercaDe.TabStop = true;
             this.linkLabelAcercaDe.Text = "Acerca de";
             this.linkLabelAcercaDe.TextAlign = System.Drawing.ContentAlignment.TopRight;
-            this.linkLabelAcercaDe.Visible = true;
+            this.linkLabelAcercaDe.Visible = false;
             this.linkLabelAcercaDe.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.linkLabelAcercaDe_LinkClicked);
             // 
             // picFooter
