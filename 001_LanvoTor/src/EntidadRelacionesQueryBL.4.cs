@@ -66,7 +66,8 @@ namespace LanvoTor
                             lstMaterialCaracteristicaByIdMaterial.ForEach(x => itemMaterialDL.LstMaterialCaracteristicaDL.Add(x.DeepCopy()));
 
                             //guardamos cada una de las caracterisitcas en la tabla TempElementosMaterial                            
-                            CargarTempElementosMaterial(itemMaterialDL, itemMaterialDL.ID_NecesidadMaterial);
+                            if (insertar)
+                                CargarTempElementosMaterial(itemMaterialDL, itemMaterialDL.ID_NecesidadMaterial);
                         }
                     }
                 }

@@ -112,6 +112,7 @@ namespace GalleRel
                 // order. The grouping in the converter looks items up by ID, so it does not depend
                 // on this ordering.
                 listaCapitulosDL = Convert_DT_To_CapitulosDL(ref dataReader);
+                dataReader.Close();
             }
             catch (Exception ex)
             {

@@ -28,9 +28,10 @@ namespace ObsaVio
             CCTT = Edificio,
             Materiales = Edificio,
             Transformador = Trafo,
-            CableaboTubo = 3,
-            Potencia = 4,
-            Datos = 6,
+            // Las ramas de AñadirSustituirMaterial.Aceptar_Añadir: aparamenta, transformador y edificio (necesidades 46 y 49)
+            CableaboTubo = Celda,
+            Potencia = Trafo,
+            Datos = Edificio,
             TIPO_ASD = 7,
             TIPO_ENERGIA = 8,
             TIPO_MFUENTE17 = 9
