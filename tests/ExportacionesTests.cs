@@ -49,7 +49,16 @@ namespace Enterprise.Tests
             return textos;
         }
 
-        /// <summary>Proyecto nuevo, con los parámetros por defecto, construido.</summary>
+        /// <summary>Centro prefabricado con dos transformadores de 630 kVA e interruptor automático.</summary>
+        internal static void Parametros()
+        {
+            int[] entidades = { 12, 18, 22, 60 };
+            string[] valores = { "PFU", "2", "630", "INT" };
+            for (int i = 0; i < entidades.Length; i++)
+                Programa.Definicion.ParametrizacionProyecto.updateEntidad(entidades[i], valores[i]);
+        }
+
+        /// <summary>Proyecto nuevo, con esos parámetros, construido.</summary>
         static List<cGridPresupuestos> Construido()
         {
             // Las plantillas de los planos son las de Datos (el programa lo enlaza en CommonApplicationData).
@@ -59,6 +68,7 @@ namespace Enterprise.Tests
             Pulsar("btnCerrar_Click");
             Pulsar("btnNuevo_Click");
             Application.DoEvents();
+            Parametros();
             Pulsar("btnConstruir_Click");
             return Definicion.BindingcGridPresupuestos.ToList();
         }

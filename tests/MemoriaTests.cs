@@ -49,6 +49,7 @@ namespace Enterprise.Tests
             Pulsar(definicion, "btnCerrar_Click");
             Pulsar(definicion, "btnNuevo_Click");
             Application.DoEvents();
+            ExportacionesTests.Parametros();
             Pulsar(definicion, "btnConstruir_Click");
             const string titulo = "Centro de transformación de la plaza Mayor, calle Real 14, Villanueva del Río";
             definicion.txtTituloProyecto.Text = titulo;

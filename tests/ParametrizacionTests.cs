@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
@@ -35,32 +34,18 @@ namespace Enterprise.Tests
         }
 
         /// <summary>
-        /// Hace de hilo de la ventana para los BackgroundWorker de la pantalla: recoge sus avisos de fin
-        /// y los ejecuta en el hilo de la prueba.
+        /// Atiende la cola de mensajes de la ventana hasta que terminan los dos trabajos en segundo plano
+        /// de la pantalla (su fin vuelve por ella, como en el programa).
         /// </summary>
-        sealed class HiloVentana : SynchronizationContext, IDisposable
+        static void Esperar(ParametrizacionProyecto pantalla)
         {
-            readonly BlockingCollection<Action> pendientes = new BlockingCollection<Action>();
-            readonly SynchronizationContext anterior = Current;
-
-            public HiloVentana() { SetSynchronizationContext(this); }
-
-            public override void Post(SendOrPostCallback d, object state) { pendientes.Add(() => d(state)); }
-
-            /// <summary>Espera a que terminen los dos trabajos en segundo plano de la pantalla.</summary>
-            public void Esperar(ParametrizacionProyecto pantalla)
+            DateTime limite = DateTime.Now.AddSeconds(20);
+            while (new[] { "backgroundWorker1", "backgroundWorker2" }.Any(b => ((BackgroundWorker)Campo(pantalla, b)).IsBusy))
             {
-                DateTime limite = DateTime.Now.AddSeconds(20);
-                while (new[] { "backgroundWorker1", "backgroundWorker2" }.Any(b => ((BackgroundWorker)Campo(pantalla, b)).IsBusy))
-                {
-                    Assert.True(DateTime.Now < limite, "un BackgroundWorker no termina");
-                    Action fin;
-                    if (pendientes.TryTake(out fin, 50)) fin();
-                    Application.DoEvents();
-                }
+                Assert.True(DateTime.Now < limite, "un BackgroundWorker no termina");
+                Application.DoEvents();
+                Thread.Sleep(20);
             }
-
-            public void Dispose() { SetSynchronizationContext(anterior); }
         }
 
         /// <summary>
@@ -86,14 +71,14 @@ namespace Enterprise.Tests
         }
 
         /// <summary>Cierra lo abierto y pulsa Nuevo, como en la ventana; la pantalla se carga al mostrarse.</summary>
-        static ParametrizacionProyecto Nuevo(HiloVentana hilo)
+        static ParametrizacionProyecto Nuevo()
         {
             Programa.Ventana.Show();
             DefinicionProyecto definicion = Programa.Definicion;
             Responder(() => Invocar(definicion, "btnCerrar_Click", definicion, EventArgs.Empty));
             definicion.btnNuevo_Click(definicion, EventArgs.Empty);
             Application.DoEvents();
-            hilo.Esperar(definicion.ParametrizacionProyecto);
+            Esperar(definicion.ParametrizacionProyecto);
             return definicion.ParametrizacionProyecto;
         }
 
@@ -113,12 +98,12 @@ namespace Enterprise.Tests
         }
 
         /// <summary>Elige un valor en el combo de la entidad como en la pantalla: celda actual y su valor (CellValueChanged).</summary>
-        static void Elegir(HiloVentana hilo, ParametrizacionProyecto pantalla, int idEntidad, object valor)
+        static void Elegir(ParametrizacionProyecto pantalla, int idEntidad, object valor)
         {
             DataGridViewCell celda = Fila(pantalla, idEntidad).Cells["Opciones"];
             pantalla.GetGridData().CurrentCell = celda;
             Responder(() => celda.Value = valor);
-            hilo.Esperar(pantalla);
+            Esperar(pantalla);
         }
 
         /// <summary>Escribe el texto en el combo (KeyPress pide la comprobación del rango) y valida la celda; deja los avisos.</summary>
@@ -139,101 +124,89 @@ namespace Enterprise.Tests
         [Fact]
         public void Nuevo_MuestraSeccionesGruposYEntidadesConSusValoresPreferentes()
         {
-            using (var hilo = new HiloVentana())
-            {
-                ParametrizacionProyecto pantalla = Nuevo(hilo);
-                List<DataGridViewRow> filas = pantalla.GetGridData().Rows.Cast<DataGridViewRow>().ToList();
+            ParametrizacionProyecto pantalla = Nuevo();
+            List<DataGridViewRow> filas = pantalla.GetGridData().Rows.Cast<DataGridViewRow>().ToList();
 
-                Assert.Equal(new[] { "DATOS GENERALES", "- Emplazamiento", "Emplazamiento", "CENTRO DE TRANSFORMACIÓN", "- Tipo de centro", "Tipo de centro",
-                    "- Transformadores", "Número de transformadores", "Potencia del transformador (kVA)", "- Protecciones", "Protección de los transformadores" },
-                    filas.Select(f => f.Cells["Parametros"].Value.ToString().Trim()));
-                Assert.True(filas.All(f => f.Visible));
-                Assert.Equal("Sin definir", Valor(pantalla, 1));
-                Assert.Equal(651, Valor(pantalla, 12));
-                Assert.Equal(182, Valor(pantalla, 18));
-                Assert.Equal(new[] { 181, 182 }, Opciones(pantalla, 18));
-                // Cada combo muestra el preferente de la lista del proyecto (el id, o el texto en los numéricos).
-                foreach (TVPEntidadValorDL preferente in pantalla.ObtenerListaPreferentes().Where(p => p.IDEntidad != 1))
-                    Assert.Equal(preferente.IDEntidad == 22 ? (object)preferente.Valor : preferente.IDValorPreferente, Valor(pantalla, preferente.IDEntidad));
-            }
+            Assert.Equal(new[] { "DATOS GENERALES", "- Emplazamiento", "Emplazamiento", "CENTRO DE TRANSFORMACIÓN", "- Tipo de centro", "Tipo de centro",
+                "- Transformadores", "Número de transformadores", "Potencia del transformador (kVA)", "- Protecciones", "Protección de los transformadores" },
+                filas.Select(f => f.Cells["Parametros"].Value.ToString().Trim()));
+            Assert.True(filas.All(f => f.Visible));
+            Assert.Equal("Sin definir", Valor(pantalla, 1));
+            Assert.Equal(651, Valor(pantalla, 12));
+            Assert.Equal(182, Valor(pantalla, 18));
+            Assert.Equal(new[] { 181, 182 }, Opciones(pantalla, 18));
+            // Cada combo muestra el preferente de la lista del proyecto (el id, o el texto en los numéricos).
+            foreach (TVPEntidadValorDL preferente in pantalla.ObtenerListaPreferentes().Where(p => p.IDEntidad != 1))
+                Assert.Equal(preferente.IDEntidad == 22 ? (object)preferente.Valor : preferente.IDValorPreferente, Valor(pantalla, preferente.IDEntidad));
         }
 
         [Fact]
         public void ElegirTipoDeCentro_CambiaLoQueDicenSusReglas()
         {
-            using (var hilo = new HiloVentana())
-            {
-                ParametrizacionProyecto pantalla = Nuevo(hilo);
+            ParametrizacionProyecto pantalla = Nuevo();
 
-                Elegir(hilo, pantalla, 12, 652);
-                Assert.Equal(new object[] { 181, "400", 601 }, new[] { Valor(pantalla, 18), Valor(pantalla, 22), Valor(pantalla, 60) });
-                Assert.Equal(new[] { 181 }, Opciones(pantalla, 18));
-                Assert.True(Fila(pantalla, 22).Visible);
-                var imagenes = (List<EntidadImagenValorDL>)Campo(pantalla, "listaEntidadesImagen");
-                Assert.Equal("potencia_400_compacto.png", imagenes.Single(i => i.IDEntidad == 22).NombreImagen);
-                Assert.Equal(222, imagenes.Single(i => i.IDEntidad == 22).IDValor);
+            Elegir(pantalla, 12, 652);
+            Assert.Equal(new object[] { 181, "400", 601 }, new[] { Valor(pantalla, 18), Valor(pantalla, 22), Valor(pantalla, 60) });
+            Assert.Equal(new[] { 181 }, Opciones(pantalla, 18));
+            Assert.True(Fila(pantalla, 22).Visible);
+            var imagenes = (List<EntidadImagenValorDL>)Campo(pantalla, "listaEntidadesImagen");
+            Assert.Equal("potencia_400_compacto.png", imagenes.Single(i => i.IDEntidad == 22).NombreImagen);
+            Assert.Equal(222, imagenes.Single(i => i.IDEntidad == 22).IDValor);
 
-                Elegir(hilo, pantalla, 12, 653);
-                Assert.Equal(180, Valor(pantalla, 18));
-                Assert.Equal(new[] { 180 }, Opciones(pantalla, 18));
-                Assert.False(Fila(pantalla, 22).Visible);
+            Elegir(pantalla, 12, 653);
+            Assert.Equal(180, Valor(pantalla, 18));
+            Assert.Equal(new[] { 180 }, Opciones(pantalla, 18));
+            Assert.False(Fila(pantalla, 22).Visible);
 
-                Elegir(hilo, pantalla, 12, 651);
-                Assert.True(Fila(pantalla, 22).Visible);
-                Assert.Equal(new[] { 181, 182 }, Opciones(pantalla, 18));
-                // La regla de función: 2 x 630 kVA > 1000 pide interruptor automático.
-                Elegir(hilo, pantalla, 22, "630");
-                Assert.Equal(602, Valor(pantalla, 60));
-            }
+            Elegir(pantalla, 12, 651);
+            Assert.True(Fila(pantalla, 22).Visible);
+            Assert.Equal(new[] { 181, 182 }, Opciones(pantalla, 18));
+            // La regla de función: 2 x 630 kVA > 1000 pide interruptor automático.
+            Elegir(pantalla, 22, "630");
+            Assert.Equal(602, Valor(pantalla, 60));
         }
 
         [Fact]
         public void PotenciaFueraDeRango_MuestraElErrorDelRangoYNoSeAcepta()
         {
-            using (var hilo = new HiloVentana())
-            {
-                ParametrizacionProyecto pantalla = Nuevo(hilo);
-                DataGridViewComboBoxCell celda = (DataGridViewComboBoxCell)Fila(pantalla, 22).Cells["Opciones"];
-                pantalla.GetGridData().CurrentCell = celda;
-                string preferente = pantalla.ObtenerListaPreferentes().Single(p => p.IDEntidad == 22).Valor;
-                var avisos = new List<string>();
+            ParametrizacionProyecto pantalla = Nuevo();
+            DataGridViewComboBoxCell celda = (DataGridViewComboBoxCell)Fila(pantalla, 22).Cells["Opciones"];
+            pantalla.GetGridData().CurrentCell = celda;
+            string preferente = pantalla.ObtenerListaPreferentes().Single(p => p.IDEntidad == 22).Valor;
+            var avisos = new List<string>();
 
-                Assert.True(Validar(pantalla, celda, "1200", avisos).Cancel);
-                Assert.Equal(new[] { "La potencia del transformador debe estar entre 100 y 1000 kVA." }, avisos);
-                Assert.Equal(preferente, pantalla.ObtenerListaPreferentes().Single(p => p.IDEntidad == 22).Valor);
-                Assert.DoesNotContain("1200", celda.Items.Cast<ValorPosibleDL>().Select(v => v.Valor));
+            Assert.True(Validar(pantalla, celda, "1200", avisos).Cancel);
+            Assert.Equal(new[] { "La potencia del transformador debe estar entre 100 y 1000 kVA." }, avisos);
+            Assert.Equal(preferente, pantalla.ObtenerListaPreferentes().Single(p => p.IDEntidad == 22).Valor);
+            Assert.DoesNotContain("1200", celda.Items.Cast<ValorPosibleDL>().Select(v => v.Valor));
 
-                avisos.Clear();
-                Assert.False(Validar(pantalla, celda, "500", avisos).Cancel);
-                Assert.Empty(avisos);
-                Assert.Contains("500", celda.Items.Cast<ValorPosibleDL>().Select(v => v.Valor));
-            }
+            avisos.Clear();
+            Assert.False(Validar(pantalla, celda, "500", avisos).Cancel);
+            Assert.Empty(avisos);
+            Assert.Contains("500", celda.Items.Cast<ValorPosibleDL>().Select(v => v.Valor));
         }
 
         [Fact]
         public void ExportarRtf_EscribeCadaParametroConSuValor()
         {
-            using (var hilo = new HiloVentana())
+            ParametrizacionProyecto pantalla = Nuevo();
+            ((TextBox)Campo(Programa.Definicion, "txtTituloProyecto")).Text = "Parámetros RTF";
+            string fichero = Path.Combine(Global.folderMyDocuments, "Parámetros RTF.rtf");
+            File.Delete(fichero);
+
+            // Sin visor para Process.Start el programa avisa y sigue.
+            Responder(() => Invocar(pantalla, "btnExportToRTF_Click", null, EventArgs.Empty));
+
+            string rtf = File.ReadAllText(fichero);
+            Assert.Contains(@"Proyecto Par\u225?metros RTF", rtf);
+            Assert.Contains(@"CENTRO DE TRANSFORMACI\u211?N", rtf);
+            foreach (int idEntidad in new[] { 1, 12, 18, 22, 60 })
             {
-                ParametrizacionProyecto pantalla = Nuevo(hilo);
-                ((TextBox)Campo(Programa.Definicion, "txtTituloProyecto")).Text = "Parámetros RTF";
-                string fichero = Path.Combine(Global.folderMyDocuments, "Parámetros RTF.rtf");
-                File.Delete(fichero);
-
-                // Sin visor para Process.Start el programa avisa y sigue.
-                Responder(() => Invocar(pantalla, "btnExportToRTF_Click", null, EventArgs.Empty));
-
-                string rtf = File.ReadAllText(fichero);
-                Assert.Contains(@"Proyecto Par\u225?metros RTF", rtf);
-                Assert.Contains(@"CENTRO DE TRANSFORMACI\u211?N", rtf);
-                foreach (int idEntidad in new[] { 1, 12, 18, 22, 60 })
-                {
-                    DataGridViewRow fila = Fila(pantalla, idEntidad);
-                    Assert.Contains(Rtf(fila.Cells["Parametros"].Value.ToString()) + @"}\cell" + Environment.NewLine + @"\pard\intbl\ql{\fs20 "
-                        + Rtf(fila.Cells["Opciones"].FormattedValue.ToString()) + @"}\cell", rtf);
-                }
-                Assert.Contains(@"Emplazamiento}\cell" + Environment.NewLine + @"\pard\intbl\ql{\fs20 Sin definir}\cell", rtf);
+                DataGridViewRow fila = Fila(pantalla, idEntidad);
+                Assert.Contains(Rtf(fila.Cells["Parametros"].Value.ToString()) + @"}\cell" + Environment.NewLine + @"\pard\intbl\ql{\fs20 "
+                    + Rtf(fila.Cells["Opciones"].FormattedValue.ToString()) + @"}\cell", rtf);
             }
+            Assert.Contains(@"Emplazamiento}\cell" + Environment.NewLine + @"\pard\intbl\ql{\fs20 Sin definir}\cell", rtf);
         }
     }
 }

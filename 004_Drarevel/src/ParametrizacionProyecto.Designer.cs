@@ -117,7 +117,7 @@ namespace Drarevel
 	        this.btnVerOcultos.TabIndex = 1117;
 	        this.btnVerOcultos.Text = "Ver Ocultos";
 	        this.btnVerOcultos.UseVisualStyleBackColor = false;
-	        this.btnVerOcultos.Visible = true;
+	        this.btnVerOcultos.Visible = false;
 	        this.btnVerOcultos.Click += new System.EventHandler(this.btnVerOcultos_Click);
 	        // 
 	        // pictureBoxRefresh

@@ -21,6 +21,8 @@ namespace Drarevel
         [STAThread]
         static void Main()
         {
+            // Los BackgroundWorker de la parametrización informan a este hilo, no al de la pantalla de carga (Mono).
+            System.Threading.SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
             Application.ThreadException += (s, e) =>
@@ -71,7 +73,7 @@ namespace Drarevel
             // Un proyecto nuevo parte del valor por defecto de cada entidad; las reglas dan después
             // los preferentes y las opciones (sin reglas de opciones, sus valores visibles).
             List<TVPIntegerDL> idsEntidades = Global.listaEntidades.Select(ent => new TVPIntegerDL(ent.IDEntidad)).ToList();
-            Global.listaEntidadValorPreferenteProyectoInicial = Global.entidadRelacionesQueryBL.ObtenerEntidadesPreferentes(idsEntidades,
+            Global.listaEntidadValorPreferenteProyectoInicial = Global.entidadRelacionesQueryBL.ObtenerEntidadesPreferentes(idsEntidades.Where(id => Global.entitiesWithNoRulesPreferentes.IndexOf(id.ID) == -1).ToList(),
                 Global.listaEntidades.Select(ent => new TVPEntidadValorDL(ent.IDEntidad, ent.IDValorPreferente, ent.ValorNumerico.ToString(), ent.ValorNumerico)).ToList());
             Global.listaValoresPosiblesProyectoInicial = Global.entidadRelacionesQueryBL.ObtenerValoresPosibleDeEntidades(idsEntidades, Global.listaEntidadValorPreferenteProyectoInicial);
 
