@@ -24,36 +24,13 @@ namespace Enterprise.Tests
     {
         static DefinicionProyecto Definicion { get { return Programa.Definicion; } }
 
-        /// <summary>
-        /// Llama al manejador de obj y acepta cada ventana modal que abra; devuelve sus textos.
-        /// </summary>
-        static List<string> Pulsar(object obj, string manejador, params object[] argumentos)
-        {
-            var textos = new List<string>();
-            using (var timer = new Timer { Interval = 50 })
-            {
-                timer.Tick += (s, e) =>
-                {
-                    foreach (Ventana v in Application.OpenForms.OfType<Ventana>().ToList())
-                    {
-                        textos.Add(v.Controls.OfType<Label>().First().Text);
-                        v.DialogResult = DialogResult.OK;
-                    }
-                };
-                timer.Start();
-                obj.GetType().GetMethod(manejador, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-                    .Invoke(obj, argumentos.Length > 0 ? argumentos : new object[] { null, EventArgs.Empty });
-            }
-            return textos;
-        }
-
         /// <summary>Proyecto nuevo con esos valores, construido, en la vista de esquema.</summary>
         static PanelEsquema Esquema(params int[] valores)
         {
             Global.pathEsquemas = Path.Combine(BaseDatosFixture.Raiz, "Datos", "Esquemas");
             Programa.Ventana.Show();
-            Pulsar(Definicion, "btnCerrar_Click");
-            Pulsar(Definicion, "btnNuevo_Click");
+            Programa.Pulsar(Definicion, "btnCerrar_Click");
+            Programa.Pulsar(Definicion, "btnNuevo_Click");
             Application.DoEvents();
             DataTable tabla = new ValoresBL().SelectAll();
             int[] entidades = { 12, 18, 22, 60 };
@@ -65,8 +42,8 @@ namespace Enterprise.Tests
                 preferente.Valor = valor["Valor"].ToString();
                 preferente.ValorNumerico = Convert.ToDouble(valor["ValorNumerico"]);
             }
-            Pulsar(Definicion, "btnConstruir_Click");
-            Pulsar(Definicion, "btnEsquema_Click");
+            Programa.Pulsar(Definicion, "btnConstruir_Click");
+            Programa.Pulsar(Definicion, "btnEsquema_Click");
             return Definicion._esquema;
         }
 
@@ -100,7 +77,7 @@ namespace Enterprise.Tests
             Assert.NotNull(electrodo.Image);
 
             // Pulsar una celda la selecciona.
-            Pulsar(celdas[1], "PicEsquema_MouseClick", celdas[1], new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0));
+            Programa.Pulsar(celdas[1], "PicEsquema_MouseClick", celdas[1], new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0));
             Assert.Same(celdas[1].cGridPresupuestos, panel.cGridPresupuestosSeleccionada);
         }
 
@@ -113,8 +90,8 @@ namespace Enterprise.Tests
             Assert.Equal(new int?[] { 101 }, Celdas(panel.panelTablaSuperior).Select(p => p.cGridPresupuestos.ID_MATERIAL));
 
             EsquemaTable edificio = panel.panelTablaSuperior;
-            Pulsar(edificio, "EsquemaTable_MouseClick", edificio, new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0));
-            List<string> mensajes = Pulsar(edificio, "MenuContextualBorrar");
+            Programa.Pulsar(edificio, "EsquemaTable_MouseClick", edificio, new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0));
+            List<string> mensajes = Programa.Pulsar(edificio, "MenuContextualBorrar");
 
             Assert.Equal(new[] { Mensajes.Diccionario["txtBorrarEdifSeccionamiento"] }, mensajes);
             Assert.Contains(panel.CGridPresupuestos, f => f.ID_MATERIAL == 204);

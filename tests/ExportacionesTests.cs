@@ -26,29 +26,6 @@ namespace Enterprise.Tests
     {
         static DefinicionProyecto Definicion { get { return Programa.Definicion; } }
 
-        /// <summary>
-        /// Llama al manejador del botón y acepta cada ventana modal que abra; devuelve sus textos.
-        /// </summary>
-        static List<string> Pulsar(string manejador)
-        {
-            var textos = new List<string>();
-            using (var timer = new Timer { Interval = 50 })
-            {
-                timer.Tick += (s, e) =>
-                {
-                    foreach (Ventana v in Application.OpenForms.OfType<Ventana>().ToList())
-                    {
-                        textos.Add(v.Controls.OfType<Label>().First().Text);
-                        v.DialogResult = DialogResult.OK;
-                    }
-                };
-                timer.Start();
-                typeof(DefinicionProyecto).GetMethod(manejador, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-                    .Invoke(Definicion, new object[] { null, EventArgs.Empty });
-            }
-            return textos;
-        }
-
         /// <summary>Centro prefabricado con dos transformadores de 630 kVA e interruptor automático.</summary>
         internal static void Parametros()
         {
@@ -65,11 +42,11 @@ namespace Enterprise.Tests
             Global.commonApplicationData = Path.Combine(BaseDatosFixture.Raiz, "Datos");
             // La parametrización se carga al mostrarse (Load), como en el programa.
             Programa.Ventana.Show();
-            Pulsar("btnCerrar_Click");
-            Pulsar("btnNuevo_Click");
+            Programa.Pulsar(Definicion, "btnCerrar_Click");
+            Programa.Pulsar(Definicion, "btnNuevo_Click");
             Application.DoEvents();
             Parametros();
-            Pulsar("btnConstruir_Click");
+            Programa.Pulsar(Definicion, "btnConstruir_Click");
             return Definicion.BindingcGridPresupuestos.ToList();
         }
 
@@ -87,8 +64,8 @@ namespace Enterprise.Tests
         public void HojaDeDatos_EscribeCapitulosMaterialesImportesYTotalConSusEstilos()
         {
             List<cGridPresupuestos> filas = Construido();
-            Pulsar("btnPresupuesto_Click");
-            Pulsar("btnHojaDatos_Click");
+            Programa.Pulsar(Definicion, "btnPresupuesto_Click");
+            Programa.Pulsar(Definicion, "btnHojaDatos_Click");
 
             XNamespace x = "http://schemas.openxmlformats.org/spreadsheetml/2006/main";
             XDocument hoja, estilos;
@@ -141,8 +118,8 @@ namespace Enterprise.Tests
         public void Presto_EscribeCadaCapituloYMaterialConSuPrecioYSuTextoConLasFunciones()
         {
             List<cGridPresupuestos> filas = Construido();
-            Pulsar("btnPresupuesto_Click");
-            List<string> mensajes = Pulsar("btnGenerarBC3_Click");
+            Programa.Pulsar(Definicion, "btnPresupuesto_Click");
+            List<string> mensajes = Programa.Pulsar(Definicion, "btnGenerarBC3_Click");
 
             string fichero = Fichero("Presupuesto_" + Global.idProyectoActual + ".bc3");
             Assert.Contains("Se ha generado el fichero " + fichero + ".", mensajes);
@@ -174,8 +151,8 @@ namespace Enterprise.Tests
         public void Planos_InsertanLosBloquesDeLosMaterialesEnLosPuntosDelEdificioYLosUnen()
         {
             Construido();
-            Pulsar("btnEsquema_Click");
-            Pulsar("btnEditorPlanos_Click");
+            Programa.Pulsar(Definicion, "btnEsquema_Click");
+            Programa.Pulsar(Definicion, "btnEditorPlanos_Click");
 
             string[] lineas = File.ReadAllLines(Fichero("Proyecto_" + Global.idProyectoActual + "_1.dxf"));
             Assert.Equal(new[] { "  0", "EOF" }, lineas.Skip(lineas.Length - 2));

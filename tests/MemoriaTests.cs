@@ -19,18 +19,6 @@ namespace Enterprise.Tests
     [Collection("BaseDatos")]
     public class MemoriaTests
     {
-        /// <summary>Llama al manejador privado de control y acepta cada ventana modal que abra.</summary>
-        static void Pulsar(Control control, string manejador)
-        {
-            using (var timer = new Timer { Interval = 50 })
-            {
-                timer.Tick += (s, e) => Application.OpenForms.OfType<Ventana>().ToList().ForEach(v => v.DialogResult = DialogResult.OK);
-                timer.Start();
-                control.GetType().GetMethod(manejador, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)
-                    .Invoke(control, new object[] { null, EventArgs.Empty });
-            }
-        }
-
         /// <summary>Los párrafos del .docx (texto y estilo), que debe abrirse como documento de Word.</summary>
         static List<Tuple<string, string>> Parrafos(string documento)
         {
@@ -46,19 +34,19 @@ namespace Enterprise.Tests
             Global.commonApplicationData = Path.Combine(BaseDatosFixture.Raiz, "Datos");
             // Las pantallas se cargan al mostrarse (Load), como en el programa.
             Programa.Ventana.Show();
-            Pulsar(definicion, "btnCerrar_Click");
-            Pulsar(definicion, "btnNuevo_Click");
+            Programa.Pulsar(definicion, "btnCerrar_Click");
+            Programa.Pulsar(definicion, "btnNuevo_Click");
             Application.DoEvents();
             ExportacionesTests.Parametros();
-            Pulsar(definicion, "btnConstruir_Click");
+            Programa.Pulsar(definicion, "btnConstruir_Click");
             const string titulo = "Centro de transformación de la plaza Mayor, calle Real 14, Villanueva del Río";
             definicion.txtTituloProyecto.Text = titulo;
-            Pulsar(definicion, "btnMemoria_Click");
+            Programa.Pulsar(definicion, "btnMemoria_Click");
             Application.DoEvents();
             Memoria memoria = definicion.Controls.Find("Memoria", true).OfType<Memoria>().Single();
             TreeView arbol = memoria.Controls.Find("tvMemoria", true).OfType<TreeView>().Single();
             arbol.Nodes["ProyectoCompleto"].Checked = arbol.Nodes[1].Nodes["Memoria"].Checked = arbol.Nodes[1].Nodes["Calculos"].Checked = true;
-            Pulsar(memoria, "btnGenerar_Click");
+            Programa.Pulsar(memoria, "btnGenerar_Click");
 
             List<string> textos = Parrafos("Memoria").Select(p => p.Item1.Trim()).ToList();
             // Los textos de los materiales entran por las reglas de Texto: los del presupuesto sí, los demás no.
@@ -87,7 +75,7 @@ namespace Enterprise.Tests
             // Al regenerarse más corto, el fichero se rehace entero y sigue siendo un .docx válido.
             definicion.txtTituloProyecto.Text = "CT";
             arbol.Nodes[1].Nodes["Memoria"].Checked = true;
-            Pulsar(memoria, "btnGenerar_Click");
+            Programa.Pulsar(memoria, "btnGenerar_Click");
             Assert.Contains(Parrafos("Memoria"), p => p.Item1.Contains("«CT»"));
         }
     }
