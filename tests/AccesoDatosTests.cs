@@ -17,7 +17,7 @@ namespace Enterprise.Tests
     [Collection("BaseDatos")]
     public class AccesoDatosTests
     {
-        static void Ejecutar(BaseDAL dal, string sql, params object[] valores)
+        internal static void Ejecutar(BaseDAL dal, string sql, params object[] valores)
         {
             var cmd = new SqlCommand(sql);
             for (int i = 0; i < valores.Length; i++)

@@ -18,14 +18,6 @@ namespace Enterprise.Tests
     [Collection("BaseDatos")]
     public class MantenimientoTests
     {
-        static void Ejecutar(BaseDAL dal, string sql, params object[] valores)
-        {
-            var cmd = new SqlCommand(sql);
-            for (int i = 0; i < valores.Length; i++)
-                cmd.Parameters.AddWithValue("@p" + i, valores[i]);
-            dal.ExecuteNoneQuery(cmd);
-        }
-
         [Fact]
         public void SeccionYGrupo_SeInsertanLeenModificanYBorran()
         {
@@ -101,13 +93,13 @@ namespace Enterprise.Tests
         public void CopiarMaterial_CopiaElMaterialConSusFilasYDevuelveSuId()
         {
             var dal = new MaterialesDAL();
-            Ejecutar(dal, "INSERT INTO Materiales (ID_Material, ID_Familia, Nombre, Importe) VALUES (@p0, @p1, @p2, @p3)", 9103, 9103, "original", 10m);
-            Ejecutar(dal, "INSERT INTO MaterialesCaracteristicas (ID_Caracteristica, ID_Material) VALUES (@p0, @p1)", 9103, 9103);
-            Ejecutar(dal, "INSERT INTO Elementos (ID_Elemento, ID_Material, ID_Caracteristica, ValTXTCaracteristica) VALUES (@p0, @p1, @p2, @p3)", 9103, 9103, 9103, "24 kV");
-            Ejecutar(dal, "INSERT INTO Propiedades (ID_PropiedadElemento, ID_PropiedadGeneral, ID_Material, ID_Elemento, ValorPropiedad) VALUES (@p0, @p1, @p2, @p3, @p4)", 9103, 1, 9103, 9103, "rojo");
-            Ejecutar(dal, "INSERT INTO MaterialesNecesidades (ID_Necesidad, ID_Material, Cubierto, OrdenMaterial) VALUES (@p0, @p1, @p2, @p3)", 9103, 9103, true, 1);
-            Ejecutar(dal, "INSERT INTO Planos (ID, ID_Material, Nombre) VALUES (@p0, @p1, @p2)", 9103, 9103, "plano.dwg");
-            Ejecutar(dal, "INSERT INTO EsquemasMateriales (ID, ID_Material, Esquema) VALUES (@p0, @p1, @p2)", 9103, 9103, "esquema");
+            AccesoDatosTests.Ejecutar(dal, "INSERT INTO Materiales (ID_Material, ID_Familia, Nombre, Importe) VALUES (@p0, @p1, @p2, @p3)", 9103, 9103, "original", 10m);
+            AccesoDatosTests.Ejecutar(dal, "INSERT INTO MaterialesCaracteristicas (ID_Caracteristica, ID_Material) VALUES (@p0, @p1)", 9103, 9103);
+            AccesoDatosTests.Ejecutar(dal, "INSERT INTO Elementos (ID_Elemento, ID_Material, ID_Caracteristica, ValTXTCaracteristica) VALUES (@p0, @p1, @p2, @p3)", 9103, 9103, 9103, "24 kV");
+            AccesoDatosTests.Ejecutar(dal, "INSERT INTO Propiedades (ID_PropiedadElemento, ID_PropiedadGeneral, ID_Material, ID_Elemento, ValorPropiedad) VALUES (@p0, @p1, @p2, @p3, @p4)", 9103, 1, 9103, 9103, "rojo");
+            AccesoDatosTests.Ejecutar(dal, "INSERT INTO MaterialesNecesidades (ID_Necesidad, ID_Material, Cubierto, OrdenMaterial) VALUES (@p0, @p1, @p2, @p3)", 9103, 9103, true, 1);
+            AccesoDatosTests.Ejecutar(dal, "INSERT INTO Planos (ID, ID_Material, Nombre) VALUES (@p0, @p1, @p2)", 9103, 9103, "plano.dwg");
+            AccesoDatosTests.Ejecutar(dal, "INSERT INTO EsquemasMateriales (ID, ID_Material, Esquema) VALUES (@p0, @p1, @p2)", 9103, 9103, "esquema");
 
             int nuevo = new MaterialesBL().CopiarMaterial(9103, "copia");
 
@@ -124,7 +116,7 @@ namespace Enterprise.Tests
         // se quitan las de prueba (ids desde 9000, sin entidadesReglas), con las que el cálculo en C# falla.
         static List<TVPEntidadValorDL> Preferentes(int tipoCentro, int potencia)
         {
-            Ejecutar(new ErroresDAL(), "DELETE FROM EntidadRelacionesQuery WHERE ID_Entidad >= @p0", 9000);
+            AccesoDatosTests.Ejecutar(new ErroresDAL(), "DELETE FROM EntidadRelacionesQuery WHERE ID_Entidad >= @p0", 9000);
             var valores = new ValoresBL().SelectAll();
             return new EntidadesBL().ObtenerTodasEntidades().Select(e =>
             {
@@ -240,7 +232,7 @@ namespace Enterprise.Tests
             Assert.Equal(new byte[] { 1, 2, 3 }, new Actualizacion_BL().SelectDatosImg(9104).Rows[0]["Imagen"]);
             Assert.Equal(1, versiones.DeleteVersion(version));
             Assert.Empty(versiones.Select(version).Rows);
-            Ejecutar(new ErroresDAL(), "DELETE FROM Actualizacion WHERE ID = @p0", 9104);
+            AccesoDatosTests.Ejecutar(new ErroresDAL(), "DELETE FROM Actualizacion WHERE ID = @p0", 9104);
         }
 
         [Fact]
