@@ -559,6 +559,7 @@ partial class Engine
                 case "iif": return SqlType.Max(Arg(1), Arg(2));
                 case "length": case "len": case "charindex": case "instr": case "datalength": return SqlType.Int;
                 case "upper": case "lower": case "ltrim": case "rtrim": case "trim": case "substring": case "substr": case "replace": case "left": case "right": case "str": case "concat": return SqlType.Str;
+                case "sqrt": case "square": case "exp": case "log": case "log10": case "pi": return SqlType.Float;
                 case "getdate": return SqlType.Date;
                 case "newid": return SqlType.Of(K.Guid);
                 case "context_info": return SqlType.Of(K.Bin, 128);
