@@ -922,7 +922,7 @@ namespace Drarevel
         /// </summary>
         public void DeleteFilesObsoletes()
         {
-            List<string> l = new List<string>(new string[] { "Memoria*.docx", "Calculos*.docx", "Pliego*.docx", "Presupuesto*.docx", "ListadoPlanos*.docx", "Estudio*.docx", "Proyecto*.docx", "Proyecto*.dxf" });
+            List<string> l = new List<string>(new string[] { "Memoria*.docx", "Calculos*.docx", "Pliego*.docx", "Presupuesto*.docx", "Listado Planos*.docx", "Estudio*.docx", "Proyecto*.docx", "Proyecto*.dxf" });
             string folderProyecto = Path.Combine(Global.folderProyectos, ConfigurationManager.AppSettings["NombreFichero"] + Global.idProyectoActual.ToString());
             foreach (string wordcard in l)
             {
