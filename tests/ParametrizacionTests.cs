@@ -106,6 +106,23 @@ namespace Enterprise.Tests
             Esperar(pantalla);
         }
 
+        /// <summary>
+        /// Elige en la lista del combo como el usuario: la celda se edita al entrar, su lista elige el elemento con
+        /// ese texto y la fila siguiente pasa a ser la actual (Enter). Devuelve los avisos.
+        /// </summary>
+        static List<string> ElegirEnLaLista(ParametrizacionProyecto pantalla, int idEntidad, string texto)
+        {
+            DataGridView grid = pantalla.GetGridData();
+            DataGridViewRow fila = Fila(pantalla, idEntidad);
+            grid.CurrentCell = fila.Cells["Opciones"];
+            var combo = (ComboBox)grid.EditingControl;
+            List<string> avisos = Responder(() => combo.SelectedIndex = combo.Items.Cast<object>().Select(combo.GetItemText).ToList().IndexOf(texto));
+            Esperar(pantalla);
+            grid.CurrentCell = grid.Rows[fila.Index + 1].Cells["Opciones"];
+            Esperar(pantalla);
+            return avisos;
+        }
+
         /// <summary>Escribe el texto en el combo (KeyPress pide la comprobación del rango) y valida la celda; deja los avisos.</summary>
         static DataGridViewCellValidatingEventArgs Validar(ParametrizacionProyecto pantalla, DataGridViewCell celda, string texto, List<string> avisos)
         {
@@ -167,6 +184,30 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void ElegirEnLasListasUnaTrasOtra_CambiaCadaVezLasFilasQueDependen()
+        {
+            ParametrizacionProyecto pantalla = Nuevo();
+            DataGridView grid = pantalla.GetGridData();
+            string log = File.ReadAllText(Log.RUTA);
+
+            // Entrar en una lista y salir sin elegir deja su valor.
+            grid.CurrentCell = Fila(pantalla, 12).Cells["Opciones"];
+            grid.CurrentCell = Fila(pantalla, 18).Cells["Opciones"];
+            Assert.Equal(651, Valor(pantalla, 12));
+
+            Assert.Empty(ElegirEnLaLista(pantalla, 12, "652"));
+            Assert.Equal(new[] { 181 }, Opciones(pantalla, 18));
+            Assert.Equal("1 transformador", Fila(pantalla, 18).Cells["Opciones"].FormattedValue);
+            Assert.Equal(new[] { "Un centro de seccionamiento no lleva transformadores: no se piden su número ni su potencia." },
+                ElegirEnLaLista(pantalla, 12, "653"));
+            Assert.False(Fila(pantalla, 22).Visible);
+            ElegirEnLaLista(pantalla, 12, "651");
+            ElegirEnLaLista(pantalla, 22, "630");
+            Assert.Equal(602, Valor(pantalla, 60));
+            Assert.DoesNotContain("Error", File.ReadAllText(Log.RUTA).Substring(log.Length));
+        }
+
+        [Fact]
         public void PotenciaFueraDeRango_MuestraElErrorDelRangoYNoSeAcepta()
         {
             ParametrizacionProyecto pantalla = Nuevo();
@@ -190,6 +231,7 @@ namespace Enterprise.Tests
         public void ExportarRtf_EscribeCadaParametroConSuValor()
         {
             ParametrizacionProyecto pantalla = Nuevo();
+            Assert.Equal(new[] { "Indique el título del proyecto." }, Responder(() => Invocar(pantalla, "btnExportToRTF_Click", null, EventArgs.Empty)));
             ((TextBox)Campo(Programa.Definicion, "txtTituloProyecto")).Text = "Parámetros RTF";
             string fichero = Path.Combine(Global.folderMyDocuments, "Parámetros RTF.rtf");
             File.Delete(fichero);

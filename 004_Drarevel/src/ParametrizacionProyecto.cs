@@ -196,6 +196,8 @@ namespace Drarevel
             Dock = DockStyle.Fill;
             // Mono lo crea al editar la primera celda combo y, al crearlo, termina esa edición con el texto vacío.
             BindingContext = new BindingContext();
+            // Mono no aplica el DisplayMember de la celda combo al mostrarla.
+            parametrosDataGrid.CellFormatting += parametrosDataGrid_CellFormatting;
 
             // Only backgroundWorker1 has a completion handler. It restores the grid after options
             // are recalculated. The image fetch needs no UI update.
@@ -1019,6 +1021,10 @@ namespace Drarevel
             if (e.ColumnIndex != esManualColumnIndex && validarResultado)
             {
 	            DataGridViewRow fila = parametrosDataGrid.Rows[e.RowIndex];
+	            // Mono lo lanza en cada confirmación de la celda aunque su valor no cambie; .NET, sólo cuando cambia.
+	            TVPEntidadValorDL preferente = listaEntidadValorPreferente.FirstOrDefault(val => val.IDEntidad == (int)fila.Cells[idEntidadColumnIndex].Value);
+	            if (fila.Cells[opcioncolumnIndex] is DataGridViewComboBoxCell && preferente != null && Convert.ToString(fila.Cells[opcioncolumnIndex].Value) ==
+	                ((Enums.TipoEntidadEnum)fila.Cells[tipoEntidadColumnIndex].Value == Enums.TipoEntidadEnum.String ? preferente.Valor : preferente.IDValorPreferente.ToString())) return;
 
 	            #region if tipo de entidad es de tipo texto
 	            if (!ejecutandoHilo)
@@ -1333,6 +1339,24 @@ namespace Drarevel
             if (_comboBox != null)
             {
                 comboBoxSelecttedValue = _comboBox.Text;
+                // Mono no marca la celda como modificada al elegir (nunca lanza CurrentCellDirtyStateChanged) y la
+                // confirma al salir de ella, con la fila siguiente ya como actual: se confirma aquí, como en .NET.
+                if (Type.GetType("Mono.Runtime") != null && _comboBox.SelectedIndex != -1)
+                    parametrosDataGrid.CommitEdit(DataGridViewDataErrorContexts.Commit);
+            }
+        }
+
+        /// <summary>
+        /// Muestra la descripción del valor en las celdas combo que guardan su id (en .NET la celda ya la ha buscado).
+        /// </summary>
+        private void parametrosDataGrid_CellFormatting(object sender, DataGridViewCellFormattingEventArgs e)
+        {
+            DataGridViewComboBoxCell celda = e.RowIndex < 0 ? null : parametrosDataGrid[e.ColumnIndex, e.RowIndex] as DataGridViewComboBoxCell;
+            ValorPosibleDL item = celda == null || celda.ValueMember != "IDValor" ? null : celda.Items.Cast<ValorPosibleDL>().FirstOrDefault(v => v.IDValor.Equals(e.Value));
+            if (item != null)
+            {
+                e.Value = item.Descripcion;
+                e.FormattingApplied = true;
             }
         }
 
@@ -1493,6 +1517,8 @@ namespace Drarevel
 					comboBox.Tag = null;
                     comboBox.DrawMode = DrawMode.OwnerDrawFixed;
                     comboBox.DrawItem += SelectedChangeComboImage;
+                    // Mono no elige en la lista el valor actual de la celda
+                    if (comboBox.SelectedIndex == -1) comboBox.Text = Convert.ToString(parametrosDataGrid.CurrentCell.Value);
                 }
             }
         }
@@ -1960,7 +1986,7 @@ namespace Drarevel
         /// </summary>
         private void btnExportToRTF_Click(object sender, EventArgs e)
         {
-            if (tituloProyecto == "")
+            if (String.IsNullOrEmpty(tituloProyecto))
             {
 				VentanaFallo ventanaMensaje = new VentanaFallo(Mensajes.Diccionario["IndicarTitulo"]);
                 ventanaMensaje.ShowDialog(this);
