@@ -184,6 +184,11 @@ namespace Enterprise.Tests
             var uniones = entidades.Where(e => e[0].Item2 == "LINE").ToList();
             Assert.Equal(9, uniones.Count);
             Assert.Contains(uniones, e => grupo(e, 10) == "390" && grupo(e, 20) == "120");
+            // El BLOCK_RECORD del cuadro enlaza (331) el handle de su INSERT; las líneas son del espacio modelo (330).
+            var cuadro = entidades.First(e => e[0].Item2 == "INSERT" && grupo(e, 2).StartsWith("CT_cuadro_bt"));
+            Assert.Equal(grupo(cuadro, 5), pares.Skip(pares.FindIndex(p => p.Item1 == 2 && p.Item2 == grupo(cuadro, 2))).First(p => p.Item1 == 331).Item2);
+            string modelo = pares.Take(pares.FindIndex(p => p.Item1 == 2 && p.Item2 == "*Model_Space")).Last(p => p.Item1 == 5).Item2;
+            Assert.All(uniones, e => Assert.Equal(modelo, grupo(e, 330)));
         }
     }
 }

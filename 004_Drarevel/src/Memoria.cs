@@ -131,49 +131,49 @@ namespace Drarevel
 
                         if (fileSubstring.Contains("ListaDeParametros"))
                         {
-                            lblListaParametros.Text = DirPathProyectoActual + "\\ListaDeParametros_" + _idProyectoActual + ".rtf";
+                            lblListaParametros.Text = Path.Combine(DirPathProyectoActual, "ListaDeParametros_" + _idProyectoActual + ".rtf");
                             pbWordListaParametros.Visible = true;
                             lblListaParametros.Visible = true;
                         }
                         else if (fileSubstring.Contains("Proyecto") && fileSubstring.Contains(".docx"))
                         {
-                            lblProyectoCompleto.Text = DirPathProyectoActual + "\\Proyecto_" + _idProyectoActual + ".docx";
+                            lblProyectoCompleto.Text = Path.Combine(DirPathProyectoActual, "Proyecto_" + _idProyectoActual + ".docx");
                             pbWordProyectoCompleto.Visible = true;
                             lblProyectoCompleto.Visible = true;
                         }
                         else if (fileSubstring.Contains("Memoria"))
                         {
-                            lblMemoria.Text = DirPathProyectoActual + "\\Memoria_" + _idProyectoActual + ".docx";
+                            lblMemoria.Text = Path.Combine(DirPathProyectoActual, "Memoria_" + _idProyectoActual + ".docx");
                             pbWordMemoria.Visible = true;
                             lblMemoria.Visible = true;
                         }
                         else if (fileSubstring.Contains("Pliego"))
                         {
-                            lblPliegos.Text = DirPathProyectoActual + "\\Pliego_" + _idProyectoActual + ".docx";
+                            lblPliegos.Text = Path.Combine(DirPathProyectoActual, "Pliego_" + _idProyectoActual + ".docx");
                             pbWordPliegos.Visible = true;
                             lblPliegos.Visible = true;
                         }
                         else if (fileSubstring.Contains("Calculos"))
                         {
-                            lblCalculo.Text = DirPathProyectoActual + "\\Calculos_" + _idProyectoActual + ".docx";
+                            lblCalculo.Text = Path.Combine(DirPathProyectoActual, "Calculos_" + _idProyectoActual + ".docx");
                             pbWordCalculo.Visible = true;
                             lblCalculo.Visible = true;
                         }
                         else if (fileSubstring.Contains("Presupuesto"))
                         {
-                            lblPresupuesto.Text = DirPathProyectoActual + "\\Presupuesto_" + _idProyectoActual + ".docx";
+                            lblPresupuesto.Text = Path.Combine(DirPathProyectoActual, "Presupuesto_" + _idProyectoActual + ".docx");
                             pbWordPresupuesto.Visible = true;
                             lblPresupuesto.Visible = true;
                         }
                         else if (fileSubstring.Contains("Listado Planos"))
                         {
-                            lblListadoPlanos.Text = DirPathProyectoActual + "\\Listado Planos_" + _idProyectoActual + ".docx";
+                            lblListadoPlanos.Text = Path.Combine(DirPathProyectoActual, "Listado Planos_" + _idProyectoActual + ".docx");
                             pbWordListado.Visible = true;
                             lblListadoPlanos.Visible = true;
                         }
                         else if (fileSubstring.Contains("Estudio Basico Seguridad"))
                         {
-                            lblEstudioBasico.Text = DirPathProyectoActual + "\\Estudio Basico Seguridad_" + _idProyectoActual + ".docx";
+                            lblEstudioBasico.Text = Path.Combine(DirPathProyectoActual, "Estudio Basico Seguridad_" + _idProyectoActual + ".docx");
                             pbWordEstudio.Visible = true;
                             lblEstudioBasico.Visible = true;
                         }

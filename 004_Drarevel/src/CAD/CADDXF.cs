@@ -434,8 +434,8 @@ namespace CAD
                 tempStr.Append(lines[pos] + Environment.NewLine);
                 pos++;
             }
-            // The last line collected before ENDSEC is its "  0" group code. Removing 5 characters
-            // drops that "  0" plus a two-character Environment.NewLine. headerSectionEnd puts the
+            // The last line collected before ENDSEC is its "  0" group code. The Remove drops that
+            // "  0" and its newline, whatever Environment.NewLine is. headerSectionEnd puts the
             // "  0" back, so write() reproduces the original text.
             tempStr.Remove(tempStr.Length - 3 - Environment.NewLine.Length, 3 + Environment.NewLine.Length); //Environment.NewLine + lines[i]  (ENDSEC) ULTIMO ELEMENTO
             headers = tempStr.ToString();
@@ -631,6 +631,8 @@ namespace CAD
             pos++;
             tempStr.Clear();
             delete = "";
+            string registros = string.Concat(tablesBLOCK_RECORD.table); //owner (330) of the connection LINEs
+            tablesBLOCK_RECORD_ModelSpaceHandle = GetEntitieHandle(ref registros, "*Model_Space");
 
             //revisar si los $TD_AUDIT_GENERATED, estan compartios con otros bloques.
             for (i = 0; i < tablesBLOCK_RECORD.table.Count; i++)
@@ -1053,11 +1055,11 @@ namespace CAD
             if (index != -1)
             {
                 // The handle is the last "  5" group before the "  2" name line, belonging to the
-                // record that carries the name. aux + 5 skips "  5" and its newline.
+                // record that carries the name. aux skips "  5" and its newline.
                 int aux = entitie.LastIndexOf("  5" + Environment.NewLine, index);
                 if (aux != -1)
                 {
-                    aux += 5;
+                    aux += 3 + Environment.NewLine.Length;
                     index = entitie.IndexOf(Environment.NewLine, aux);
                     handle = entitie.Substring(aux, index - aux);
                 }
