@@ -79,6 +79,15 @@ namespace Enterprise.Tests
 
             DataRow leida = dal.GetDataTable("SELECT ID_Relacion, Descripcion, Activo FROM Reglas WHERE ID = 9004").Rows.Cast<DataRow>().Single();
             Assert.Equal(new object[] { 9004, "regla masiva", true }, leida.ItemArray);
+
+            DataTable resultados = dal.GetDataTable("SELECT * FROM Reglas_Resultados WHERE 1=2");
+            resultados.Rows.Add(9004, 9004, 1, 1.5m, null, true, null);
+            resultados.Rows.Add(9005, 9004, 2, -12345.6789m, null, false, null);
+            dal.InsertarReglasResultadosMasivo(resultados);
+
+            DataTable leidos = dal.GetDataTable("SELECT ID_Regla, Id_ValorResultado, ValorManual, Activo FROM Reglas_Resultados WHERE ID_Regla = 9004 ORDER BY ID");
+            Assert.Equal(new object[] { 9004, 1, 1.5m, true }, leidos.Rows[0].ItemArray);
+            Assert.Equal(new object[] { 9004, 2, -12345.6789m, false }, leidos.Rows[1].ItemArray);
         }
 
         [Fact]

@@ -19,10 +19,11 @@ partial class Engine : IDisposable
     public readonly Dictionary<string, Table> Temp = new(StringComparer.OrdinalIgnoreCase);
     Scope Sc;
     public int TranCount; long LastCount; bool NoCount, FmtOnly, Browse, InProc; byte[] Ctx;
-    TdsOut Out = new(); int FuncVer = -1, Depth; SqlErr FuncErr; string PendingBulk;
+    TdsOut Out = new(); int FuncVer = -1, Depth; SqlErr FuncErr; string PendingBulk, Bd;
 
-    public Engine(string path)
+    public Engine(string path, string bd = null)
     {
+        Bd = bd;
         Db = new SqliteConnection($"Data Source={path};Default Timeout=30;Pooling=False");
         Db.Open();
         Raw("PRAGMA foreign_keys=ON; PRAGMA trusted_schema=ON");
@@ -32,6 +33,7 @@ partial class Engine : IDisposable
         Db.CreateFunction<object>("context_info", () => (object)Ctx ?? DBNull.Value);
         Db.CreateFunction("__rows", (string t) => { using var c = Cmd($"SELECT COUNT(*) FROM [{t}]"); return (long)c.ExecuteScalar(); });
         Db.CreateFunction("object_name", (long id) => ObjectName(id));
+        Db.CreateFunction("db_name", () => Bd);
         Raw(Views);
     }
 
@@ -45,7 +47,7 @@ CREATE TEMP VIEW syscolumns AS SELECT o.id, p.cid + 1 AS colid, p.name FROM syso
 CREATE TEMP VIEW sysforeignkeys AS SELECT o.id * 1000 + f.id + 1 AS constid, o.id AS fkeyid, r.id AS rkeyid,
   (SELECT cid + 1 FROM pragma_table_info(o.name) WHERE name = f.""from"") AS fkey, (SELECT cid + 1 FROM pragma_table_info(r.name) WHERE name = f.""to"") AS rkey, f.seq + 1 AS keyno
   FROM sysobjects o, pragma_foreign_key_list(o.name) f JOIN sysobjects r ON r.name = f.""table"";
-CREATE TEMP VIEW information_schema_columns AS SELECT 'JaldetiaAmikit' AS TABLE_CATALOG, 'dbo' AS TABLE_SCHEMA, o.name AS TABLE_NAME, p.name COLLATE CI AS COLUMN_NAME,
+CREATE TEMP VIEW information_schema_columns AS SELECT db_name() AS TABLE_CATALOG, 'dbo' AS TABLE_SCHEMA, o.name AS TABLE_NAME, p.name COLLATE CI AS COLUMN_NAME,
   p.cid + 1 AS ORDINAL_POSITION, CASE WHEN p.""notnull"" THEN 'NO' ELSE 'YES' END AS IS_NULLABLE,
   lower(CASE WHEN instr(p.type, '(') > 0 THEN substr(p.type, 1, instr(p.type, '(') - 1) ELSE p.type END) AS DATA_TYPE,
   CASE WHEN p.type LIKE '%char%' THEN CASE WHEN instr(p.type, '(') > 0 THEN CAST(substr(p.type, instr(p.type, '(') + 1) AS INTEGER) ELSE -1 END END AS CHARACTER_MAXIMUM_LENGTH
@@ -590,7 +592,7 @@ CREATE TEMP VIEW information_schema_columns AS SELECT 'JaldetiaAmikit' AS TABLE_
             case 1555: case 2067:
                 var tb = After("failed:").Split('.')[0];
                 return new SqlErr(2627, $"Violation of PRIMARY KEY constraint 'PK_{tb}'. Cannot insert duplicate key in object 'dbo.{tb}'.", 14);
-            case 787: return new SqlErr(547, "The statement conflicted with a FOREIGN KEY constraint. The conflict occurred in database \"JaldetiaAmikit\".");
+            case 787: return new SqlErr(547, $"The statement conflicted with a FOREIGN KEY constraint. The conflict occurred in database \"{Bd}\".");
             case 1299: return new SqlErr(515, $"Cannot insert the value NULL into column '{After("failed:")}'; column does not allow nulls.");
         }
         if (m.Contains("no such table:")) return new SqlErr(208, $"Invalid object name '{After("no such table:")}'.");

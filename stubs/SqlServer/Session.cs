@@ -52,9 +52,10 @@ sealed class Session
             {
                 case 0x12: Prelogin(o); break;
                 case 0x10:
-                    E = new Engine(Path);
+                    var bd = Encoding.Unicode.GetString(d, BitConverter.ToUInt16(d, 68), BitConverter.ToUInt16(d, 70) * 2);
+                    E = new Engine(Path, bd);
                     size = BitConverter.ToInt32(d, 8); if (size < 512) size = 4096;
-                    o.EnvChange(1, "JaldetiaAmikit", "master");
+                    o.EnvChange(1, bd, "master");
                     o.EnvChange(7, TdsOut.Collation, Array.Empty<byte>());
                     o.LoginAck();
                     o.EnvChange(4, size.ToString(), PacketSize.ToString());

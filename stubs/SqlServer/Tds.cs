@@ -178,7 +178,7 @@ sealed class TdsOut
         {
             case K.Int: case K.SmallInt: case K.TinyInt: case K.BigInt: U8(0x26); U8(Size(t)); break;
             case K.Bit: U8(0x68); U8(1); break;
-            case K.Dec: U8(0x6A); U8(Size(t) + 1); U8(t.Prec); U8(t.Scale); break;
+            case K.Dec: U8(0x6A); U8(17); U8(t.Prec); U8(t.Scale); break;
             case K.Float: U8(0x6D); U8(8); break;
             case K.DateTime: U8(0x6F); U8(8); break;
             case K.Guid: U8(0x24); U8(16); break;
