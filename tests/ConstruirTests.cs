@@ -130,10 +130,11 @@ namespace Enterprise.Tests
             Assert.Equal(53537m, presupuesto._cUIData.TotalPresupuesto);
             Assert.Equal(53537m.ToString("N2"), total.Text);
 
-            // Fuera de (0, 2]: se avisa y los importes no cambian.
+            // Fuera de (0, 2]: se avisa, los importes no cambian y la caja muestra el ajuste vigente.
             List<string> avisos = Responder(DialogResult.OK, () => escribir(presupuesto.txtAjuste, "3"));
             Assert.Equal(new[] { Mensajes.Diccionario["txtAjuste"] }, avisos);
             Assert.Equal(53537m, presupuesto._cUIData.TotalPresupuesto);
+            Assert.Equal(presupuesto._cUIData.AjustePrecio.ToString("N"), presupuesto.txtAjuste.Text);
 
             escribir(presupuesto.txtAjuste, "1");
             escribir(presupuesto.txtImprevistos, "5");

@@ -128,15 +128,15 @@ namespace Drarevel.Controles.Presupuesto
 
             lblTotalTexto.DataBindings.Add(new Binding("Text", _cUIData, "TotalPresupuestoFormated", false, DataSourceUpdateMode.OnPropertyChanged));
 
-            // Mono's Binding does not follow INotifyPropertyChanged, so the labels read their value again on each change.
-            _cUIData.PropertyChanged += (s, ev) => { lblSumaTexto.DataBindings[0].ReadValue(); lblImprevistosTexto.DataBindings[0].ReadValue(); lblTotalTexto.DataBindings[0].ReadValue(); };
-
-            _cUIData.AjustePrecio = _constAjustePrecioInicial;
-            _cUIData.Imprevistos = _constImprevistosInicial;
+            // Mono's Binding does not follow INotifyPropertyChanged, so the labels and boxes read their value again on each change.
+            _cUIData.PropertyChanged += (s, ev) => { lblSumaTexto.DataBindings[0].ReadValue(); lblImprevistosTexto.DataBindings[0].ReadValue(); lblTotalTexto.DataBindings[0].ReadValue(); txtImprevistos.DataBindings[0].ReadValue(); txtAjuste.Text = _cUIData.AjustePrecio.ToString("N"); };
 
             // TextChanged was attached in EventosPantalla before SetData runs. Removing it here
             // stops the initial factor text from triggering validation and repricing during load.
             txtAjuste.TextChanged -= new System.EventHandler(this.txtAjuste_TextChanged);
+            _cUIData.AjustePrecio = _constAjustePrecioInicial;
+            _cUIData.Imprevistos = _constImprevistosInicial;
+
             txtAjuste.Text = _cUIData.AjustePrecio.ToString("N");
             txtAjuste.TextChanged -= new System.EventHandler(this.txtAjuste_TextChanged);
 
