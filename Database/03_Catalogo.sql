@@ -22,7 +22,7 @@ VALUES (12, 'Tipo de centro', 'enumeradoTexto', 1, 2, 1, 651, 1, 'Centro de tran
 INSERT INTO dbo.Entidades (ID_Entidad, Entidad, Tipo_Entidad, OrdenEntidad, ID_GrupoEntidad, VisibleEntidad, ID_ValorPreferente, TieneImagen, TooltipEntidad)
 VALUES (18, 'Número de transformadores', 'enumerado', 1, 3, 1, 181, 0, 'Transformadores que lleva el centro; depende del tipo de centro.');
 INSERT INTO dbo.Entidades (ID_Entidad, Entidad, Tipo_Entidad, OrdenEntidad, ID_GrupoEntidad, VisibleEntidad, ID_ValorPreferente, TieneImagen, TooltipEntidad)
-VALUES (22, 'Potencia del transformador (kVA)', 'numerico', 2, 3, 0, 222, 1, 'Potencia asignada de cada transformador, entre 100 y 1000 kVA.');
+VALUES (22, 'Potencia del transformador (kVA)', 'numerico', 2, 3, 0, 222, 1, 'Potencia asignada de cada transformador, entre 100 y 630 kVA.');
 INSERT INTO dbo.Entidades (ID_Entidad, Entidad, Tipo_Entidad, OrdenEntidad, ID_GrupoEntidad, VisibleEntidad, ID_ValorPreferente, TieneImagen, TooltipEntidad)
 VALUES (60, 'Protección de los transformadores', 'enumeradoTexto', 1, 4, 1, 601, 0, 'Fusibles hasta 1000 kVA instalados; por encima, interruptor automático.');
 
@@ -53,10 +53,10 @@ INSERT INTO dbo.Valores (ID_Valor, ID_EntidadValor, Descripcion, Valor, ValorNum
 VALUES (602, 60, 'Interruptor automático', 'INT', 0, 0, 'Protección con interruptor automático y relé.', NULL, 2, 1);
 GO
 
--- Rango del valor numérico que se escribe a mano (ComprobarElRango)
+-- Rango del valor numérico que se escribe a mano (ComprobarElRango): hasta el mayor transformador del catálogo.
 
-INSERT INTO dbo.Errores (ID, Error) VALUES (1, 'La potencia del transformador debe estar entre 100 y 1000 kVA.');
-INSERT INTO dbo.Rangos (ID, ID_Entidad, ValorMin, ValorMax, ID_Error, ID_Funcion) VALUES (1, 22, 100, 1000, 1, NULL);
+INSERT INTO dbo.Errores (ID, Error) VALUES (1, 'La potencia del transformador debe estar entre 100 y 630 kVA.');
+INSERT INTO dbo.Rangos (ID, ID_Entidad, ValorMin, ValorMax, ID_Error, ID_Funcion) VALUES (1, 22, 100, 630, 1, NULL);
 GO
 
 -- Funciones de reglas (04_Funciones.sql); Param1..: entidades cuyo valor recibe.

@@ -117,7 +117,9 @@ INSERT INTO dbo.Funciones (ID, Funcion, Comentario, Param1, VisibleReglas, Param
 GO
 
 -- Relaciones y reglas. Necesidad (5) y Material (6): objetivo la necesidad; Caracteristica (7) y Precio (8):
--- objetivo el material. Los resultados son material (6), elemento (7) o importe en ValorManual (8).
+-- objetivo el material. Los resultados son material (6), elemento (7) o importe en ValorManual (8). Las reglas
+-- de la potencia (entidad 22) van por tramos (hasta 250, hasta 400, más de 400 kVA): una potencia escrita a mano
+-- toma los fusibles, el transformador, el edificio y el precio del transformador igual o mayor.
 
 INSERT INTO dbo.Relaciones (ID, Nombre, ID_Entidad_Objetivo, ID_Tipo_Relacion) VALUES
 (101, 'Celdas de línea salvo en el centro compacto', 41, 5), (102, 'Protección con fusibles', 42, 5),
@@ -140,12 +142,12 @@ INSERT INTO dbo.Reglas (ID, ID_Relacion, Descripcion, Activo, NegarRegla) VALUES
 (113, 111, 'Envolvente del centro compacto', 1, 0),
 (114, 112, 'Electrodo 301', 1, 0), (115, 112, 'Electrodo 302', 1, 0), (116, 112, 'Electrodo 303', 1, 0),
 (117, 112, 'Electrodo 304', 1, 0), (118, 112, 'Electrodo 305', 1, 0),
-(119, 113, '250 kVA: 16 A', 1, 0), (120, 113, '400 kVA: 25 A', 1, 0), (121, 113, '630 kVA: 40 A', 1, 0),
-(122, 114, '250 kVA', 1, 0), (123, 114, '400 kVA', 1, 0), (124, 114, '630 kVA', 1, 0),
-(125, 115, '400 kVA', 1, 0), (126, 115, '630 kVA', 1, 0), (127, 115, 'Segundo transformador de 250 kVA', 1, 0),
-(128, 115, 'Segundo transformador de 400 kVA', 1, 0), (129, 115, 'Segundo transformador de 630 kVA', 1, 0),
-(130, 116, '250 kVA', 1, 0), (131, 116, '400 kVA', 1, 0), (132, 116, '630 kVA', 1, 0),
-(133, 117, '250 kVA', 1, 0), (134, 117, '400 kVA', 1, 0), (135, 117, '630 kVA', 1, 0);
+(119, 113, 'Hasta 250 kVA: 16 A', 1, 0), (120, 113, 'Hasta 400 kVA: 25 A', 1, 0), (121, 113, 'Más de 400 kVA: 40 A', 1, 0),
+(122, 114, 'Hasta 250 kVA', 1, 0), (123, 114, 'Hasta 400 kVA', 1, 0), (124, 114, 'Más de 400 kVA', 1, 0),
+(125, 115, 'Hasta 400 kVA', 1, 0), (126, 115, 'Más de 400 kVA', 1, 0), (127, 115, 'Segundo transformador hasta 250 kVA', 1, 0),
+(128, 115, 'Segundo transformador hasta 400 kVA', 1, 0), (129, 115, 'Segundo transformador de más de 400 kVA', 1, 0),
+(130, 116, 'Hasta 250 kVA', 1, 0), (131, 116, 'Hasta 400 kVA', 1, 0), (132, 116, 'Más de 400 kVA', 1, 0),
+(133, 117, 'Hasta 250 kVA', 1, 0), (134, 117, 'Hasta 400 kVA', 1, 0), (135, 117, 'Más de 400 kVA', 1, 0);
 INSERT INTO dbo.Reglas_Condiciones (ID, ID_Regla, ID_Entidad, ID_Funcion, Operando, ID_Valor, ValorManual, Activo) VALUES
 (101, 101, 12, NULL, '<>', 652, NULL, 1), (102, 102, 60, NULL, '=', 601, NULL, 1), (103, 102, 18, NULL, '<>', 180, NULL, 1),
 (104, 103, 60, NULL, '=', 602, NULL, 1), (105, 103, 12, NULL, '=', 651, NULL, 1), (106, 104, 12, NULL, '=', 652, NULL, 1),
@@ -155,14 +157,18 @@ INSERT INTO dbo.Reglas_Condiciones (ID, ID_Regla, ID_Entidad, ID_Funcion, Operan
 (115, 112, NULL, 11, '=', NULL, 1, 1), (116, 112, 12, NULL, '=', 651, NULL, 1), (117, 113, 12, NULL, '=', 652, NULL, 1),
 (118, 114, NULL, 12, '=', NULL, 301, 1), (119, 115, NULL, 12, '=', NULL, 302, 1), (120, 116, NULL, 12, '=', NULL, 303, 1),
 (121, 117, NULL, 12, '=', NULL, 304, 1), (122, 118, NULL, 12, '=', NULL, 305, 1),
-(123, 119, 22, NULL, '=', 221, NULL, 1), (124, 120, 22, NULL, '=', 222, NULL, 1), (125, 121, 22, NULL, '=', 223, NULL, 1),
-(126, 122, 22, NULL, '=', 221, NULL, 1), (127, 123, 22, NULL, '=', 222, NULL, 1), (128, 124, 22, NULL, '=', 223, NULL, 1),
-(129, 125, 22, NULL, '=', 222, NULL, 1), (130, 126, 22, NULL, '=', 223, NULL, 1),
-(131, 127, 18, NULL, '=', 182, NULL, 1), (132, 127, 22, NULL, '=', 221, NULL, 1),
-(133, 128, 18, NULL, '=', 182, NULL, 1), (134, 128, 22, NULL, '=', 222, NULL, 1),
-(135, 129, 18, NULL, '=', 182, NULL, 1), (136, 129, 22, NULL, '=', 223, NULL, 1),
-(137, 130, 22, NULL, '=', 221, NULL, 1), (138, 131, 22, NULL, '=', 222, NULL, 1), (139, 132, 22, NULL, '=', 223, NULL, 1),
-(140, 133, 22, NULL, '=', 221, NULL, 1), (141, 134, 22, NULL, '=', 222, NULL, 1), (142, 135, 22, NULL, '=', 223, NULL, 1);
+(123, 119, 22, NULL, '<=', NULL, 250, 1), (124, 120, 22, NULL, '>', NULL, 250, 1), (125, 120, 22, NULL, '<=', NULL, 400, 1),
+(126, 121, 22, NULL, '>', NULL, 400, 1),
+(127, 122, 22, NULL, '<=', NULL, 250, 1), (128, 123, 22, NULL, '>', NULL, 250, 1), (129, 123, 22, NULL, '<=', NULL, 400, 1),
+(130, 124, 22, NULL, '>', NULL, 400, 1),
+(131, 125, 22, NULL, '>', NULL, 250, 1), (132, 125, 22, NULL, '<=', NULL, 400, 1), (133, 126, 22, NULL, '>', NULL, 400, 1),
+(134, 127, 18, NULL, '=', 182, NULL, 1), (135, 127, 22, NULL, '<=', NULL, 250, 1),
+(136, 128, 18, NULL, '=', 182, NULL, 1), (137, 128, 22, NULL, '>', NULL, 250, 1), (138, 128, 22, NULL, '<=', NULL, 400, 1),
+(139, 129, 18, NULL, '=', 182, NULL, 1), (140, 129, 22, NULL, '>', NULL, 400, 1),
+(141, 130, 22, NULL, '<=', NULL, 250, 1), (142, 131, 22, NULL, '>', NULL, 250, 1), (143, 131, 22, NULL, '<=', NULL, 400, 1),
+(144, 132, 22, NULL, '>', NULL, 400, 1),
+(145, 133, 22, NULL, '<=', NULL, 250, 1), (146, 134, 22, NULL, '>', NULL, 250, 1), (147, 134, 22, NULL, '<=', NULL, 400, 1),
+(148, 135, 22, NULL, '>', NULL, 400, 1);
 INSERT INTO dbo.Reglas_Resultados (ID, ID_Regla, Id_ValorResultado, ValorManual, Activo) VALUES
 (101, 111, 201, NULL, 1), (102, 112, 202, NULL, 1), (103, 113, 203, NULL, 1),
 (104, 114, 301, NULL, 1), (105, 115, 302, NULL, 1), (106, 116, 303, NULL, 1), (107, 117, 304, NULL, 1), (108, 118, 305, NULL, 1),
@@ -193,9 +199,9 @@ INSERT INTO dbo.EntidadRelacionesQuery (ID_Entidad, ID_Tipo_Relacion, selectQuer
 (53, 5, 'Select distinct ID_Necesidad', '((Entity12.ID_Valor not in (653)) and (ID_Necesidad=53))', '', '', ''),
 (49, 6, 'Select distinct ID_Material, ID_Necesidad, OrdenMaterial', '((dbo.dimEdificioValida(@Material201@elemento)=1) and (Entity12.ID_Valor in (651)) and (ID_Necesidad=49 and ID_Material in (201))) or ((dbo.dimEdificioValida(@Material202@elemento)=1) and (Entity12.ID_Valor in (651)) and (ID_Necesidad=49 and ID_Material in (202))) or ((Entity12.ID_Valor in (652)) and (ID_Necesidad=49 and ID_Material in (203)))', '', '', ''),
 (50, 6, 'Select distinct ID_Material, ID_Necesidad, OrdenMaterial', '((dbo.electrodoTierra()=301) and (ID_Necesidad=50 and ID_Material in (301))) or ((dbo.electrodoTierra()=302) and (ID_Necesidad=50 and ID_Material in (302))) or ((dbo.electrodoTierra()=303) and (ID_Necesidad=50 and ID_Material in (303))) or ((dbo.electrodoTierra()=304) and (ID_Necesidad=50 and ID_Material in (304))) or ((dbo.electrodoTierra()=305) and (ID_Necesidad=50 and ID_Material in (305)))', '', '', ''),
-(102, 7, 'Select ID_Caracteristica, ValTXTCaracteristica', '((Entity22.Valor in (250)) and (Elementos.ID_Material=102 and ID_Elemento in (1021))) or ((Entity22.Valor in (400)) and (Elementos.ID_Material=102 and ID_Elemento in (1022))) or ((Entity22.Valor in (630)) and (Elementos.ID_Material=102 and ID_Elemento in (1023)))', '', '', ''),
-(141, 7, 'Select ID_Caracteristica, ValTXTCaracteristica', '((Entity22.Valor in (250)) and (Elementos.ID_Material=141 and ID_Elemento in (1411))) or ((Entity22.Valor in (400)) and (Elementos.ID_Material=141 and ID_Elemento in (1412))) or ((Entity22.Valor in (630)) and (Elementos.ID_Material=141 and ID_Elemento in (1413)))', '', '', ''),
-(201, 7, 'Select ID_Caracteristica, ValTXTCaracteristica', '((Entity22.Valor in (250)) and (Elementos.ID_Material=201 and ID_Elemento in (2011))) or ((Entity22.Valor in (400)) and (Elementos.ID_Material=201 and ID_Elemento in (2012))) or ((Entity22.Valor in (630)) and (Elementos.ID_Material=201 and ID_Elemento in (2013)))', '', '', ''),
-(202, 7, 'Select ID_Caracteristica, ValTXTCaracteristica', '((Entity22.Valor in (250)) and (Elementos.ID_Material=202 and ID_Elemento in (2021))) or ((Entity22.Valor in (400)) and (Elementos.ID_Material=202 and ID_Elemento in (2022))) or ((Entity22.Valor in (630)) and (Elementos.ID_Material=202 and ID_Elemento in (2023)))', '', '', ''),
-(141, 8, 'Select 141 ID_Material, ValorManual', '((Entity22.Valor in (400)) and (Id_Regla=125)) or ((Entity22.Valor in (630)) and (Id_Regla=126)) or ((Entity18.Valor in (2)) and (Entity22.Valor in (250)) and (Id_Regla=127)) or ((Entity18.Valor in (2)) and (Entity22.Valor in (400)) and (Id_Regla=128)) or ((Entity18.Valor in (2)) and (Entity22.Valor in (630)) and (Id_Regla=129))', '', '', '');
+(102, 7, 'Select ID_Caracteristica, ValTXTCaracteristica', '(((Entity22.Valor<=250)) and (Elementos.ID_Material=102 and ID_Elemento in (1021))) or (((Entity22.Valor>250) and (Entity22.Valor<=400)) and (Elementos.ID_Material=102 and ID_Elemento in (1022))) or (((Entity22.Valor>400)) and (Elementos.ID_Material=102 and ID_Elemento in (1023)))', '', '', ''),
+(141, 7, 'Select ID_Caracteristica, ValTXTCaracteristica', '(((Entity22.Valor<=250)) and (Elementos.ID_Material=141 and ID_Elemento in (1411))) or (((Entity22.Valor>250) and (Entity22.Valor<=400)) and (Elementos.ID_Material=141 and ID_Elemento in (1412))) or (((Entity22.Valor>400)) and (Elementos.ID_Material=141 and ID_Elemento in (1413)))', '', '', ''),
+(201, 7, 'Select ID_Caracteristica, ValTXTCaracteristica', '(((Entity22.Valor<=250)) and (Elementos.ID_Material=201 and ID_Elemento in (2011))) or (((Entity22.Valor>250) and (Entity22.Valor<=400)) and (Elementos.ID_Material=201 and ID_Elemento in (2012))) or (((Entity22.Valor>400)) and (Elementos.ID_Material=201 and ID_Elemento in (2013)))', '', '', ''),
+(202, 7, 'Select ID_Caracteristica, ValTXTCaracteristica', '(((Entity22.Valor<=250)) and (Elementos.ID_Material=202 and ID_Elemento in (2021))) or (((Entity22.Valor>250) and (Entity22.Valor<=400)) and (Elementos.ID_Material=202 and ID_Elemento in (2022))) or (((Entity22.Valor>400)) and (Elementos.ID_Material=202 and ID_Elemento in (2023)))', '', '', ''),
+(141, 8, 'Select 141 ID_Material, ValorManual', '(((Entity22.Valor>250) and (Entity22.Valor<=400)) and (Id_Regla=125)) or (((Entity22.Valor>400)) and (Id_Regla=126)) or ((Entity18.Valor in (2)) and ((Entity22.Valor<=250)) and (Id_Regla=127)) or ((Entity18.Valor in (2)) and ((Entity22.Valor>250) and (Entity22.Valor<=400)) and (Id_Regla=128)) or ((Entity18.Valor in (2)) and ((Entity22.Valor>400)) and (Id_Regla=129))', '', '', '');
 GO

@@ -5,7 +5,7 @@
 -- estilos heading 1-4 y toc 1-4 que pide GenerarDocumentoProyectoCompleto. Cada documento es un texto de
 -- nivel 1 con sus capítulos hijos (ID_TextoPadre); el orden es OrdenTexto. Los textos de los materiales no
 -- tienen padre: los añade la regla de Texto (9) del capítulo al que van cuando el presupuesto lleva el material.
--- Los id de texto con reglas (1030, 2020) no coinciden con ningún id de entidad, necesidad ni material.
+-- Los id de texto con reglas (1030, 2020, 5010) no coinciden con ningún id de entidad, necesidad ni material.
 
 INSERT INTO dbo.Textos (ID_Texto, NombreTexto, OrdenTexto, ID_TextoPadre, NivelCapitulo, MemoTexto) VALUES
 (0, N'Portada de los documentos', 0, NULL, 0, N'{\rtf1\ansi\ansicpg1252\deff0{\fonttbl{\f0\fswiss Arial;}}\paperw11906\paperh16838\margl1701\margr1701\margt1417\margb1417{\footer\pard\qc\fs16 Amikit.NET - Proyecto de centro de transformaci\''f3n\par}\pard\par}'),
@@ -32,7 +32,15 @@ INSERT INTO dbo.Textos (ID_Texto, NombreTexto, OrdenTexto, ID_TextoPadre, NivelC
 (4000, N'Presupuesto', 4000, NULL, 1, N'{\rtf1\ansi\ansicpg1252\deff0{\fonttbl{\f0\fswiss Arial;}}\pard\qc{\b\fs32 PRESUPUESTO}\par}'),
 (4010, N'Resumen del presupuesto', 4010, 4000, 2, N'{\rtf1\ansi\ansicpg1252\deff0{\fonttbl{\f0\fswiss Arial;}}\pard{\b\fs24 Resumen del presupuesto}\par\pard\fs20 \trowd\cellx6000\cellx9000\pard\intbl Aparamenta de media tensi\''f3n\cell\pard\intbl\qr <FUNC>precio_capitulo(1)</FUNC> \''80\cell\row\trowd\cellx6000\cellx9000\pard\intbl Transformaci\''f3n\cell\pard\intbl\qr <FUNC>precio_capitulo(2)</FUNC> \''80\cell\row\trowd\cellx6000\cellx9000\pard\intbl Baja tensi\''f3n y servicios auxiliares\cell\pard\intbl\qr <FUNC>precio_capitulo(3)</FUNC> \''80\cell\row\trowd\cellx6000\cellx9000\pard\intbl Obra civil\cell\pard\intbl\qr <FUNC>precio_capitulo(4)</FUNC> \''80\cell\row\trowd\cellx6000\cellx9000\pard\intbl Puesta a tierra\cell\pard\intbl\qr <FUNC>precio_capitulo(5)</FUNC> \''80\cell\row\pard\qj\fs20 Presupuesto de ejecuci\''f3n material: <FUNC>proyecto_Importe()</FUNC> \''80.\par\pard\qj\fs20 Imprevistos (<FUNC>proyecto_PorcentajeImprevistos()</FUNC> %): <FUNC>proyecto_Imprevistos()</FUNC> \''80.\par\pard\qj\fs20 Presupuesto total: <FUNC>proyecto_ImporteTotal()</FUNC> \''80.\par}'),
 (5000, N'Listado de planos', 5000, NULL, 1, N'{\rtf1\ansi\ansicpg1252\deff0{\fonttbl{\f0\fswiss Arial;}}\pard\qc{\b\fs32 LISTADO DE PLANOS}\par}'),
-(5010, N'Planos', 5010, 5000, 2, N'{\rtf1\ansi\ansicpg1252\deff0{\fonttbl{\f0\fswiss Arial;}}\pard{\b\fs24 Planos}\par\pard\qj\fs20 1. Situaci\''f3n y emplazamiento.\par\pard\qj\fs20 2. Esquema unifilar.\par\pard\qj\fs20 3. Planta y alzado del centro.\par\pard\qj\fs20 4. Red de tierras.\par}'),
+(5010, N'Planos', 5010, 5000, 2, N'{\rtf1\ansi\ansicpg1252\deff0{\fonttbl{\f0\fswiss Arial;}}\pard{\b\fs24 Planos}\par\pard\qj\fs20 Situaci\''f3n y emplazamiento.\par\pard\qj\fs20 Esquema unifilar.\par}'),
+(5011, N'Plano del edificio', 5011, NULL, 0, N'{\rtf1\ansi\ansicpg1252\deff0{\fonttbl{\f0\fswiss Arial;}}\pard\qj\fs20 Planta del centro: <FUNC>descripcion_material_necesidad(49)</FUNC>.\par}'),
+(5012, N'Plano del edificio de seccionamiento', 5012, NULL, 0, N'{\rtf1\ansi\ansicpg1252\deff0{\fonttbl{\f0\fswiss Arial;}}\pard\qj\fs20 Planta del centro: <FUNC>descripcion_material_necesidad(46)</FUNC>.\par}'),
+(5013, N'Plano de las celdas de línea', 5013, NULL, 0, N'{\rtf1\ansi\ansicpg1252\deff0{\fonttbl{\f0\fswiss Arial;}}\pard\qj\fs20 Celdas de l\''ednea: <FUNC>descripcion_material_necesidad(41)</FUNC>.\par}'),
+(5014, N'Plano de la protección con fusibles', 5014, NULL, 0, N'{\rtf1\ansi\ansicpg1252\deff0{\fonttbl{\f0\fswiss Arial;}}\pard\qj\fs20 Protecci\''f3n con fusibles: <FUNC>descripcion_material_necesidad(42)</FUNC>.\par}'),
+(5015, N'Plano de la protección con interruptor automático', 5015, NULL, 0, N'{\rtf1\ansi\ansicpg1252\deff0{\fonttbl{\f0\fswiss Arial;}}\pard\qj\fs20 Protecci\''f3n con interruptor autom\''e1tico: <FUNC>descripcion_material_necesidad(43)</FUNC>.\par}'),
+(5016, N'Plano del conjunto compacto', 5016, NULL, 0, N'{\rtf1\ansi\ansicpg1252\deff0{\fonttbl{\f0\fswiss Arial;}}\pard\qj\fs20 Conjunto compacto: <FUNC>descripcion_material_necesidad(44)</FUNC>.\par}'),
+(5017, N'Plano del transformador', 5017, NULL, 0, N'{\rtf1\ansi\ansicpg1252\deff0{\fonttbl{\f0\fswiss Arial;}}\pard\qj\fs20 Transformador: <FUNC>descripcion_material_necesidad(45)</FUNC>.\par}'),
+(5018, N'Plano del cuadro de baja tensión', 5018, NULL, 0, N'{\rtf1\ansi\ansicpg1252\deff0{\fonttbl{\f0\fswiss Arial;}}\pard\qj\fs20 Cuadro de baja tensi\''f3n: <FUNC>descripcion_material_necesidad(47)</FUNC>.\par}'),
 (6000, N'Estudio básico de seguridad y salud', 6000, NULL, 1, N'{\rtf1\ansi\ansicpg1252\deff0{\fonttbl{\f0\fswiss Arial;}}\pard\qc{\b\fs32 ESTUDIO B\''c1SICO DE SEGURIDAD Y SALUD}\par}'),
 (6010, N'Riesgos y medidas preventivas', 6010, 6000, 2, N'{\rtf1\ansi\ansicpg1252\deff0{\fonttbl{\f0\fswiss Arial;}}\pard{\b\fs24 Riesgos y medidas preventivas}\par\pard\qj\fs20 Riesgo el\''e9ctrico: se trabajar\''e1 sin tensi\''f3n, con las cinco reglas de oro. Ca\''edda de objetos: uso de casco y calzado de seguridad.\par}');
 INSERT INTO dbo.DocumentoTexto (ID_Documento, ID_Texto, Documento) VALUES
@@ -71,20 +79,31 @@ END
 GO
 
 -- Reglas de Texto (9): objetivo el capítulo, condición el material que cubre una necesidad, resultado el texto.
+-- El listado de planos (5010) nombra así el plano del edificio del proyecto y los de los materiales que lleva
+-- (Planos, 08_Exportaciones.sql).
 INSERT INTO dbo.Relaciones (ID, Nombre, ID_Entidad_Objetivo, ID_Tipo_Relacion) VALUES
-(901, 'Textos de los equipos', 1030, 9), (902, 'Texto del electrodo de puesta a tierra', 2020, 9);
+(901, 'Textos de los equipos', 1030, 9), (902, 'Texto del electrodo de puesta a tierra', 2020, 9),
+(903, 'Planos del proyecto', 5010, 9);
 INSERT INTO dbo.Reglas (ID, ID_Relacion, Descripcion, Activo, NegarRegla) VALUES
 (901, 901, 'Celdas de línea', 1, 0), (902, 901, 'Protección con fusibles', 1, 0), (903, 901, 'Protección con interruptor', 1, 0),
 (904, 901, 'Conjunto compacto', 1, 0), (905, 901, 'Transformador', 1, 0), (906, 901, 'Edificio de transformación', 1, 0),
-(907, 901, 'Edificio de seccionamiento', 1, 0), (908, 902, 'Electrodo', 1, 0);
+(907, 901, 'Edificio de seccionamiento', 1, 0), (908, 902, 'Electrodo', 1, 0),
+(909, 903, 'Edificio de transformación', 1, 0), (910, 903, 'Edificio de seccionamiento', 1, 0), (911, 903, 'Celdas de línea', 1, 0),
+(912, 903, 'Protección con fusibles', 1, 0), (913, 903, 'Protección con interruptor', 1, 0), (914, 903, 'Conjunto compacto', 1, 0),
+(915, 903, 'Transformador', 1, 0), (916, 903, 'Cuadro de baja tensión', 1, 0);
 INSERT INTO dbo.Reglas_Condiciones (ID, ID_Regla, ID_Necesidad, Operando, ID_Valor, Activo) VALUES
 (901, 901, 41, '=', 101, 1), (902, 902, 42, '=', 102, 1), (903, 903, 43, '=', 103, 1), (904, 904, 44, '=', 104, 1),
 (905, 905, 45, '=', 141, 1), (906, 906, 49, '=', 201, 1), (907, 906, 49, '=', 202, 1), (908, 906, 49, '=', 203, 1),
 (909, 907, 46, '=', 204, 1), (910, 908, 50, '=', 301, 1), (911, 908, 50, '=', 302, 1), (912, 908, 50, '=', 303, 1),
-(913, 908, 50, '=', 304, 1), (914, 908, 50, '=', 305, 1);
+(913, 908, 50, '=', 304, 1), (914, 908, 50, '=', 305, 1),
+(915, 909, 49, '=', 201, 1), (916, 909, 49, '=', 202, 1), (917, 909, 49, '=', 203, 1), (918, 910, 46, '=', 204, 1),
+(919, 911, 41, '=', 101, 1), (920, 912, 42, '=', 102, 1), (921, 913, 43, '=', 103, 1), (922, 914, 44, '=', 104, 1),
+(923, 915, 45, '=', 141, 1), (924, 916, 47, '=', 151, 1);
 INSERT INTO dbo.Reglas_Resultados (ID, ID_Regla, Id_ValorResultado, Activo) VALUES
 (901, 901, 1031, 1), (902, 902, 1032, 1), (903, 903, 1033, 1), (904, 904, 1034, 1), (905, 905, 1035, 1),
-(906, 906, 1036, 1), (907, 907, 1037, 1), (908, 908, 2021, 1);
+(906, 906, 1036, 1), (907, 907, 1037, 1), (908, 908, 2021, 1),
+(909, 909, 5011, 1), (910, 910, 5012, 1), (911, 911, 5013, 1), (912, 912, 5014, 1), (913, 913, 5015, 1), (914, 914, 5016, 1),
+(915, 915, 5017, 1), (916, 916, 5018, 1);
 GO
 
 -- Consultas de las reglas de Texto (EntidadRelacionesQuery), tal como las escribe
@@ -92,5 +111,6 @@ GO
 DELETE FROM dbo.EntidadRelacionesQuery WHERE ID_Tipo_Relacion = 9;
 INSERT INTO dbo.EntidadRelacionesQuery (ID_Entidad, ID_Tipo_Relacion, selectQuery, whereQuery, orderQuery, reglasID, entidadesReglas) VALUES
 (1030, 9, 'Select ID_Texto', '((MaterialNeces41.ID_Valor in (101)) and (Id_Texto in (1031))) or ((MaterialNeces42.ID_Valor in (102)) and (Id_Texto in (1032))) or ((MaterialNeces43.ID_Valor in (103)) and (Id_Texto in (1033))) or ((MaterialNeces44.ID_Valor in (104)) and (Id_Texto in (1034))) or ((MaterialNeces45.ID_Valor in (141)) and (Id_Texto in (1035))) or ((MaterialNeces49.ID_Valor in (201,202,203)) and (Id_Texto in (1036))) or ((MaterialNeces46.ID_Valor in (204)) and (Id_Texto in (1037)))', '', '', ''),
-(2020, 9, 'Select ID_Texto', '((MaterialNeces50.ID_Valor in (301,302,303,304,305)) and (Id_Texto in (2021)))', '', '', '');
+(2020, 9, 'Select ID_Texto', '((MaterialNeces50.ID_Valor in (301,302,303,304,305)) and (Id_Texto in (2021)))', '', '', ''),
+(5010, 9, 'Select ID_Texto', '((MaterialNeces49.ID_Valor in (201,202,203)) and (Id_Texto in (5011))) or ((MaterialNeces46.ID_Valor in (204)) and (Id_Texto in (5012))) or ((MaterialNeces41.ID_Valor in (101)) and (Id_Texto in (5013))) or ((MaterialNeces42.ID_Valor in (102)) and (Id_Texto in (5014))) or ((MaterialNeces43.ID_Valor in (103)) and (Id_Texto in (5015))) or ((MaterialNeces44.ID_Valor in (104)) and (Id_Texto in (5016))) or ((MaterialNeces45.ID_Valor in (141)) and (Id_Texto in (5017))) or ((MaterialNeces47.ID_Valor in (151)) and (Id_Texto in (5018)))', '', '', '');
 GO

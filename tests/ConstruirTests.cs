@@ -5,6 +5,7 @@ using System.Reflection;
 using System.Windows.Forms;
 using Drarevel;
 using Drarevel.Controles;
+using NorveVia;
 using NorveVia.InterfazUsuario;
 using Xunit;
 using PresupuestoUI = Drarevel.Controles.Presupuesto.Presupuesto;
@@ -23,6 +24,8 @@ namespace Enterprise.Tests
         static readonly string[] JuegoA = { "PFU", "2", "400", "FUS" };
         static readonly string[] JuegoB = { "PFU", "1", "630", "INT" };
         static readonly string[] JuegoC = { "CMP", "1", "400", "FUS" };
+        // 500 kVA no está en la lista: se escribe a mano.
+        static readonly string[] JuegoD = { "PFU", "1", "500", "FUS" };
 
         static object Invocar(object objeto, string metodo, params object[] args)
         {
@@ -63,6 +66,14 @@ namespace Enterprise.Tests
             int[] entidades = { 12, 18, 22, 60 };
             for (int i = 0; i < entidades.Length; i++)
                 definicion.ParametrizacionProyecto.updateEntidad(entidades[i], juego[i]);
+            // Una potencia escrita a mano queda como la deja la pantalla (CellValueChanged): sin id de valor.
+            TVPEntidadValorDL potencia = definicion.ParametrizacionProyecto.listaEntidadValorPreferente.Single(p => p.IDEntidad == 22);
+            if (potencia.Valor != juego[2])
+            {
+                potencia.IDValorPreferente = 0;
+                potencia.Valor = juego[2];
+                potencia.ValorNumerico = double.Parse(juego[2]);
+            }
             return Responder(respuesta, () => Invocar(definicion, "btnConstruir_Click", definicion, EventArgs.Empty));
         }
 
@@ -101,6 +112,17 @@ namespace Enterprise.Tests
             Assert.Equal(new[] { "41:101:5600", "43:103:9400", "45:141:12400", "47:151:1900", "53:181:650", "49:201:11800", "50:302:890" },
                 Materiales().Select(f => f.ID_NECESIDAD + ":" + f.ID_MATERIAL + ":" + f.IMPORTE.ToString("0")));
             Assert.Equal(42640m, Materiales().Sum(f => f.IMPORTE));
+        }
+
+        [Fact]
+        public void Construir_PotenciaEscritaAMano_LlevaUnTransformadorDeAlMenosEsaPotenciaConSuPrecio()
+        {
+            NuevoYConstruir(JuegoD);
+
+            cGridPresupuestos trafo = Materiales().Single(f => f.ID_MATERIAL == 141);
+            Assert.Equal(630m, trafo.LstMaterialCaracteristica.Single(c => c.ID_Caracteristica == 66).Caracteristica.ElementoAsignado.ValNumCaracteristica);
+            Assert.Equal(12400m, trafo.IMPORTE);
+            Assert.Contains(Materiales(), f => f.ID_MATERIAL == 201);
         }
 
         [Fact]

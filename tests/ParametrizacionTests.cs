@@ -176,7 +176,7 @@ namespace Enterprise.Tests
             var avisos = new List<string>();
 
             Assert.True(Validar(pantalla, celda, "1200", avisos).Cancel);
-            Assert.Equal(new[] { "La potencia del transformador debe estar entre 100 y 1000 kVA." }, avisos);
+            Assert.Equal(new[] { "La potencia del transformador debe estar entre 100 y 630 kVA." }, avisos);
             Assert.Equal(preferente, pantalla.ObtenerListaPreferentes().Single(p => p.IDEntidad == 22).Valor);
             Assert.DoesNotContain("1200", celda.Items.Cast<ValorPosibleDL>().Select(v => v.Valor));
 
