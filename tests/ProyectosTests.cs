@@ -140,6 +140,14 @@ namespace Enterprise.Tests
             Assert.Equal(id.ToString(), ((Label)Campo(definicion, "lblNumero")).Text);
             Assert.Equal("Bilbao norte", FilaEmplazamiento(definicion).Cells["Opciones"].Value);
             Assert.False(Global.proyectoCambiado);
+            // Las entidades sin reglas de opciones tienen su lista, y guardar y abrir otra vez conserva el texto escrito.
+            Assert.Equal(3, ((DataGridViewComboBoxCell)definicion.ParametrizacionProyecto.GetGridData().Rows.Cast<DataGridViewRow>()
+                .Single(f => (int)f.Cells["EntidadID"].Value == 22).Cells["Opciones"]).Items.Count);
+            string log = File.ReadAllText(Log.RUTA);
+            Responder(() => Pulsar(definicion, "btnGuardar_Click"));
+            Editar(id);
+            Assert.Equal("Bilbao norte", FilaEmplazamiento(definicion).Cells["Opciones"].Value);
+            Assert.DoesNotContain("no se encuentra en Valores Posibles", File.ReadAllText(Log.RUTA).Substring(log.Length));
             txtTitulo.Text = titulo + " bis";
             Assert.True(Global.proyectoCambiado);
 

@@ -311,9 +311,9 @@ namespace Drarevel
 			}
 			else
 			{
-				// An opened project queries only entities with option rules, so the others start
-				// with no possible values.
-				listaValoresPosibles = objEntidadRelacionesQueryBL.ObtenerValoresPosibleDeEntidades(idsEntidadesObtenerOpciones, listaEntidadValorPreferente);
+				// An opened project queries every entity, as the start does for a new one, so those with
+				// no option rules get their visible values too.
+				listaValoresPosibles = objEntidadRelacionesQueryBL.ObtenerValoresPosibleDeEntidades(listaEntidades.Select(ent => new TVPIntegerDL(ent.IDEntidad)).ToList(), listaEntidadValorPreferente);
 			}
 
             PanelDatos.AutoScroll = true;
@@ -369,6 +369,10 @@ namespace Drarevel
                             {
                                 fila.Cells[opcioncolumnIndex].Value = listaEntidadValorPreferente.Where(val => val.IDEntidad == entidadID).Select(val => val.Valor).FirstOrDefault();
                             }
+                            // El texto escrito a mano queda marcado como lo marca CellValueChanged, para que se guarde otra vez.
+                            valorManual = listaEntidadValorPreferente.Where(val => val.IDEntidad == entidadID).Select(val => val.Valor).FirstOrDefault();
+                            if (!String.IsNullOrEmpty(valorManual) && valorManual != "0" && Equals(fila.Cells[opcioncolumnIndex].Value, valorManual))
+                                fila.Cells[esManualColumnIndex].Value = 1;
                         }
                         else if ((Enums.TipoEntidadEnum)fila.Cells[tipoEntidadColumnIndex].Value == Enums.TipoEntidadEnum.Double ||
                                 (Enums.TipoEntidadEnum)fila.Cells[tipoEntidadColumnIndex].Value == Enums.TipoEntidadEnum.Range)
