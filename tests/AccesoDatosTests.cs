@@ -17,12 +17,17 @@ namespace Enterprise.Tests
     [Collection("BaseDatos")]
     public class AccesoDatosTests
     {
-        internal static void Ejecutar(BaseDAL dal, string sql, params object[] valores)
+        internal static SqlCommand Comando(string sql, params object[] valores)
         {
             var cmd = new SqlCommand(sql);
             for (int i = 0; i < valores.Length; i++)
                 cmd.Parameters.AddWithValue("@p" + i, valores[i]);
-            dal.ExecuteNoneQuery(cmd);
+            return cmd;
+        }
+
+        internal static void Ejecutar(BaseDAL dal, string sql, params object[] valores)
+        {
+            dal.ExecuteNoneQuery(Comando(sql, valores));
         }
 
         [Fact]
@@ -77,7 +82,7 @@ namespace Enterprise.Tests
 
             dal.InsertarReglasMasivo(reglas);
 
-            DataRow leida = dal.GetDataTable("SELECT ID_Relacion, Descripcion, Activo FROM Reglas WHERE ID = 9004").Rows.Cast<DataRow>().Single();
+            DataRow leida = dal.GetDataTable(Comando("SELECT ID_Relacion, Descripcion, Activo FROM Reglas WHERE ID = @p0", 9004)).Rows.Cast<DataRow>().Single();
             Assert.Equal(new object[] { 9004, "regla masiva", true }, leida.ItemArray);
 
             DataTable resultados = dal.GetDataTable("SELECT * FROM Reglas_Resultados WHERE 1=2");
@@ -85,7 +90,7 @@ namespace Enterprise.Tests
             resultados.Rows.Add(9005, 9004, 2, -12345.6789m, null, false, null);
             dal.InsertarReglasResultadosMasivo(resultados);
 
-            DataTable leidos = dal.GetDataTable("SELECT ID_Regla, Id_ValorResultado, ValorManual, Activo FROM Reglas_Resultados WHERE ID_Regla = 9004 ORDER BY ID");
+            DataTable leidos = dal.GetDataTable(Comando("SELECT ID_Regla, Id_ValorResultado, ValorManual, Activo FROM Reglas_Resultados WHERE ID_Regla = @p0 ORDER BY ID", 9004));
             Assert.Equal(new object[] { 9004, 1, 1.5m, true }, leidos.Rows[0].ItemArray);
             Assert.Equal(new object[] { 9004, 2, -12345.6789m, false }, leidos.Rows[1].ItemArray);
         }
@@ -118,7 +123,7 @@ namespace Enterprise.Tests
             int nuevo = dal.CopiarMaterial(9006, "copia");
 
             Assert.NotEqual(9006, nuevo);
-            DataRow copia = dal.GetDataTable("SELECT Nombre, ID_Entidad_Objetivo, ID_Tipo_Relacion FROM Relaciones WHERE ID = " + nuevo).Rows.Cast<DataRow>().Single();
+            DataRow copia = dal.GetDataTable(Comando("SELECT Nombre, ID_Entidad_Objetivo, ID_Tipo_Relacion FROM Relaciones WHERE ID = @p0", nuevo)).Rows.Cast<DataRow>().Single();
             Assert.Equal(new object[] { "copia", 9006, 2 }, copia.ItemArray);
         }
 

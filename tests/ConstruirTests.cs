@@ -33,34 +33,13 @@ namespace Enterprise.Tests
         }
 
         /// <summary>
-        /// Ejecuta la acción contestando con respuesta cada ventana modal del programa; devuelve sus textos.
-        /// </summary>
-        static List<string> Responder(DialogResult respuesta, Action accion)
-        {
-            var textos = new List<string>();
-            var timer = new Timer { Interval = 50 };
-            timer.Tick += (s, e) =>
-            {
-                foreach (Ventana ventana in Application.OpenForms.OfType<Ventana>().ToList())
-                {
-                    textos.Add(ventana.Controls.OfType<Label>().First().Text);
-                    ventana.DialogResult = respuesta;
-                }
-            };
-            timer.Start();
-            try { accion(); }
-            finally { timer.Dispose(); }
-            return textos;
-        }
-
-        /// <summary>
         /// Cierra el proyecto abierto, abre uno nuevo con el juego de parámetros y pulsa Construir.
         /// </summary>
         static List<string> NuevoYConstruir(string[] juego, DialogResult respuesta = DialogResult.OK)
         {
             Programa.Ventana.Show();
             DefinicionProyecto definicion = Programa.Definicion;
-            Responder(DialogResult.OK, () => Invocar(definicion, "btnCerrar_Click", definicion, EventArgs.Empty));
+            Programa.Pulsar(definicion, "btnCerrar_Click");
             definicion.btnNuevo_Click(definicion, EventArgs.Empty);
             Application.DoEvents();
             int[] entidades = { 12, 18, 22, 60 };
@@ -74,7 +53,7 @@ namespace Enterprise.Tests
                 potencia.Valor = juego[2];
                 potencia.ValorNumerico = double.Parse(juego[2]);
             }
-            return Responder(respuesta, () => Invocar(definicion, "btnConstruir_Click", definicion, EventArgs.Empty));
+            return Programa.Pulsar(() => Invocar(definicion, "btnConstruir_Click", definicion, EventArgs.Empty), respuesta);
         }
 
         static List<cGridPresupuestos> Materiales()
@@ -85,7 +64,7 @@ namespace Enterprise.Tests
         static PresupuestoUI AbrirPresupuesto()
         {
             DefinicionProyecto definicion = Programa.Definicion;
-            Responder(DialogResult.OK, () => Invocar(definicion, "btnPresupuesto_Click", definicion, EventArgs.Empty));
+            Programa.Pulsar(definicion, "btnPresupuesto_Click");
             return definicion._presupuesto;
         }
 
@@ -153,7 +132,7 @@ namespace Enterprise.Tests
             Assert.Equal(53537m.ToString("N2"), total.Text);
 
             // Fuera de (0, 2]: se avisa, los importes no cambian y la caja muestra el ajuste vigente.
-            List<string> avisos = Responder(DialogResult.OK, () => escribir(presupuesto.txtAjuste, "3"));
+            List<string> avisos = Programa.Pulsar(() => escribir(presupuesto.txtAjuste, "3"));
             Assert.Equal(new[] { Mensajes.Diccionario["txtAjuste"] }, avisos);
             Assert.Equal(53537m, presupuesto._cUIData.TotalPresupuesto);
             Assert.Equal(presupuesto._cUIData.AjustePrecio.ToString("N"), presupuesto.txtAjuste.Text);
@@ -173,13 +152,13 @@ namespace Enterprise.Tests
             DefinicionProyecto definicion = Programa.Definicion;
 
             SeleccionarCapitulo(presupuesto, 4);
-            List<string> avisos = Responder(DialogResult.OK, () => Invocar(definicion, "btnBorrarCapitulo_Click", definicion, EventArgs.Empty));
+            List<string> avisos = Programa.Pulsar(definicion, "btnBorrarCapitulo_Click");
             Assert.Equal(Mensajes.Diccionario["txtBorrarEdificio"], avisos.Last());
             Assert.Contains(Materiales(), f => f.ID_MATERIAL == 202);
             Assert.Equal(48670m, presupuesto._cUIData.TotalPresupuesto);
 
             SeleccionarCapitulo(presupuesto, 1);
-            Responder(DialogResult.OK, () => Invocar(definicion, "btnBorrarCapitulo_Click", definicion, EventArgs.Empty));
+            Programa.Pulsar(definicion, "btnBorrarCapitulo_Click");
             Assert.DoesNotContain(Materiales(), f => f.IDCAPITULO == 1);
             Assert.Equal(39870m, presupuesto._cUIData.TotalPresupuesto);
         }

@@ -16,8 +16,8 @@ using Xunit;
 namespace Enterprise.Tests
 {
     /// <summary>
-    /// La vista de esquema de un proyecto construido con un juego de parámetros de construir-notes
-    /// (valores de las entidades 12, 18, 22 y 60), pulsando los botones del programa.
+    /// La vista de esquema de un proyecto construido con un juego de parámetros que el catálogo de Database/05
+    /// resuelve (ids de valor de las entidades 12, 18, 22 y 60), pulsando los botones del programa.
     /// </summary>
     [Collection("BaseDatos")]
     public class EsquemaTests

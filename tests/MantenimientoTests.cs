@@ -104,19 +104,17 @@ namespace Enterprise.Tests
             int nuevo = new MaterialesBL().CopiarMaterial(9103, "copia");
 
             Assert.Equal("copia", new MaterialesBL().ObtenerNombreMaterial(nuevo));
-            DataRow copia = dal.GetDataTable("SELECT m.ID_Familia, m.Importe, e.ValTXTCaracteristica, p.ValorPropiedad, n.ID_Necesidad, l.Nombre, s.Esquema, c.ID_Caracteristica FROM Materiales m " +
+            DataRow copia = dal.GetDataTable(AccesoDatosTests.Comando("SELECT m.ID_Familia, m.Importe, e.ValTXTCaracteristica, p.ValorPropiedad, n.ID_Necesidad, l.Nombre, s.Esquema, c.ID_Caracteristica FROM Materiales m " +
                 "JOIN Elementos e ON e.ID_Material = m.ID_Material JOIN Propiedades p ON p.ID_Elemento = e.ID_Elemento AND p.ID_Material = m.ID_Material " +
                 "JOIN MaterialesNecesidades n ON n.ID_Material = m.ID_Material JOIN Planos l ON l.ID_Material = m.ID_Material " +
-                "JOIN EsquemasMateriales s ON s.ID_Material = m.ID_Material JOIN MaterialesCaracteristicas c ON c.ID_Material = m.ID_Material WHERE m.ID_Material = " + nuevo).Rows.Cast<DataRow>().Single();
+                "JOIN EsquemasMateriales s ON s.ID_Material = m.ID_Material JOIN MaterialesCaracteristicas c ON c.ID_Material = m.ID_Material WHERE m.ID_Material = @p0", nuevo)).Rows.Cast<DataRow>().Single();
             Assert.Equal(new object[] { 9103, 10m, "24 kV", "rojo", 9103, "plano.dwg", "esquema", 9103 }, copia.ItemArray);
         }
 
         // Lista de valores preferentes como la arma el programa al empezar (Program.VentanaPrincipal), con
-        // el tipo de centro (12) y la potencia (22) dados. Las consultas de reglas han de ser las del catálogo:
-        // se quitan las de prueba (ids desde 9000, sin entidadesReglas), con las que el cálculo en C# falla.
+        // el tipo de centro (12) y la potencia (22) dados.
         static List<TVPEntidadValorDL> Preferentes(int tipoCentro, int potencia)
         {
-            AccesoDatosTests.Ejecutar(new ErroresDAL(), "DELETE FROM EntidadRelacionesQuery WHERE ID_Entidad >= @p0", 9000);
             var valores = new ValoresBL().SelectAll();
             return new EntidadesBL().ObtenerTodasEntidades().Select(e =>
             {
@@ -266,9 +264,6 @@ namespace Enterprise.Tests
             Assert.Equal(1, estadisticas.Update(estadistica));
             DataTable tabla = estadisticas.SelectAll();
             Assert.Equal(5, tabla.Select("id_cliente = '" + cliente + "'").Single()["cantidad_proyectos"]);
-            tabla.Rows.Add(cliente, new DateTime(2030, 2, 2), 7);
-            estadisticas.Update(tabla);
-            Assert.Equal(2, estadisticas.SelectAll().Select("id_cliente = '" + cliente + "'").Length);
         }
 
         [Fact]

@@ -26,53 +26,19 @@ namespace Enterprise.Tests
         // Seccionamiento con un transformador: el edificio 204 no admite ninguno.
         static readonly string[] JuegoSec = { "SEC", "1", "400", "FUS" };
 
-        /// <summary>Botones que sólo abren avisos.</summary>
-        class SinDialogo : Form { }
-
         static DefinicionProyecto Definicion { get { return Programa.Definicion; } }
-
-        /// <summary>
-        /// Pulsa el botón; en el diálogo T que abra hace accion una vez (y lo cierra si sigue abierto) y a
-        /// cada aviso contesta Aceptar/Sí. Devuelve los textos de los avisos.
-        /// </summary>
-        static List<string> Pulsar<T>(string boton, Action<T> accion) where T : Form
-        {
-            var textos = new List<string>();
-            bool enviada = false, hecha = false;
-            var timer = new Timer { Interval = 50 };
-            timer.Tick += (s, e) =>
-            {
-                foreach (Ventana ventana in Application.OpenForms.OfType<Ventana>().Where(v => !(v is T)).ToList())
-                {
-                    textos.Add(ventana.Controls.OfType<Label>().First().Text);
-                    ventana.DialogResult = DialogResult.OK;
-                }
-                T dialogo = Application.OpenForms.OfType<T>().FirstOrDefault();
-                if (dialogo == null || Application.OpenForms.OfType<Ventana>().Any(v => !(v is T))) return;
-                if (hecha) dialogo.Close();
-                else if (!enviada)
-                {
-                    enviada = true;
-                    dialogo.BeginInvoke((MethodInvoker)(() => { accion(dialogo); hecha = true; }));
-                }
-            };
-            timer.Start();
-            try { Definicion.GetType().GetMethod(boton, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(Definicion, new object[] { Definicion, EventArgs.Empty }); }
-            finally { timer.Dispose(); }
-            return textos;
-        }
 
         static void NuevoYConstruir(string[] juego)
         {
             Programa.Ventana.Show();
-            Pulsar<SinDialogo>("btnCerrar_Click", f => { });
+            Programa.Pulsar(Definicion, "btnCerrar_Click");
             Definicion.btnNuevo_Click(Definicion, EventArgs.Empty);
             Application.DoEvents();
             int[] entidades = { 12, 18, 22, 60 };
             for (int i = 0; i < entidades.Length; i++)
                 Definicion.ParametrizacionProyecto.updateEntidad(entidades[i], juego[i]);
-            Pulsar<SinDialogo>("btnConstruir_Click", f => { });
-            Pulsar<SinDialogo>("btnPresupuesto_Click", f => { });
+            Programa.Pulsar(Definicion, "btnConstruir_Click");
+            Programa.Pulsar(Definicion, "btnPresupuesto_Click");
         }
 
         static List<cGridPresupuestos> Materiales()
@@ -116,7 +82,7 @@ namespace Enterprise.Tests
 
         static List<string> Añadir(string material)
         {
-            return Pulsar<AñadirSustituirMaterial>("btnAñadirMaterial_Click", d => Aceptar(d, material, true));
+            return Programa.Pulsar<AñadirSustituirMaterial>(Definicion, "btnAñadirMaterial_Click", d => Aceptar(d, material, true));
         }
 
         [Fact]
@@ -137,7 +103,7 @@ namespace Enterprise.Tests
 
             // Sin transformador: el de 36 kV no es de la tensión de la aparamenta, el de 24 kV sí.
             Seleccionar(141);
-            Pulsar<SinDialogo>("btnEliminarNecesidad_Click", f => { });
+            Programa.Pulsar(Definicion, "btnEliminarNecesidad_Click");
             Assert.Contains(Mensajes.Diccionario["ErrorAnadir5"], Añadir("Transformador de distribución en aceite 36 kV/B2"));
             Añadir("Transformador de distribución en aceite 24 kV/B2");
             Assert.Equal(new[] { 102, 141 }, Materiales().Where(f => f.Añadido).Select(f => f.ID_MATERIAL.Value));
@@ -153,7 +119,7 @@ namespace Enterprise.Tests
 
             NuevoYConstruir(JuegoSec);
             Seleccionar(141);
-            Pulsar<SinDialogo>("btnEliminarNecesidad_Click", f => { });
+            Programa.Pulsar(Definicion, "btnEliminarNecesidad_Click");
             Assert.Contains(Mensajes.Diccionario["ErrorAnadir4"], Añadir("Transformador de distribución en aceite 24 kV/B2"));
             Assert.DoesNotContain(Materiales(), f => f.Añadido);
         }
@@ -164,7 +130,7 @@ namespace Enterprise.Tests
             NuevoYConstruir(JuegoE);
             var ofrecidos = new List<string>();
             Seleccionar(101);
-            Pulsar<AñadirSustituirMaterial>("btnSustituirMaterialDisabled_Click", d =>
+            Programa.Pulsar<AñadirSustituirMaterial>(Definicion, "btnSustituirMaterialDisabled_Click", d =>
             {
                 ofrecidos.AddRange(Nodos(Arbol(d).Nodes).Select(n => n.Text));
                 Aceptar(d, "Tres celdas de línea 24 kV 630 A", false);
@@ -177,16 +143,16 @@ namespace Enterprise.Tests
 
             // Ningún otro edificio aloja los dos transformadores.
             Seleccionar(202);
-            Assert.Equal(new[] { Mensajes.Diccionario["txtAvisoSustituir"] }, Pulsar<AñadirSustituirMaterial>("btnSustituirMaterialDisabled_Click", d => { }));
+            Assert.Equal(new[] { Mensajes.Diccionario["txtAvisoSustituir"] }, Programa.Pulsar<AñadirSustituirMaterial>(Definicion, "btnSustituirMaterialDisabled_Click", d => { }));
 
             // En el edificio de un transformador no caben tres celdas de línea más la de protección.
             NuevoYConstruir(JuegoB);
             Seleccionar(101);
-            Assert.Equal(new[] { Mensajes.Diccionario["txtAvisoSustituir"] }, Pulsar<AñadirSustituirMaterial>("btnSustituirMaterialDisabled_Click", d => { }));
+            Assert.Equal(new[] { Mensajes.Diccionario["txtAvisoSustituir"] }, Programa.Pulsar<AñadirSustituirMaterial>(Definicion, "btnSustituirMaterialDisabled_Click", d => { }));
             // El de dos transformadores aloja sus celdas y su transformador; la envolvente compacta no admite 630 kVA.
             ofrecidos.Clear();
             Seleccionar(201);
-            Pulsar<AñadirSustituirMaterial>("btnSustituirMaterialDisabled_Click", d => ofrecidos.AddRange(Nodos(Arbol(d).Nodes).Select(n => n.Text)));
+            Programa.Pulsar<AñadirSustituirMaterial>(Definicion, "btnSustituirMaterialDisabled_Click", d => ofrecidos.AddRange(Nodos(Arbol(d).Nodes).Select(n => n.Text)));
             Assert.Equal(new[] { "Edificio prefabricado para dos transformadores" }, ofrecidos);
         }
 
@@ -195,20 +161,20 @@ namespace Enterprise.Tests
         {
             NuevoYConstruir(JuegoE);
             Seleccionar(202);
-            Assert.Equal(new[] { Mensajes.Diccionario["txtBorrarEdificio"] }, Pulsar<SinDialogo>("btnEliminarNecesidad_Click", f => { }));
+            Assert.Equal(new[] { Mensajes.Diccionario["txtBorrarEdificio"] }, Programa.Pulsar(Definicion, "btnEliminarNecesidad_Click"));
             Seleccionar(181);
-            Assert.Equal(new[] { Mensajes.Diccionario["txtBorrarAparamenta"] }, Pulsar<SinDialogo>("btnEliminarNecesidad_Click", f => { }));
+            Assert.Equal(new[] { Mensajes.Diccionario["txtBorrarAparamenta"] }, Programa.Pulsar(Definicion, "btnEliminarNecesidad_Click"));
             Assert.Equal(59270m, Total);
 
             Seleccionar(151);
-            Pulsar<SinDialogo>("btnEliminarNecesidad_Click", f => { });
+            Programa.Pulsar(Definicion, "btnEliminarNecesidad_Click");
             Assert.DoesNotContain(Materiales(), f => f.ID_MATERIAL == 151);
             Assert.Equal(57370m, Total);
 
             // El edificio de seccionamiento sólo se borra fuera del centro de seccionamiento.
             NuevoYConstruir(JuegoSec);
             Seleccionar(204);
-            Assert.Equal(new[] { Mensajes.Diccionario["txtBorrarEdifSeccionamiento"] }, Pulsar<SinDialogo>("btnEliminarNecesidad_Click", f => { }));
+            Assert.Equal(new[] { Mensajes.Diccionario["txtBorrarEdifSeccionamiento"] }, Programa.Pulsar(Definicion, "btnEliminarNecesidad_Click"));
             Assert.Contains(Materiales(), f => f.ID_MATERIAL == 204);
         }
 
@@ -217,7 +183,7 @@ namespace Enterprise.Tests
         {
             NuevoYConstruir(JuegoE);
             Seleccionar(101);
-            Pulsar<DefinicionMaterial>("btnDefinicionMaterialPresupuesto_Click", d =>
+            Programa.Pulsar<DefinicionMaterial>(Definicion, "btnDefinicionMaterialPresupuesto_Click", d =>
             {
                 Controles(d).OfType<ComboBox>().Single(c => c.Items.Contains("Motorizado")).SelectedItem = "Motorizado";
                 Controles(d).OfType<Button>().Single(b => b.Text == "Aceptar").PerformClick();

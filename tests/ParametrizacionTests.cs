@@ -10,13 +10,12 @@ using Drarevel;
 using Drarevel.Controles;
 using NorveVia;
 using Xunit;
-using Timer = System.Windows.Forms.Timer;
 
 namespace Enterprise.Tests
 {
     /// <summary>
     /// La pantalla de parámetros de un proyecto nuevo con el catálogo de Database/03 (las reglas de la
-    /// entidad 12 sobre 18, 22 y 60, el rango de 22; /work/notes/catalogue-notes.md), por sus manejadores.
+    /// entidad 12 sobre 18, 22 y 60 y el rango de 22), por sus manejadores.
     /// </summary>
     [Collection("BaseDatos")]
     public class ParametrizacionTests
@@ -48,34 +47,12 @@ namespace Enterprise.Tests
             }
         }
 
-        /// <summary>
-        /// Ejecuta la acción aceptando cada ventana modal del programa; devuelve sus textos.
-        /// </summary>
-        static List<string> Responder(Action accion)
-        {
-            var textos = new List<string>();
-            using (var timer = new Timer { Interval = 50 })
-            {
-                timer.Tick += (s, e) =>
-                {
-                    foreach (Ventana ventana in Application.OpenForms.OfType<Ventana>().ToList())
-                    {
-                        textos.Add(ventana.Controls.OfType<Label>().First().Text);
-                        ventana.DialogResult = DialogResult.OK;
-                    }
-                };
-                timer.Start();
-                accion();
-            }
-            return textos;
-        }
-
         /// <summary>Cierra lo abierto y pulsa Nuevo, como en la ventana; la pantalla se carga al mostrarse.</summary>
         static ParametrizacionProyecto Nuevo()
         {
             Programa.Ventana.Show();
             DefinicionProyecto definicion = Programa.Definicion;
-            Responder(() => Invocar(definicion, "btnCerrar_Click", definicion, EventArgs.Empty));
+            Programa.Pulsar(definicion, "btnCerrar_Click");
             definicion.btnNuevo_Click(definicion, EventArgs.Empty);
             Application.DoEvents();
             Esperar(definicion.ParametrizacionProyecto);
@@ -102,7 +79,7 @@ namespace Enterprise.Tests
         {
             DataGridViewCell celda = Fila(pantalla, idEntidad).Cells["Opciones"];
             pantalla.GetGridData().CurrentCell = celda;
-            Responder(() => celda.Value = valor);
+            Programa.Pulsar(() => celda.Value = valor);
             Esperar(pantalla);
         }
 
@@ -116,7 +93,7 @@ namespace Enterprise.Tests
             DataGridViewRow fila = Fila(pantalla, idEntidad);
             grid.CurrentCell = fila.Cells["Opciones"];
             var combo = (ComboBox)grid.EditingControl;
-            List<string> avisos = Responder(() => combo.SelectedIndex = combo.Items.Cast<object>().Select(combo.GetItemText).ToList().IndexOf(texto));
+            List<string> avisos = Programa.Pulsar(() => combo.SelectedIndex = combo.Items.Cast<object>().Select(combo.GetItemText).ToList().IndexOf(texto));
             Esperar(pantalla);
             grid.CurrentCell = grid.Rows[fila.Index + 1].Cells["Opciones"];
             Esperar(pantalla);
@@ -129,7 +106,7 @@ namespace Enterprise.Tests
             Invocar(pantalla, "comboBox_KeyPress", new ComboBox(), new KeyPressEventArgs(texto[0]));
             var e = (DataGridViewCellValidatingEventArgs)Activator.CreateInstance(typeof(DataGridViewCellValidatingEventArgs), Privado, null,
                 new object[] { celda.ColumnIndex, celda.RowIndex, texto }, null);
-            avisos.AddRange(Responder(() => Invocar(pantalla, "parametrosDataGrid_CellValidating", pantalla.GetGridData(), e)));
+            avisos.AddRange(Programa.Pulsar(pantalla, "parametrosDataGrid_CellValidating", pantalla.GetGridData(), e));
             return e;
         }
 
@@ -231,13 +208,13 @@ namespace Enterprise.Tests
         public void ExportarRtf_EscribeCadaParametroConSuValor()
         {
             ParametrizacionProyecto pantalla = Nuevo();
-            Assert.Equal(new[] { "Indique el título del proyecto." }, Responder(() => Invocar(pantalla, "btnExportToRTF_Click", null, EventArgs.Empty)));
+            Assert.Equal(new[] { "Indique el título del proyecto." }, Programa.Pulsar(pantalla, "btnExportToRTF_Click"));
             ((TextBox)Campo(Programa.Definicion, "txtTituloProyecto")).Text = "Parámetros RTF";
             string fichero = Path.Combine(Global.folderMyDocuments, "Parámetros RTF.rtf");
             File.Delete(fichero);
 
             // Sin visor para Process.Start el programa avisa y sigue.
-            Responder(() => Invocar(pantalla, "btnExportToRTF_Click", null, EventArgs.Empty));
+            Programa.Pulsar(pantalla, "btnExportToRTF_Click");
 
             string rtf = File.ReadAllText(fichero);
             Assert.Contains(@"Proyecto Par\u225?metros RTF", rtf);

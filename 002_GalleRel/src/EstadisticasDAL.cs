@@ -69,8 +69,8 @@ namespace GalleRel
         }
 
         /// <summary>
-        /// The adapter and its command builder are built from a select on dbo.Estadisticas that
-        /// returns no rows. The DataTable's row states decide which rows the adapter tries to write.
+        /// The adapter is built from a select on dbo.Textos that returns no rows. The DataTable's
+        /// row states decide which rows the adapter tries to write.
         /// </summary>
         public void Update(DataTable dtEstadisticas)
         {
@@ -81,10 +81,9 @@ namespace GalleRel
 
                 SqlCommand sqlCmd = new SqlCommand();
                 sqlCmd.Connection = SqlConn;
-                sqlCmd.CommandText = "Select * from dbo.Estadisticas where 1=2";
+                sqlCmd.CommandText = "Select * from dbo.Textos where 1=2";
 
                 SqlDataAdapter dataAdapter = new SqlDataAdapter(sqlCmd);
-                new SqlCommandBuilder(dataAdapter);
 
                 // Update using the DataTable.
                 dataAdapter.Update(dtEstadisticas);

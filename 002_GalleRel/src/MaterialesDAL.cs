@@ -105,8 +105,6 @@ namespace GalleRel
 
                 OpenSqlConnection();
 
-                // The reader is not closed here, so the connection stays busy with it until
-                // BaseDAL or a later call releases it.
                 SqlDataReader dataReader = cmd.ExecuteReader();
                 // Rows sorted by chapter order and then line order keep the output in display
                 // order. The grouping in the converter looks items up by ID, so it does not depend

@@ -688,7 +688,7 @@ namespace Drarevel
 
         /// <summary>
         /// Parameters must be complete before saving. When the budget view was never opened, the
-        /// saved factor is 1 and the contingencies are 0. Otherwise both are read from its text
+        /// loaded factor and contingencies are saved. Otherwise both are read from its text
         /// boxes with the current culture, and non-numeric text throws.
         /// </summary>
         private void btnGuardar_Click(object sender, EventArgs e)

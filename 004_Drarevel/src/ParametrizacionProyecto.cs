@@ -760,7 +760,7 @@ namespace Drarevel
                     rowIndex = parametrosDataGrid.Rows.Add((object)seccion.ID, 0, 0, ((Enums.TipoElementoEnum)Enums.TipoElementoEnum.LabelSeccion).ToString() + "_Label__SeccionID_" + seccion.ID, Enums.TipoEntidadEnum.Constante, seccion.Nombre.ToUpper(), string.Empty, 0);
                     parametrosDataGrid.Rows[rowIndex].DefaultCellStyle = new DataGridViewCellStyle
                     {
-                        Font = new Font("Titillium Web", 9.25f, System.Drawing.FontStyle.Bold),
+                        Font = new Font("Titillium Web", 9.25f, FontStyle.Bold),
                         ForeColor = Color.White,
                         BackColor = Color.FromArgb(0, 51, 204)
                     };
@@ -799,7 +799,7 @@ namespace Drarevel
                     parametrosDataGrid.Rows[rowIndex].Visible = grupo.Visible;
                     parametrosDataGrid.Rows[rowIndex].DefaultCellStyle = new DataGridViewCellStyle
                     {
-                        Font = new Font("Titillium Web", 9.25f, System.Drawing.FontStyle.Bold),
+                        Font = new Font("Titillium Web", 9.25f, FontStyle.Bold),
                         ForeColor = Color.White,
                         BackColor = Color.DarkGray
                     };

@@ -25,11 +25,6 @@ namespace Drarevel
             System.Threading.SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
-            Application.ThreadException += (s, e) =>
-            {
-                Log.Escribir(e.Exception.ToString());
-                new VentanaFallo(e.Exception.Message).ShowDialog();
-            };
             PantallaCargando.MostrarPantallaCargando();
             Form principal;
             try

@@ -36,7 +36,7 @@ namespace Elistia.DotNetRtfWriter
         public RtfColor(System.Drawing.Color color) : this(color.R, color.G, color.B) { }
     }
 
-    public class FontStyle
+    public class RtfFontStyle
     {
         static readonly string[] Words = { @"\b", @"\ul" };
         readonly List<FontStyleFlag> flags = new List<FontStyleFlag>();
@@ -49,7 +49,7 @@ namespace Elistia.DotNetRtfWriter
         public FontDescriptor Font { get; set; }
         public FontDescriptor AnsiFont { get; set; }
         public float FontSize { get; set; }
-        public FontStyle FontStyle { get; } = new FontStyle();
+        public RtfFontStyle FontStyle { get; } = new RtfFontStyle();
 
         internal string Render()
         {

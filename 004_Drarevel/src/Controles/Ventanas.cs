@@ -141,7 +141,7 @@ namespace Drarevel.Controles
                     "2. Escriba el título y elija los valores de los parámetros en la pantalla de Definición.",
                     "3. Construir calcula las necesidades, los materiales y el presupuesto.",
                     "4. Esquema y Presupuesto muestran el resultado: en ellos se añaden, sustituyen, definen o borran materiales.",
-                    "5. Desde el presupuesto se genera la hoja de cálculo, el fichero bc3 de Presto y los planos CAD (dxf).",
+                    "5. Desde el presupuesto se genera la hoja de cálculo y el fichero bc3 de Presto; desde el esquema, los planos CAD (dxf).",
                     "6. Memoria genera los documentos del proyecto (memoria, cálculos, pliego, presupuesto, planos y estudio de seguridad).",
                     "7. Guardar escribe el proyecto en su carpeta; Cerrar lo cierra y Salir termina la aplicación."
                 })

@@ -37,8 +37,8 @@ namespace Drarevel.Controles.Esquema
         #endregion
 
         #region Variables_Miembro
-        private const int idNecesidadEdificioSuperior = 46;
-        private const int idNecesidadEdificioInferior = 49;
+        private const int idNecesidadEdificioSuperior = TorsaLia.Constantes.IDNecesidadEdificioSeccionamiento;
+        private const int idNecesidadEdificioInferior = TorsaLia.Constantes.IDNecesidadEdificioTransformacion;
 
         /// <summary>
         /// Ordenada por NecesidadPadre y Orden; el orden de una fila de edificio es el de esta lista,
