@@ -131,11 +131,11 @@ namespace Enterprise.Tests
             Assert.Equal(53537m, presupuesto._cUIData.TotalPresupuesto);
             Assert.Equal(53537m.ToString("N2"), total.Text);
 
-            // Fuera de (0, 2]: se avisa, los importes no cambian y la caja muestra el ajuste vigente.
+            // Fuera de (0, 2]: se avisa y vuelve el ajuste inicial, en la caja y en los importes.
             List<string> avisos = Programa.Pulsar(() => escribir(presupuesto.txtAjuste, "3"));
             Assert.Equal(new[] { Mensajes.Diccionario["txtAjuste"] }, avisos);
-            Assert.Equal(53537m, presupuesto._cUIData.TotalPresupuesto);
-            Assert.Equal(presupuesto._cUIData.AjustePrecio.ToString("N"), presupuesto.txtAjuste.Text);
+            Assert.Equal(48670m, presupuesto._cUIData.TotalPresupuesto);
+            Assert.Equal(1m.ToString("N"), presupuesto.txtAjuste.Text);
 
             escribir(presupuesto.txtAjuste, "1");
             escribir(presupuesto.txtImprevistos, "5");

@@ -319,10 +319,13 @@ namespace Drarevel.Controles.Presupuesto
 
             decimal.TryParse(string.Format(pstrValor, "N"), out decValor);
 
-            // Only the success branch reprices the lines and refreshes the contingency.
+            // Both branches reprice the lines and refresh the contingency: a refused factor goes back to the
+            // initial one, so the box, the amounts and what Guardar saves agree.
             if (decValor <= 0 || decValor > 2)
             {
                 _cUIData.AjustePrecio = _constAjustePrecioInicial;
+                AjustarPreciosPresupuesto();
+                txtImprevistos_LostFocus(txtImprevistos, null);
                 var TextoAMostrar = Mensajes.Diccionario["txtAjuste"];
 
                 VentanaFallo objVentanaFallo = new VentanaFallo(TextoAMostrar);
