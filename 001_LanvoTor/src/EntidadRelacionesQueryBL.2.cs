@@ -249,7 +249,7 @@ namespace LanvoTor
                                         DataTable dTable2 = reglasBL.SelectReglasResultadosByIDRegla(Convert.ToInt32(drRegla["ID"]));
 
                                         drResultados = dTable2.Select("Activo=1");
-                                         if (dTable2.Rows.Count > 0)
+                                         if (drResultados.Length > 0)
                                         {
                                             reglaCumplen2 += drResultados[0]["ID_ValorResultado"] + ",";
                                         }
@@ -264,7 +264,7 @@ namespace LanvoTor
                                         drResultados = dTable2.Select("Activo=1");
                                         
 
-                                        if (dTable2.Rows.Count > 0)
+                                        if (drResultados.Length > 0)
                                         {
                                             reglaCumplen2 += "@Material" + drResultados[0]["ID_ValorResultado"] + "@elemento,";
                                         }
@@ -274,7 +274,7 @@ namespace LanvoTor
                                         DataTable dTable2 = reglasBL.SelectReglasResultadosByIDRegla(Convert.ToInt32(drRegla["ID"]));
                                         drResultados = dTable2.Select("Activo=1");
 
-                                        if (dTable2.Rows.Count > 0)
+                                        if (drResultados.Length > 0)
                                         {
                                             id = Convert.ToInt16(drResultados[0]["ID_ValorResultado"].ToString());
                                             reglaCumplen2 += elementoBL.obtenerCaractElemento(id) + ",";
@@ -724,7 +724,7 @@ namespace LanvoTor
                                 select = " and (Elementos.ID_Material=" + id_entidad_objetivo + " and ID_Elemento in (" + select + "))";
                                 break;
                             case (int)TIE_TipoRelacion.ReglaResultado://Elementos reglas
-                                select = " and (Id_Regla=" + select + ")";
+                                select = " and (Id_Regla in (" + select + "))";
                                 break;
                             case (int)TIE_TipoRelacion.ReglaTexto://Texto estructura
                                 select = " and (Id_Texto in (" + select + "))";
@@ -795,6 +795,7 @@ namespace LanvoTor
             }
             catch (Exception)
             {
+                throw;
             }
             return query_resultado;
 
@@ -846,14 +847,14 @@ namespace LanvoTor
             int posicion = 0;
 
             //Obtenemos las entidades a negar y tambien le modificamos su query asignado
-            while ((posicionEntidad = queryEntidades.IndexOf("Entity", StringComparison.InvariantCultureIgnoreCase)) > 0)
+            while ((posicionEntidad = queryEntidades.IndexOf("Entity", StringComparison.InvariantCultureIgnoreCase)) >= 0)
             {
                 idEntidad = queryEntidades.Substring(posicionEntidad + 6, queryEntidades.IndexOf(".", posicionEntidad + 6) - (posicionEntidad + 6));
-                posicionFin = queryEntidades.LastIndexOf(" or ", posicionEntidad - 1, StringComparison.InvariantCultureIgnoreCase);
+                posicionFin = posicionEntidad > 0 ? queryEntidades.LastIndexOf(" or ", posicionEntidad - 1, StringComparison.InvariantCultureIgnoreCase) : -1;
 
                 if (posicionFin == -1)
                 {
-                    posicionFin = queryEntidades.LastIndexOf("WHERE", posicionEntidad - 1, StringComparison.InvariantCultureIgnoreCase);
+                    posicionFin = posicionEntidad > 0 ? queryEntidades.LastIndexOf("WHERE", posicionEntidad - 1, StringComparison.InvariantCultureIgnoreCase) : -1;
                     if (posicionFin != -1)
                         posicionFin += 5;
                     else
@@ -866,12 +867,12 @@ namespace LanvoTor
 
                     if (posicion != -1)
                     {
-                        if (posicionFin == 0)
+                        if (!queryEntidades.Substring(posicionFin).StartsWith(" or ", StringComparison.InvariantCultureIgnoreCase))
                             posicion += 4;
 
                         queryEntidades = queryEntidades.Remove(posicionFin, posicion - posicionFin);
 
-                        if (entidadesANegar.IndexOf(idEntidad) == -1)
+                        if (entidadesANegar.IndexOf("(" + idEntidad + ")") == -1)
                             entidadesANegar = entidadesANegar + "(" + idEntidad + "),";
                     }
                     else
