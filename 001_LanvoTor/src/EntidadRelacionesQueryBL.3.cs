@@ -68,11 +68,10 @@ namespace LanvoTor
                     desW = 0;
                     indWHere = 0;
                     string error = "";
-                    // The loop stops only when "Entity" is absent or sits at index 0; a
-                    // placeholder at the very start is never removed. Any placeholder still
+                    // The loop stops only when "Entity" is absent. Any placeholder still
                     // present here has no preferred value, so the whole OR term that holds it is
                     // cut out of the query.
-                    while ((indW = whereQuery.IndexOf("Entity", StringComparison.InvariantCultureIgnoreCase)) > 0)
+                    while ((indW = whereQuery.IndexOf("Entity", StringComparison.InvariantCultureIgnoreCase)) >= 0)
                     {
                         // The entity id is the text between "Entity" and the next dot, e.g.
                         // "Entity12.Valor" gives "12". A placeholder with no dot after it makes
@@ -82,10 +81,10 @@ namespace LanvoTor
                         // The term to remove starts at the nearest " or " before the placeholder;
                         // if there is none, it starts just after a preceding WHERE keyword, or at
                         // 0 when that is absent too.
-                        desW = whereQuery.LastIndexOf(" or ", indW - 1, StringComparison.InvariantCultureIgnoreCase);
+                        desW = indW > 0 ? whereQuery.LastIndexOf(" or ", indW - 1, StringComparison.InvariantCultureIgnoreCase) : -1;
                         if (desW == -1)
                         {
-                            desW = whereQuery.LastIndexOf("WHERE", indW - 1, StringComparison.InvariantCultureIgnoreCase);
+                            desW = indW > 0 ? whereQuery.LastIndexOf("WHERE", indW - 1, StringComparison.InvariantCultureIgnoreCase) : -1;
                             if (desW != -1)
                                 desW = desW + 5;
                             else
@@ -104,11 +103,11 @@ namespace LanvoTor
                             indWHere = whereQuery.IndexOf(" or ", indW + 6, StringComparison.InvariantCultureIgnoreCase);
                             if (indWHere != -1)
                             {
-                                // When the cut starts at 0 the following " or " is removed with
-                                // the term, e.g. "Entity5.Valor>1 or A=2" becomes "A=2". Otherwise
-                                // the cut keeps the following " or " and drops the one before the
-                                // term.
-                                if (desW == 0)
+                                // When the cut does not start at an " or " (at 0 or after WHERE)
+                                // the following " or " is removed with the term, e.g.
+                                // "Entity5.Valor>1 or A=2" becomes "A=2". Otherwise the cut keeps
+                                // the following " or " and drops the one before the term.
+                                if (!whereQuery.Substring(desW).StartsWith(" or ", StringComparison.InvariantCultureIgnoreCase))
                                     indWHere = indWHere + 4;
                                 whereQuery = whereQuery.Remove(desW, indWHere - desW);
                             }
@@ -240,9 +239,11 @@ namespace LanvoTor
             SustituirFuncionPorValor(ref whereQuery);
             //query Final
             leftJoinQuery = reglasIDConcat.ToString();
-            // This assumes at least one relation row had "reglasID". If none did, the string is
-            // empty and Substring throws.
-            leftJoinQuery= leftJoinQuery.Substring(0, leftJoinQuery.Length - 4);
+            // If no relation row had "reglasID", the join matches no rule results.
+            if (leftJoinQuery.Length >= 4)
+                leftJoinQuery= leftJoinQuery.Substring(0, leftJoinQuery.Length - 4);
+            else
+                leftJoinQuery = "1=0";
 
             leftJoinQuery = "left join Reglas_Resultados r on " + leftJoinQuery;
             // isnull prefers the value's own image over the rule result's image.
