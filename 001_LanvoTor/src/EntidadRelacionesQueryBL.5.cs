@@ -98,8 +98,8 @@ namespace LanvoTor
                     SustituirFuncionPorValor(ref sqlHijosCubiertos);
 
                     // The rule text is placed straight after "and" in the final SQL, so it has to
-                    // form a complete boolean expression. A rule that SaltaMateriales has emptied
-                    // leaves "and order by", which is invalid SQL.
+                    // form a complete boolean expression. A rule whose terms SaltaMateriales has
+                    // all cut becomes 0=1.
                     sqlHijosCubiertos = "Select ID_Material from MaterialesNecesidades mn where mn.id_necesidad = "
                         + itemNecesidadDL.IdNecesidad + " and "
                         + sqlHijosCubiertos
@@ -149,18 +149,17 @@ namespace LanvoTor
                 bool salta = false;
 
                 int iPosMaterial = sSQL.IndexOf("@Material");
-                // The test is > 0, not >= 0, so a "@Material" token at position 0 is never
-                // handled. If the string still contains one, the outer do/while keeps looping
-                // because the exit condition uses Contains.
-                if (iPosMaterial > 0)
+                // A "@Material" token at any position, including 0, is handled. The outer
+                // do/while repeats while the string still contains one, because the exit
+                // condition uses Contains.
+                if (iPosMaterial >= 0)
                 {
                     int iPosMaterialFin = sSQL.IndexOf("@", iPosMaterial + 1);
                     if (iPosMaterialFin > 0)
                     {
                         // The text between "@Material" and the next "@" is parsed as the material
-                        // id. Convert.ToInt16 throws if it is not numeric or falls outside the
-                        // Int16 range, so ids above 32767 cannot be used here.
-                        idMaterial = Convert.ToInt16(sSQL.Substring(iPosMaterial + "@Material".Length, iPosMaterialFin - (iPosMaterial + "@Material".Length)));
+                        // id. Convert.ToInt32 throws if it is not numeric.
+                        idMaterial = Convert.ToInt32(sSQL.Substring(iPosMaterial + "@Material".Length, iPosMaterialFin - (iPosMaterial + "@Material".Length)));
 
                         MaterialDL materialDL = pLstMaterialesCargada.Where(item => item.ID_Material == idMaterial).FirstOrDefault();
                         if (materialDL != null)
@@ -220,8 +219,8 @@ namespace LanvoTor
                             // "@Material<id>@elemento" marker. The cut runs from the previous " or
                             // " up to the next one. When there is no previous " or ", everything
                             // up to and including the first " or " is dropped instead. When there
-                            // is no " or " at all, the rule becomes empty.
-                            int iPosEnElAnd = sSQL.LastIndexOf(" or ", iPosMaterialElemento - 1, StringComparison.InvariantCultureIgnoreCase);
+                            // is no " or " at all, the rule becomes 0=1.
+                            int iPosEnElAnd = iPosMaterialElemento > 0 ? sSQL.LastIndexOf(" or ", iPosMaterialElemento - 1, StringComparison.InvariantCultureIgnoreCase) : -1;
                             if (iPosEnElAnd != -1)
                             {
                                 int iPosElAndSiguiente = sSQL.IndexOf(" or ", iPosMaterialElemento, StringComparison.InvariantCultureIgnoreCase);
@@ -245,7 +244,7 @@ namespace LanvoTor
                                 else
                                 {
                                     //Es el único AND
-                                    sSQL = "";
+                                    sSQL = "0=1";
                                 }
                             }
 
@@ -270,7 +269,7 @@ namespace LanvoTor
         /// <summary>
         /// This method rewrites the first "Material.ID_Valor [not] in (...)" condition in pSql as
         /// the constant "1=1" or "0=1". For example, "Material.ID_Valor in (4,7)" becomes 1=1 when
-        /// a material in pLstMateriales has ID_Material 4 or 7. With a null or empty list, the
+        /// a material in pLstMateriales has ID_Material 4 or 7. With a null list, the
         /// result is always 0=1, even for "not in".
         /// </summary>
         private string Material_ID_Valor(string pSql, List<MaterialDL> pLstMateriales)
@@ -294,7 +293,7 @@ namespace LanvoTor
             bool ejecutar = false;
             string sSQL;
 
-            if (pLstMateriales != null && pLstMateriales.Count > 0)
+            if (pLstMateriales != null)
             {
                 string values = pSql.Substring(iPosMaterialPri + 1, iPosMaterialSec - iPosMaterialPri - 1);
 
