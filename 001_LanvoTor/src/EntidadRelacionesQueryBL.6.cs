@@ -380,8 +380,8 @@ namespace LanvoTor
                 pl.PuntoInsercion = null;
                 List<PlanoDL> lstPl = new List<PlanoDL>();
                 lstPl.Add(pl);
-                // The list is assigned to the first material in the list with this ID_Material.
-                pLstMateriales.Where(m => m.ID_Material == itemMaterialDL.ID_Material).First().PlanosDL = lstPl;
+                // The list is assigned to the material being processed.
+                itemMaterialDL.PlanosDL = lstPl;
 
                 errores.Append("; Plano = " + pl.Nombre
                    + Environment.NewLine);
