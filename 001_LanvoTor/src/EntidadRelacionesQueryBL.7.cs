@@ -62,9 +62,8 @@ namespace LanvoTor
                 }
                 whereQuery = buffer.ToString() + whereQuery;
 
-                // This reads element 0 of LstMaterialNecesidadDL, so the material must have at
-                // least one need by this point or the line throws.
-                whereQuery = whereQuery.Replace("pNecesidad", pMaterial.LstMaterialNecesidadDL[0].IdNecesidad.ToString());
+                // The need id passed by the caller replaces the pNecesidad placeholder.
+                whereQuery = whereQuery.Replace("pNecesidad", pNecesidad.ToString());
                 // MaterialNeces placeholders must be resolved before Quitar_MaterialNeces runs,
                 // otherwise every one of those clauses would be dropped as an error.
                 whereQuery = Sustituir_MaterialNeces(whereQuery, pLstMaterialPresupuesto);
@@ -96,8 +95,16 @@ namespace LanvoTor
                 buffer.Clear();
                 while (pos != -1)
                 {
-                    buffer.Append(whereQuery.Substring(0, pos));
-                    whereQuery = Necesidades_ID_Valor(whereQuery.Substring(pos), lstNecesidades);
+                    if (pos >= "Materiales".Length && whereQuery.Substring(pos - "Materiales".Length, "Materiales".Length).Equals("Materiales", StringComparison.InvariantCultureIgnoreCase))
+                    {
+                        buffer.Append(whereQuery.Substring(0, pos + "Necesidades.ID_Valor".Length));
+                        whereQuery = whereQuery.Substring(pos + "Necesidades.ID_Valor".Length);
+                    }
+                    else
+                    {
+                        buffer.Append(whereQuery.Substring(0, pos));
+                        whereQuery = Necesidades_ID_Valor(whereQuery.Substring(pos), lstNecesidades);
+                    }
                     pos = whereQuery.IndexOf("Necesidades.ID_Valor", StringComparison.InvariantCultureIgnoreCase);
                 }
                 whereQuery = buffer.ToString() + whereQuery;
@@ -256,7 +263,7 @@ namespace LanvoTor
                 {
                     // A " not " within the 20 characters after the dot turns a missing element
                     // into a true condition.
-                    if (sql.IndexOf(" not ", punto + 1, 20) != -1)
+                    if (sql.IndexOf(" not ", punto + 1, Math.Min(20, sql.Length - punto - 1)) != -1)
                     {
                         sql = sql.Remove(pos, fin + 1 - pos).Insert(pos, "1=1");
                     }
@@ -299,14 +306,13 @@ namespace LanvoTor
                 }
                 else
                 {
-                    // The list is wrapped in commas so each ID_Elemento is matched at the start of
-                    // an entry. For example, ",12,7," contains ",7". A prefix such as ",7" would
-                    // also match ",75".
+                    // The list is wrapped in commas so each ID_Elemento is matched as a whole
+                    // entry. For example, ",12,7," contains ",7,", while ",12,75," does not.
                     cadenaElementos = "," + sql.Substring(inicio, fin - inicio) + ",";
                     ValorOk = false;
                     foreach (MaterialDL itemMaterial in lstMaterialAux)
                     {
-                        if (cadenaElementos.IndexOf("," + itemMaterial.LstMaterialCaracteristicaDL.Where(x => x.ID_Caracteristica == idCaractiristicaABuscar).First().Caracteristica.ElementoAsignado.ID_Elemento.ToString()) != -1)
+                        if (cadenaElementos.IndexOf("," + itemMaterial.LstMaterialCaracteristicaDL.Where(x => x.ID_Caracteristica == idCaractiristicaABuscar).First().Caracteristica.ElementoAsignado.ID_Elemento.ToString() + ",") != -1)
                         {
                             ValorOk = true;
                             break;
@@ -314,7 +320,7 @@ namespace LanvoTor
                     }
 
                     // " not " negates the membership result.
-                    if (sql.IndexOf(" not ", punto + 1, 20) != -1)
+                    if (sql.IndexOf(" not ", punto + 1, Math.Min(20, sql.Length - punto - 1)) != -1)
                     {
                         ValorOk = !ValorOk;
                     }
@@ -380,9 +386,8 @@ namespace LanvoTor
                 error = false;
                 pos = strAux.IndexOf("ElementoCaract");
 
-                // A match at index 0 is not processed. Because the loop condition uses Contains,
-                // such a string keeps looping.
-                if (pos > 0)
+                // A match at index 0 is processed like any other.
+                if (pos != -1)
                 {
                     inicio = strAux.IndexOf(".", pos + 1);
                     idCaracteristica = 0;
@@ -392,11 +397,12 @@ namespace LanvoTor
 
                         AuxMaterialCaracteristica = pMaterial.LstMaterialCaracteristicaDL.Where(item => item.Caracteristica.ID_Caracteristica == idCaracteristica).FirstOrDefault();
 
-                        if (AuxMaterialCaracteristica != null)
+                        if (AuxMaterialCaracteristica != null && AuxMaterialCaracteristica.Caracteristica.ElementoAsignado != null)
                         {
                             int idElemento = AuxMaterialCaracteristica.Caracteristica.ElementoAsignado.ID_Elemento;
 
                             strAux = strAux.Replace("ElementoCaract" + idCaracteristica.ToString() + ".ID_Valor", idElemento.ToString());
+                            error = strAux.Contains("ElementoCaract" + idCaracteristica.ToString() + ".");
                         }
                         else
                         {
@@ -410,8 +416,8 @@ namespace LanvoTor
                         do
                         {
                             error2 = false;
-                            pos = strAux.IndexOf("ElementoCaract" + idCaracteristica.ToString() + ".ID_Valor", StringComparison.InvariantCultureIgnoreCase);
-                            int posOr1 = strAux.LastIndexOf(" or ", pos - 1, StringComparison.InvariantCultureIgnoreCase);
+                            pos = strAux.IndexOf("ElementoCaract" + idCaracteristica.ToString() + ".", StringComparison.InvariantCultureIgnoreCase);
+                            int posOr1 = strAux.LastIndexOf(" or ", Math.Max(pos - 1, 0), StringComparison.InvariantCultureIgnoreCase);
                             if (posOr1 != -1)
                             {
                                 int posOr2 = strAux.IndexOf(" or ", pos, StringComparison.InvariantCultureIgnoreCase);
@@ -458,10 +464,10 @@ namespace LanvoTor
 
             strAux = pSql;
 
-            // This guards on LstMaterialNecesidadDL being null but counts
+            // This guards on LstMaterialNecesidadDL or LstMaterialCaracteristicaDL being null and counts
             // LstMaterialCaracteristicaDL. An empty string result tells callers that the rule
             // cannot apply.
-            if (pMaterial.LstMaterialNecesidadDL == null || pMaterial.LstMaterialCaracteristicaDL.Count.Equals(0))
+            if (pMaterial.LstMaterialNecesidadDL == null || pMaterial.LstMaterialCaracteristicaDL == null || pMaterial.LstMaterialCaracteristicaDL.Count.Equals(0))
             {
                 errores.Append(" - ID_Material " + pMaterial.ID_Material + " = ?" + Environment.NewLine);
                 strAux = String.Empty;
@@ -470,6 +476,12 @@ namespace LanvoTor
 
             if (!strAux.Contains("Necesidades.ID_Valor"))
                 return strAux;
+
+            if (pMaterial.LstMaterialNecesidadDL.Count.Equals(0))
+            {
+                errores.Append(" - ID_Material " + pMaterial.ID_Material + " = ?" + Environment.NewLine);
+                return String.Empty;
+            }
 
 
             // Every occurrence is replaced with the first need's IdNecesidad.
@@ -499,14 +511,14 @@ namespace LanvoTor
                     // The token is the text between "Entity" (6 characters) and the next dot. A
                     // term with no dot after it makes Substring throw.
                     token = sql.Substring(pos + 6, sql.IndexOf(".", pos + 6) - (pos + 6));
-                    posEntidad = sql.IndexOf("Entity" + token.ToString() + ".ID_Valor", StringComparison.InvariantCultureIgnoreCase);
+                    posEntidad = sql.IndexOf("Entity" + token.ToString() + ".", StringComparison.InvariantCultureIgnoreCase);
                     if (!lstCadenas.Contains(token))
                     {
                         lstCadenas.Add(token);
                     }
 
                     //buscamos el Or para eliminar desde el OR hasta el siguiente 
-                    posOr1 = sql.LastIndexOf(" or ", posEntidad - 1, StringComparison.InvariantCultureIgnoreCase);
+                    posOr1 = sql.LastIndexOf(" or ", Math.Max(posEntidad - 1, 0), StringComparison.InvariantCultureIgnoreCase);
                     if (posOr1 != -1)
                     {
                         posOr2 = sql.IndexOf(" or ", posEntidad, StringComparison.InvariantCultureIgnoreCase);
@@ -533,8 +545,8 @@ namespace LanvoTor
                     }
                 }
 
-                // "> 0" means a leftover match at index 0 ends the loop without being removed.
-                if (sql.IndexOf("Entity", StringComparison.InvariantCultureIgnoreCase) > 0)
+                // Any leftover match, index 0 included, keeps the loop going.
+                if (sql.IndexOf("Entity", StringComparison.InvariantCultureIgnoreCase) != -1)
                 {
                     existeCadena = true;
                 }
@@ -576,7 +588,7 @@ namespace LanvoTor
                     }
 
                     //buscamos el Or para eliminar desde el OR hasta el siguiente 
-                    posOr1 = sql.LastIndexOf(" or ", posEntidad - 1, StringComparison.InvariantCultureIgnoreCase);
+                    posOr1 = sql.LastIndexOf(" or ", Math.Max(posEntidad - 1, 0), StringComparison.InvariantCultureIgnoreCase);
                     if (posOr1 != -1)
                     {
                         posOr2 = sql.IndexOf(" or ", posEntidad, StringComparison.InvariantCultureIgnoreCase);
@@ -603,7 +615,7 @@ namespace LanvoTor
                     }
                 }
 
-                if (sql.IndexOf("ElementoCaract", StringComparison.InvariantCultureIgnoreCase) > 0)
+                if (sql.IndexOf("ElementoCaract", StringComparison.InvariantCultureIgnoreCase) != -1)
                 {
                     existeCadena = true;
                 }
@@ -646,7 +658,7 @@ namespace LanvoTor
                     }
 
                     //buscamos el Or para eliminar desde el OR hasta el siguiente 
-                    posOr1 = sql.LastIndexOf(" or ", posEntidad - 1, StringComparison.InvariantCultureIgnoreCase);
+                    posOr1 = sql.LastIndexOf(" or ", Math.Max(posEntidad - 1, 0), StringComparison.InvariantCultureIgnoreCase);
                     if (posOr1 != -1)
                     {
                         posOr2 = sql.IndexOf(" or ", posEntidad, StringComparison.InvariantCultureIgnoreCase);
@@ -673,7 +685,7 @@ namespace LanvoTor
                     }
                 }
 
-                if (sql.IndexOf("MaterialNeces", StringComparison.InvariantCultureIgnoreCase) > 0)
+                if (sql.IndexOf("MaterialNeces", StringComparison.InvariantCultureIgnoreCase) != -1)
                 {
                     existeCadena = true;
                 }
@@ -704,7 +716,7 @@ namespace LanvoTor
                 if (posEntidad != -1)
                 {
                     //buscamos el Or para eliminar desde el OR hasta el siguiente 
-                    posOr1 = sql.LastIndexOf(" or ", posEntidad - 1, StringComparison.InvariantCultureIgnoreCase);
+                    posOr1 = sql.LastIndexOf(" or ", Math.Max(posEntidad - 1, 0), StringComparison.InvariantCultureIgnoreCase);
                     if (posOr1 != -1)
                     {
                         posOr2 = sql.IndexOf(" or ", posEntidad, StringComparison.InvariantCultureIgnoreCase);
@@ -731,7 +743,7 @@ namespace LanvoTor
                     }
                 }
 
-                if (sql.IndexOf(pstrLiteralAQuitar, StringComparison.InvariantCultureIgnoreCase) > 0)
+                if (sql.IndexOf(pstrLiteralAQuitar, StringComparison.InvariantCultureIgnoreCase) != -1)
                 {
                     existeCadena = true;
                 }
@@ -751,11 +763,12 @@ namespace LanvoTor
             bool existeCadena = false;
             int pos;
             int idNecesidad;
+            int inicio = 0;
             MaterialDL materialAux;
             do
             {
                 existeCadena = false;
-                pos = sql.IndexOf("MaterialNeces");
+                pos = sql.IndexOf("MaterialNeces", inicio, StringComparison.InvariantCultureIgnoreCase);
 
                 if (pos != -1)
                 {
@@ -773,9 +786,10 @@ namespace LanvoTor
                     {
                         sql = sql.Replace("MaterialNeces" + idNecesidad + ".ID_Valor", "0");
                     }
+                    inicio = pos + 1;
                 }
 
-                if (sql.IndexOf("MaterialNeces", StringComparison.InvariantCultureIgnoreCase) > 0)
+                if (sql.IndexOf("MaterialNeces", inicio, StringComparison.InvariantCultureIgnoreCase) != -1)
                 {
                     existeCadena = true;
                 }
@@ -813,7 +827,7 @@ namespace LanvoTor
                     }
 
                     //buscamos el Or para eliminar desde el OR hasta el siguiente 
-                    posOr1 = sql.LastIndexOf(" or ", posEntidad - 1, StringComparison.InvariantCultureIgnoreCase);
+                    posOr1 = sql.LastIndexOf(" or ", Math.Max(posEntidad - 1, 0), StringComparison.InvariantCultureIgnoreCase);
                     if (posOr1 != -1)
                     {
                         posOr2 = sql.IndexOf(" or ", posEntidad, StringComparison.InvariantCultureIgnoreCase);
@@ -840,7 +854,7 @@ namespace LanvoTor
                     }
                 }
 
-                if (sql.IndexOf("MaterialesNecesidades", StringComparison.InvariantCultureIgnoreCase) > 0)
+                if (sql.IndexOf("MaterialesNecesidades", StringComparison.InvariantCultureIgnoreCase) != -1)
                 {
                     existeCadena = true;
                 }
