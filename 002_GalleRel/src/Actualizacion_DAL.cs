@@ -805,7 +805,7 @@ namespace GalleRel
             catch (Exception)
             {
                 // Errors are returned as -1 instead of thrown, so the caller goes to its else
-                // branch and returns 1 without rolling back.
+                // branch, rolls back and returns 1.
                 return -1;
             }
         }
@@ -836,6 +836,7 @@ namespace GalleRel
                 }
                 else
                 {
+                    transaction.Rollback();
                     resultado = 1;
                 }
 
