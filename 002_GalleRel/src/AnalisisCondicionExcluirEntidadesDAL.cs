@@ -129,7 +129,7 @@ namespace GalleRel
             string cmd_text = "";
             cmd_text += @"UPDATE AnalisisCondicionExcluirEntidades 
                          SET ID_Entidad = @idEntidad, Condicion = @condicion, ModificadoPor = @ModificadoPor
-                         WHERE ID_Condicion = @idCondicion AND ID_Entidad = @idEntidad";
+                         WHERE ID_Condicion = @idCondicion";
 
             SqlCommand SqlComm = new SqlCommand();
             SqlComm.CommandType = CommandType.Text;
