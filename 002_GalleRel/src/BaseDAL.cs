@@ -598,7 +598,7 @@ namespace GalleRel
 
             OpenSqlConnection();
 
-            SqlDataReader reader = SqlComm.ExecuteReader();
+            using (SqlDataReader reader = SqlComm.ExecuteReader())
             {
 
                 for (int i = 0; i < reader.FieldCount; i++)
@@ -781,7 +781,7 @@ namespace GalleRel
                 // arrives as DBNull rather than byte[], so "" is returned.
                 if (ret != null)
                 {
-                    return ASCIIEncoding.ASCII.GetString(ret);
+                    return ASCIIEncoding.ASCII.GetString(ret).TrimEnd('\0');
                 }
 
                 return "";
