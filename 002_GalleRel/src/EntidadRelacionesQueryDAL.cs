@@ -315,7 +315,7 @@ group by ID_Entidad_Objetivo, ID_Tipo_Relacion, ID_Relacion
                 object valErrorTierras = ExecuteScalar(objCmd);
                 // A NULL Error counts as no error. The column must be bit, because any other type
                 // makes the cast throw.
-                if (valErrorTierras != DBNull.Value)
+                if (valErrorTierras != null && valErrorTierras != DBNull.Value)
                     return (bool) valErrorTierras;
                 else
                     return false;
