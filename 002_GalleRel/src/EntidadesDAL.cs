@@ -1042,8 +1042,8 @@ order by Id_GrupoEntidad, OrdenEntidad ";
                 int iResul = 0;
 
                 // This counts rows in Entidades with the given id, so the result is 0 or 1. It
-                // says whether the entity exists, not whether it has a preferred value.
-                string strQuery = @"SELECT count(*) From Entidades where ID_Entidad = @idEntidad";
+                // says whether the entity exists and has a preferred value.
+                string strQuery = @"SELECT count(*) From Entidades where ID_Entidad = @idEntidad and ID_ValorPreferente is not null";
 
                 SqlCommand sqlDbommand = new SqlCommand();
                 sqlDbommand.CommandType = CommandType.Text;
