@@ -124,7 +124,7 @@ namespace GalleRel
                     objEsquemaDL.ID_Material = dr.GetInt32(1);
 
                     if (dr["Esquema"] != DBNull.Value) objEsquemaDL.Esquema = dr.GetString(2);
-                    objEsquemaDL.ModificadoPor = dr.GetString(3);
+                    if (!dr.IsDBNull(3)) objEsquemaDL.ModificadoPor = dr.GetString(3);
 
                     objEsquemaDL.Estado = 1;
                 }
@@ -194,7 +194,7 @@ namespace GalleRel
                         EsquemaDL objEsquemaDL = new EsquemaDL();
                         objEsquemaDL.ID = dr.GetInt32(0);
                         objEsquemaDL.ID_Material = dr.GetInt32(1);
-                        if (!string.IsNullOrEmpty(dr.GetString(2))) objEsquemaDL.Esquema = dr.GetString(2);
+                        if (!dr.IsDBNull(2) && !string.IsNullOrEmpty(dr.GetString(2))) objEsquemaDL.Esquema = dr.GetString(2);
                         objEsquemaDL.Estado = 1;
                         EsquemasList.Add(objEsquemaDL);
                     }
