@@ -69,7 +69,7 @@ namespace GalleRel
         }
 
         /// <summary>
-        /// The adapter is built from a select on dbo.Textos that returns no rows. The DataTable's
+        /// The adapter is built from a select on Estadisticas that returns no rows. The DataTable's
         /// row states decide which rows the adapter tries to write.
         /// </summary>
         public void Update(DataTable dtEstadisticas)
@@ -81,9 +81,24 @@ namespace GalleRel
 
                 SqlCommand sqlCmd = new SqlCommand();
                 sqlCmd.Connection = SqlConn;
-                sqlCmd.CommandText = "Select * from dbo.Textos where 1=2";
+                sqlCmd.CommandText = "Select * from Estadisticas where 1=2";
 
                 SqlDataAdapter dataAdapter = new SqlDataAdapter(sqlCmd);
+
+                dataAdapter.InsertCommand = new SqlCommand("Insert Into Estadisticas " +
+                          "(id_cliente, fecha, cantidad_proyectos) " +
+                          "Values " +
+                          "(@id_cliente, @fecha, @cantidad_proyectos) ", SqlConn);
+                dataAdapter.InsertCommand.Parameters.Add("@id_cliente", SqlDbType.UniqueIdentifier, 0, "id_cliente");
+                dataAdapter.InsertCommand.Parameters.Add("@fecha", SqlDbType.DateTime, 0, "fecha");
+                dataAdapter.InsertCommand.Parameters.Add("@cantidad_proyectos", SqlDbType.Int, 0, "cantidad_proyectos");
+
+                dataAdapter.UpdateCommand = new SqlCommand("Update Estadisticas set " +
+                           "cantidad_proyectos = @cantidad_proyectos " +
+                           "WHERE id_cliente = @id_cliente and fecha = @fecha", SqlConn);
+                dataAdapter.UpdateCommand.Parameters.Add("@id_cliente", SqlDbType.UniqueIdentifier, 0, "id_cliente");
+                dataAdapter.UpdateCommand.Parameters.Add("@fecha", SqlDbType.DateTime, 0, "fecha");
+                dataAdapter.UpdateCommand.Parameters.Add("@cantidad_proyectos", SqlDbType.Int, 0, "cantidad_proyectos");
 
                 // Update using the DataTable.
                 dataAdapter.Update(dtEstadisticas);
