@@ -379,7 +379,8 @@ namespace GalleRel
             try
             {
 
-                intOrdenMaximo = Convert.ToInt32(this.ExecuteScalar(sqlcomm));
+                object objOrdenMaximo = this.ExecuteScalar(sqlcomm);
+                intOrdenMaximo = Convert.IsDBNull(objOrdenMaximo) ? 0 : Convert.ToInt32(objOrdenMaximo);
 
                 return intOrdenMaximo;
             }
