@@ -22,7 +22,7 @@ namespace GalleRel
         /// </summary>
         public DataTable ObtenerHistorico(DateTime fechaDesde, DateTime fechaHasta)
         {
-            string strSQL = "SELECT * FROM LogHistoricoCambios WHERE Fecha >= @fechaDesde AND Fecha <= @fechaHasta ORDER BY Fecha DESC";
+            string strSQL = "SELECT * FROM LogHistoricoCambios WHERE Fecha >= @fechaDesde AND Fecha < @fechaHasta ORDER BY Fecha DESC";
 
             SqlCommand sqlcomm = new SqlCommand();
             sqlcomm.CommandType = CommandType.Text;
@@ -32,12 +32,9 @@ namespace GalleRel
             {
                 sqlcomm.Parameters.Add("@fechaDesde", SqlDbType.DateTime).Value = fechaDesde;
 
-                // Subtracting 1 hour and then adding 23 hours moves the upper bound 22 hours
-                // later. For example, a fechaHasta at 00:00 becomes 22:00 of that same day.
-                // Entries after 22:00 on that day are not included.
-                TimeSpan ts = new TimeSpan(0, 1, 00, 00);
-                fechaHasta = fechaHasta.Subtract(ts);
-                sqlcomm.Parameters.Add("@fechaHasta", SqlDbType.DateTime).Value = fechaHasta.AddHours(23);
+                // The exclusive upper bound is one day after fechaHasta. For example, a fechaHasta
+                // at 00:00 includes every entry of that whole day.
+                sqlcomm.Parameters.Add("@fechaHasta", SqlDbType.DateTime).Value = fechaHasta.AddDays(1);
 
                 DataTable dt = this.GetDataTable(sqlcomm);
 
@@ -77,7 +74,7 @@ namespace GalleRel
         /// </summary>
         public DataTable ObtenerHistoricoFecha(string tabla, DateTime fechaDesde, DateTime fechaHasta)
         {
-            string strSQL = "SELECT * FROM LogHistoricoCambios WHERE Fecha >= @fechaDesde AND Fecha <= @fechaHasta AND Tabla = @tabla ORDER BY Fecha DESC";
+            string strSQL = "SELECT * FROM LogHistoricoCambios WHERE Fecha >= @fechaDesde AND Fecha < @fechaHasta AND Tabla = @tabla ORDER BY Fecha DESC";
 
             SqlCommand sqlcomm = new SqlCommand();
             sqlcomm.CommandType = CommandType.Text;
@@ -90,10 +87,8 @@ namespace GalleRel
                 // Unlike ObtenerHistorico, the lower bound here is cut to midnight of fechaDesde.
                 sqlcomm.Parameters.Add("@fechaDesde", SqlDbType.DateTime).Value = fechaDesde.Date;
 
-                TimeSpan ts = new TimeSpan(0, 1, 00, 00);
-                // As in ObtenerHistorico, a fechaHasta at 00:00 becomes 22:00 of the same day.
-                fechaHasta = fechaHasta.Subtract(ts);
-                sqlcomm.Parameters.Add("@fechaHasta", SqlDbType.DateTime).Value = fechaHasta.AddHours(23);
+                // As in ObtenerHistorico, a fechaHasta at 00:00 includes that whole day.
+                sqlcomm.Parameters.Add("@fechaHasta", SqlDbType.DateTime).Value = fechaHasta.AddDays(1);
 
                 DataTable dt = this.GetDataTable(sqlcomm);
 
@@ -125,10 +120,8 @@ namespace GalleRel
                 sqlcomm.Parameters.Add("@tabla", SqlDbType.VarChar).Value = objHistoricoDL.Tabla;
                 sqlcomm.Parameters.Add("@valorOriginal", SqlDbType.VarChar).Value = objHistoricoDL.ValorOriginal;
                 sqlcomm.Parameters.Add("@valorNuevo", SqlDbType.VarChar).Value = objHistoricoDL.ValorNuevo;
-                // The date is sent as text produced by DateTime.ToString(), so its format follows
-                // the current culture. The server must be able to read that format to store it in
-                // Fecha.
-                sqlcomm.Parameters.Add("@fecha", SqlDbType.VarChar).Value = (objHistoricoDL.Fecha).ToString();
+                // The date is sent as a DateTime value, so it does not depend on any culture format.
+                sqlcomm.Parameters.Add("@fecha", SqlDbType.DateTime).Value = objHistoricoDL.Fecha;
                 sqlcomm.Parameters.Add("@usuario", SqlDbType.VarChar).Value = objHistoricoDL.Usuario;
 
                 int intResult = this.ExecuteNoneQuery(sqlcomm);
@@ -142,7 +135,7 @@ namespace GalleRel
         }
 
         /// <summary>
-        /// Both bounds are inclusive and are used exactly as given. No 22-hour shift is applied
+        /// Both bounds are inclusive and are used exactly as given. No one-day extension is applied
         /// here, unlike in the read methods, so the same pair of dates can delete a wider or
         /// narrower range than it lists.
         /// </summary>
