@@ -38,8 +38,7 @@ namespace GalleRel
             try
             {
                 objCmd.Parameters.Add("@id", SqlDbType.Int).Value = objMensajeDL.ID_Mensaje;
-                // An empty text is stored as NULL, which then makes ObtenerListMensajes fail when
-                // it reads that row.
+                // An empty text is stored as NULL.
                 objCmd.Parameters.Add("@mensaje", SqlDbType.VarChar).Value = objMensajeDL.Mensaje.Equals(string.Empty) ? DBNull.Value : (object)objMensajeDL.Mensaje;
                 objCmd.Parameters.Add("@usuario", SqlDbType.VarChar).Value = objMensajeDL.ModificadoPor.Equals(string.Empty) ? DBNull.Value : (object)objMensajeDL.ModificadoPor;
 
@@ -68,11 +67,10 @@ namespace GalleRel
                     {
                         Mensajes_DL mensajesDL = new Mensajes_DL();
                         mensajesDL.ID_Mensaje = dr.GetInt32(0);
-                        // GetString throws on NULL before IsNullOrEmpty is reached, so Campo and
-                        // Mensaje must be non-null. An empty string leaves the property at its
+                        // A NULL or empty Campo or Mensaje leaves the property at its
                         // default.
-                        if (!string.IsNullOrEmpty(dr.GetString(1))) mensajesDL.Campo = dr.GetString(1);
-                        if (!string.IsNullOrEmpty(dr.GetString(2))) mensajesDL.Mensaje = dr.GetString(2);
+                        if (!dr.IsDBNull(1) && !string.IsNullOrEmpty(dr.GetString(1))) mensajesDL.Campo = dr.GetString(1);
+                        if (!dr.IsDBNull(2) && !string.IsNullOrEmpty(dr.GetString(2))) mensajesDL.Mensaje = dr.GetString(2);
                         lstMensajesDL.Add(mensajesDL);
                     }
                     dr.Close();
