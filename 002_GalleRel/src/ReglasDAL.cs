@@ -583,7 +583,7 @@ select tr.Tipo_Relacion,
 	left join Necesidades gn on (rc.ID_GrupoNeces is not null and gn.ID_Necesidad=rc.ID_Valor)
 
 	left join Caracteristicas c on c.ID_Caracteristica=rc.ID_Caracteristica
-	left join Elementos ce on ce.ID_Elemento=rc.ID_Valor	
+	left join Elementos ce on (rc.ID_Caracteristica is not null and ce.ID_Elemento=rc.ID_Valor)	
 
 	left join Funciones fu on fu.ID=rc.ID_Funcion
     where ";
@@ -1252,7 +1252,7 @@ select tr.Tipo_Relacion,
                         gruposRel = cadTabla;
                         cadCampo = ".ID_Familia";
 
-                        reglasFiltradasPorEntidad = objRegla.Condiciones.Where(x => x.Operando == condicionRegla.Operando && x.Activo == true).ToList();
+                        reglasFiltradasPorEntidad = objRegla.Condiciones.Where(x => x.ID_Familia != 0 && x.Operando == condicionRegla.Operando && x.Activo == true).ToList();
                         cadDescri = gruposRel + ".Nombre Familia";
                     }
                     else if (condicionRegla.ID_GrupoNeces != 0)
