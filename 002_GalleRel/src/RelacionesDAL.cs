@@ -732,15 +732,15 @@ namespace GalleRel
                 comandoSql.CommandType = CommandType.Text;
                 DataTable objDT;
 
-                // The query text and its parameters are only set when both filters are non-empty.
+                // An empty filter is passed as NULL and then matches any value.
                 // The match is on the type name and the entity name, not on their ids.
-                if (TipoR != "" && EntidadR != "")
+                if (TipoR != null && EntidadR != null)
                 {
                     String cadena = @"SELECT r.ID, r.NOMBRE, tr.Tipo_Relacion , r.ID_ENTIDAD_OBJETIVO, e.ENTIDAD as ENTIDAD_OBJETIVO
                                 FROM Relaciones r
                                 INNER JOIN entidades e ON e.id_entidad = r.id_entidad_objetivo
                                 INNER JOIN tipos_relacion tr ON tr.id = r.id_tipo_relacion 
-                                where tr.Tipo_Relacion= @TipoR and e.ENTIDAD= @EntidadR
+                                where (@TipoR IS NULL OR tr.Tipo_Relacion= @TipoR) and (@EntidadR IS NULL OR e.ENTIDAD= @EntidadR)
                                 order by r.ID ";
                     comandoSql.CommandText = cadena;
                     comandoSql.Parameters.Add("@TipoR", SqlDbType.VarChar).Value = TipoR.Equals(String.Empty) ? DBNull.Value : (object)TipoR;
