@@ -209,7 +209,7 @@ namespace GalleRel
         {
             int n = int.MinValue;
             string strSql = "";
-            strSql += "select max(Orden) as Orden from Secciones ";
+            strSql += "select isnull(max(Orden), 0) as Orden from Secciones ";
 
 
             SqlCommand objCommand = new SqlCommand();
