@@ -157,7 +157,7 @@ namespace GalleRel
             sqlCommand.CommandType = System.Data.CommandType.Text;
             sqlCommand.CommandText = query;
 
-            query += "Update dbo.Textos SET OrdenTexto = orden + 1, ModificadoPor = @modificadoPor " +
+            query += "Update dbo.Textos SET OrdenTexto = @orden + 1, ModificadoPor = @modificadoPor " +
                      " WHERE ID_Texto = @Id";
 
             sqlCommand = new SqlCommand();
