@@ -280,7 +280,7 @@ namespace GalleRel
         }
 
         /// <summary>
-        /// Replaces an image. Any stored image with the same Nombre, Formato and Tipo is deleted
+        /// Replaces an image. Any stored image with the same Nombre, Formato, Tipo and ID_Version is deleted
         /// first, then the new one is inserted. The two commands run separately, so if the insert
         /// fails the old image is already gone. Always returns 0.
         /// </summary>
@@ -342,10 +342,8 @@ namespace GalleRel
         }
 
         /// <summary>
-        /// LIKE treats % and _ in the stored values as wildcards, so a name containing them can
-        /// match and delete other images. A parameter sent as NULL makes its LIKE never true, and
-        /// then nothing is deleted. Version is not part of the match, so an image of the same name
-        /// under another version is also removed.
+        /// Only exact matches on Nombre, Formato, Tipo and ID_Version are deleted. A parameter sent
+        /// as NULL makes its comparison never true, and then nothing is deleted.
         /// </summary>
         public int borrarImagen(Actualizacion_DL objActualizacion)
         {
@@ -354,7 +352,7 @@ namespace GalleRel
             try
             {
                 strQuery += "DELETE FROM Actualizacion " +
-                "WHERE Nombre LIKE @nombre AND Formato LIKE @formato AND Tipo LIKE @tipo";
+                "WHERE Nombre = @nombre AND Formato = @formato AND Tipo = @tipo AND ID_Version = @id_version";
 
                 SqlCommand sqlCmd = new SqlCommand();
 
@@ -364,6 +362,7 @@ namespace GalleRel
                 sqlCmd.Parameters.Add("@nombre", SqlDbType.VarChar).Value = objActualizacion.Nombre.Equals(string.Empty) ? DBNull.Value : (object)objActualizacion.Nombre;
                 sqlCmd.Parameters.Add("@formato", SqlDbType.VarChar).Value = objActualizacion.Formato.Equals(string.Empty) ? DBNull.Value : (object)objActualizacion.Formato;
                 sqlCmd.Parameters.Add("@tipo", SqlDbType.VarChar).Value = objActualizacion.Tipo.Equals(string.Empty) ? DBNull.Value : (object)objActualizacion.Tipo;
+                sqlCmd.Parameters.Add("@id_version", SqlDbType.Int).Value = objActualizacion.ID_Version.Equals(string.Empty) ? DBNull.Value : (object)objActualizacion.ID_Version;
 
                 int retVal = base.ExecuteNoneQuery(sqlCmd);
                 return retVal;
