@@ -51,6 +51,7 @@ namespace NorveVia
                         m.PropertyChanged += new PropertyChangedEventHandler(ChildOnPropertyChanged);
                     }
                     NotifyPropertyChanged("Materiales");
+                    ImporteCapitulo = _materiales.Sum(p => p.ImporteMaterialPresupuesto);
                 }
             }
 
