@@ -131,7 +131,7 @@ namespace CAD
         /// </summary>
         public string getHandleRef(ref string item)
         {
-            return getBetween(item, "330" + Environment.NewLine, Environment.NewLine);
+            return getBetween(item, Environment.NewLine + "330" + Environment.NewLine, Environment.NewLine);
         }
 
         /// <summary>
@@ -965,7 +965,7 @@ namespace CAD
             // returned.
             string ret = handseed.ToString("X");
             handseed++;
-            changePropertie(ref blockRecord, "330" + Environment.NewLine, handleRef);
+            changePropertie(ref blockRecord, Environment.NewLine + "330" + Environment.NewLine, handleRef);
             changePropertie(ref blockRecord, Environment.NewLine + "  5" + Environment.NewLine, ret);
             tablesLTYPE.table.Add(blockRecord);
             return ret;
@@ -999,7 +999,7 @@ namespace CAD
             // Every whole line equal to the record's first 330 value is replaced, not only the 330
             // group. The replacement is the BLOCK_RECORD table's own handle, read from the table
             // header.
-            changePropertieAndReplaceAll(ref blockRecord, "330" + Environment.NewLine, handseedParent);
+            changePropertieAndReplaceAll(ref blockRecord, Environment.NewLine + "330" + Environment.NewLine, handseedParent);
             // The first 331 value links the record to the entity that references it; it is set to
             // the new entity handle.
             if (blockRecord.IndexOf("331") != -1)
@@ -1027,7 +1027,7 @@ namespace CAD
                 ret = getNewHandle();
             }
             changePropertie(ref blockRecord, "BLOCK" + Environment.NewLine + "  5" + Environment.NewLine, ret);//handle
-            changePropertieAndReplaceAll(ref blockRecord, "330" + Environment.NewLine, tableHandle);
+            changePropertieAndReplaceAll(ref blockRecord, Environment.NewLine + "330" + Environment.NewLine, tableHandle);
             // 12 is the length of "BLOCK", newline, "  5", newline, so indx points at the BLOCK
             // handle value. The search below starts from indx + 8 and finds the next handle group.
             indx = blockRecord.IndexOf("BLOCK" + Environment.NewLine + "  5" + Environment.NewLine) + 12; //default start if not found
@@ -1074,7 +1074,7 @@ namespace CAD
             // This only matches when "  0", "BLOCK_RECORD", "  5" open table[0], that is, the
             // first record in the table.
             string handseedParent = getBetween(tablesBLOCK_RECORD.table[0], "  0" + Environment.NewLine + "BLOCK_RECORD" + Environment.NewLine + "  5" + Environment.NewLine, Environment.NewLine);
-            changePropertieAndReplaceAll(ref blockRecord, "330" + Environment.NewLine, handseedParent);
+            changePropertieAndReplaceAll(ref blockRecord, Environment.NewLine + "330" + Environment.NewLine, handseedParent);
             // Every handle group in the chunk is renumbered from handseed. Before that, every
             // whole line equal to the first owner value becomes the handle of the first
             // BLOCK_RECORD record.
@@ -1310,7 +1310,6 @@ namespace CAD
                 }
                 else
                 {
-                    subblocks.Add(blockName, 0);
                     blockNameNew = blockPadreNameNew + "_" + blockName.Replace("*", "");
                     //ENTIDAD PADRE
                     tableAux.block = dxfItem.getItem(SectionTypes.tables, blockName, 8, ""); //BLOCK_RECORD
@@ -1322,6 +1321,7 @@ namespace CAD
                     // is made.
                     if (blockAux.block.Length > 0)
                     {
+                        subblocks.Add(blockName, 0);
                         // Splitting at index makes changePropertie hit this INSERT's own "  2"
                         // group rather than an earlier one; the two parts are joined again
                         // afterwards.
@@ -1379,7 +1379,7 @@ namespace CAD
                 blockName = getBetween(blockRecord, "  2" + Environment.NewLine, Environment.NewLine);
                 // Line types already present by name are skipped, so repeated calls for the same
                 // source add nothing.
-                if ((blockName.Length > 0) && (getItemIndex(SectionTypes.tables, blockName, 3) == -1))
+                if ((blockName.Length > 0) && (getItemIndex(SectionTypes.tables, Environment.NewLine + blockName, 3) == -1))
                 {
                     tablesInsert_LTYPE(blockRecord, handleNew);
                 }
@@ -1514,6 +1514,7 @@ namespace CAD
                     else
                     {
                         listEntitiesNames.Add(entities.name);
+                        nameIndexed = "";
                     }
 
                     entities.oldHandle = getHandle(ref entities.block);
@@ -1830,7 +1831,7 @@ namespace CAD
             point2.Y = point1.Y;
             temp1.Z = temp1.Z + point2.Z;
             //
-            newLine(point1, temp2);
+            entities.Add(newLine(point1, temp2));
         }
 
         #endregion
