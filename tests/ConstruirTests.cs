@@ -138,6 +138,9 @@ namespace Enterprise.Tests
             Assert.Equal(1m.ToString("N"), presupuesto.txtAjuste.Text);
 
             escribir(presupuesto.txtAjuste, "1");
+            avisos = Programa.Pulsar(() => escribir(presupuesto.txtImprevistos, "150"));
+            Assert.Equal(new[] { Mensajes.Diccionario["txtPresupuestoImprevisto"] }, avisos);
+            Assert.Equal(presupuesto._constImprevistosInicial, presupuesto._cUIData.Imprevistos);
             escribir(presupuesto.txtImprevistos, "5");
             Assert.Equal(2433.5m, presupuesto._cUIData.ImprevistosCalculo);
             Assert.Equal(51103.5m, presupuesto._cUIData.TotalPresupuesto);
@@ -157,9 +160,11 @@ namespace Enterprise.Tests
             Assert.Contains(Materiales(), f => f.ID_MATERIAL == 202);
             Assert.Equal(48670m, presupuesto._cUIData.TotalPresupuesto);
 
+            Global.proyectoCambiado = false;
             SeleccionarCapitulo(presupuesto, 1);
             Programa.Pulsar(definicion, "btnBorrarCapitulo_Click");
             Assert.DoesNotContain(Materiales(), f => f.IDCAPITULO == 1);
+            Assert.True(Global.proyectoCambiado);
             Assert.Equal(39870m, presupuesto._cUIData.TotalPresupuesto);
         }
     }

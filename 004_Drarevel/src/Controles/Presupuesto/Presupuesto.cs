@@ -606,6 +606,14 @@ namespace Drarevel.Controles.Presupuesto
                 return;
             }
 
+            // A cell left without editing keeps its amount and manual base. Mono does not mark the
+            // cell dirty, so the editing control tells whether its text changed.
+            IDataGridViewEditingControl editor = gridPresupuesto.EditingControl as IDataGridViewEditingControl;
+            if (editor == null || !editor.EditingControlValueChanged)
+            {
+                return;
+            }
+
             decimal decoValue = decimal.Zero;
 
             if (!decimal.TryParse(gridPresupuesto[e.ColumnIndex, e.RowIndex].EditedFormattedValue.ToString(), out decoValue))
@@ -754,6 +762,9 @@ namespace Drarevel.Controles.Presupuesto
                 objVentanaFallo.ShowDialog(this);
 
                 txtImprevistos.LostFocus += new System.EventHandler(this.txtImprevistos_LostFocus);
+
+                _cUIData.Imprevistos = _constImprevistosInicial;
+                _cUIData.CalcularImprevistos();
             }
             else
             {
@@ -890,11 +901,18 @@ namespace Drarevel.Controles.Presupuesto
                         if (item.IDCAPITULO == objCapitulo.IDCAPITULO && item.TipoFila == GridPresupuestosTipoFilaEnum.TipoNecesidad && CheckEliminarMaterial(_preferentes, item))
                         {
                             CGridPresupuestos.Remove(item);
+
+                            if (item.Necesidad != null)
+                            {
+                                materialesBL.DeleteFromTempElementosMaterialesByIdNecesidad(item.Necesidad.IdNecesidad);
+                            }
                         }
                     });
                     ActualizarTotalCapitulo(objCapitulo.IDCAPITULO);
 
                     gridPresupuesto.Refresh();
+
+                    Global.proyectoCambiado = true;
 
                     this.DefinicionProyecto.DeleteFilesObsoletes();
                 }
@@ -924,6 +942,12 @@ namespace Drarevel.Controles.Presupuesto
                 VentanaFallo objVentanaFallo = new VentanaFallo(string.Format(Mensajes.Diccionario["txtBorrarEdificio"]));
                 objVentanaFallo.ShowDialog();
                 return false;
+            }
+
+            // A line without a material has no family checks left to apply.
+            if (objNecesidad.ID_MATERIAL == null)
+            {
+                return true;
             }
 
             // From here on ID_MATERIAL must have a value for the cast.
