@@ -2140,6 +2140,10 @@ namespace Drarevel
                     // repeated in the text is evaluated only once.
                     strTexto = strTexto.Replace(strParam, strValor);
                 }
+                else
+                {
+                    break;
+                }
                 // The search restarts from the beginning because each replacement shifts
                 // positions. A substituted value that itself contains <FUNC> is expanded again.
                 pos = strTexto.IndexOf("<FUNC>", StringComparison.OrdinalIgnoreCase);
