@@ -89,6 +89,10 @@ namespace Drarevel
         private BackgroundWorker backgroundWorker1;
         private BackgroundWorker backgroundWorker2;
         /// <summary>
+        /// Set when an image fetch is requested while backgroundWorker2 is busy.
+        /// </summary>
+        private bool imagenesPendientes;
+        /// <summary>
         /// Set to false by a rejected range check in CellValidating, and back to true by an
         /// accepted one.
         /// </summary>
@@ -199,13 +203,14 @@ namespace Drarevel
             // Mono no aplica el DisplayMember de la celda combo al mostrarla.
             parametrosDataGrid.CellFormatting += parametrosDataGrid_CellFormatting;
 
-            // Only backgroundWorker1 has a completion handler. It restores the grid after options
-            // are recalculated. The image fetch needs no UI update.
+            // backgroundWorker1's completion handler restores the grid after options are
+            // recalculated. backgroundWorker2's starts a fetch requested while it was busy.
             backgroundWorker1 = new BackgroundWorker();
             backgroundWorker1.DoWork += backgroundWorker1_DoWork;
             backgroundWorker1.RunWorkerCompleted += backgroundWorker1_RunWorkerCompleted;
             backgroundWorker2 = new BackgroundWorker();
             backgroundWorker2.DoWork += backgroundWorker2_DoWork;
+            backgroundWorker2.RunWorkerCompleted += backgroundWorker2_RunWorkerCompleted;
 
 	        // Fallback image used when a value has no image or its file is missing.
 	        imagenPresentacion = Resources.presentacion;
@@ -676,7 +681,8 @@ namespace Drarevel
 	        // On the first run the image list is empty and only the seeded ids are fetched. Later
 	        // runs add the visible entities with image rules and drop their old images before
 	        // fetching.
-	        if (listaEntidadesImagen.Count > 0)
+	        List<EntidadImagenValorDL> listaImagenes = new List<EntidadImagenValorDL>(listaEntidadesImagen);
+	        if (listaImagenes.Count > 0)
 	        {
 		        foreach (var entidad in idsEntidadesVisible)
 		        {
@@ -684,10 +690,20 @@ namespace Drarevel
 				        idsEntidadesObtenerImagenes.Add(new TVPIntegerDL(entidad.ID));
 		        }
 
-		        listaEntidadesImagen.RemoveAll(val => idsEntidadesObtenerImagenes.Where(ent => ent.ID == val.IDEntidad).Count() > 0);
+		        listaImagenes.RemoveAll(val => idsEntidadesObtenerImagenes.Where(ent => ent.ID == val.IDEntidad).Count() > 0);
 	        }
 
-			listaEntidadesImagen.AddRange(objEntidadRelacionesQueryBL.ObtenerImagenesDeEntidades(idsEntidadesObtenerImagenes, listaEntidadValorPreferente));
+			listaImagenes.AddRange(objEntidadRelacionesQueryBL.ObtenerImagenesDeEntidades(idsEntidadesObtenerImagenes, listaEntidadValorPreferente));
+			listaEntidadesImagen = listaImagenes;
+        }
+
+        private void backgroundWorker2_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        {
+            if (imagenesPendientes)
+            {
+                imagenesPendientes = false;
+                backgroundWorker2.RunWorkerAsync();
+            }
         }
 
         /// <summary>
@@ -1277,7 +1293,10 @@ namespace Drarevel
                             if (Global.entitiesNotInRulesParametros.IndexOf(idEntidadSeleccion) == -1)
                             {
                                 // Rellena la lista con las entidades que no tienen control de imagen y que quiero rellenarlas con la entidad de imagenes
-                                backgroundWorker2.RunWorkerAsync();
+                                if (backgroundWorker2.IsBusy)
+                                    imagenesPendientes = true;
+                                else
+                                    backgroundWorker2.RunWorkerAsync();
                             }
 
 				            // Evento que avisa a la ventana principal de las entidades que han cambiado
