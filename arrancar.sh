@@ -8,4 +8,4 @@ ln -sfn "$PWD/Datos" /usr/share/Amikit
 coproc SERVIDOR { exec dotnet stubs/SqlServer/bin/Debug/net10.0/SqlServer.dll 14330 "${TMPDIR:-/tmp}/amikit.db" Database; }
 trap 'kill $SERVIDOR_PID' EXIT
 while read -r linea <&"${SERVIDOR[0]}" && [[ $linea != listening* ]]; do :; done
-mono 004_Drarevel/bin/Debug/net48/Drarevel.exe
+mono Drarevel/bin/Debug/net48/Drarevel.exe

@@ -1,4 +1,4 @@
--- Procedimientos de mantenimiento y consultas de reglas que llaman 001/002 sin pantalla propia.
+-- Procedimientos de mantenimiento y consultas de reglas que llaman LanvoTor y GalleRel sin pantalla propia.
 
 -- Copia un material con otro nombre y con sus filas dependientes: características, elementos (con sus
 -- propiedades), necesidades que cubre, planos y esquemas. Los id nuevos siguen a los máximos de cada

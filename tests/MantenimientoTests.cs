@@ -11,7 +11,7 @@ using Xunit;
 namespace Enterprise.Tests
 {
     /// <summary>
-    /// Las llamadas de 001/002 que no tienen pantalla: mantenimiento del catálogo, copia de materiales,
+    /// Las llamadas de LanvoTor y GalleRel que no tienen pantalla: mantenimiento del catálogo, copia de materiales,
     /// procedimientos de reglas (frente al cálculo en C# del programa), versiones, usuarios, estadísticas,
     /// histórico y actualización desde el servidor. Las filas de prueba usan ids a partir de 9100.
     /// </summary>

@@ -11,7 +11,7 @@ using Xunit;
 namespace Enterprise.Tests
 {
     /// <summary>
-    /// Reglas de 001-003 que no necesitan base de datos.
+    /// Reglas de LanvoTor, GalleRel y NorveVia que no necesitan base de datos.
     /// </summary>
     public class ModelosTests
     {
