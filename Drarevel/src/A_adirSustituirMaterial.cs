@@ -331,9 +331,9 @@ namespace Drarevel
             {
                 // This extra check only applies to need 46, and it compares against the data-line
                 // rows whose need is 49.
-                if (cgItem.ID_NECESIDAD == 46)
+                if (cgItem.ID_NECESIDAD == TorsaLia.Constantes.IDNecesidadEdificioSeccionamiento)
                 {
-                    List<MaterialDL> lstMaterialesPorCapituloDatosLineal = _lstcGridPresupuestosOrigen.Where(item => item.Material.FamiliaDL.ID_Linea == Convert.ToInt32(IdLineaMaterialEnum.Datos) && item.ID_NECESIDAD == 49).Select(item => item.Material).ToList();
+                    List<MaterialDL> lstMaterialesPorCapituloDatosLineal = _lstcGridPresupuestosOrigen.Where(item => item.Material.FamiliaDL.ID_Linea == Convert.ToInt32(IdLineaMaterialEnum.Datos) && item.ID_NECESIDAD == TorsaLia.Constantes.IDNecesidadEdificioTransformacion).Select(item => item.Material).ToList();
                     if(lstMaterialesPorCapituloDatosLineal.Count > 0)
                     {
                         if (materialBL.SePuedeAñadir(cgItem, lstMaterialesPorCapituloDatosLineal))

@@ -1598,7 +1598,7 @@ namespace Drarevel
 
             if (cGridPresupuestos != null)
             {
-                if (cGridPresupuestos.ID_NECESIDAD == 49 || cGridPresupuestos.ID_NECESIDAD == 46)
+                if (cGridPresupuestos.ID_NECESIDAD == Constantes.IDNecesidadEdificioTransformacion || cGridPresupuestos.ID_NECESIDAD == Constantes.IDNecesidadEdificioSeccionamiento)
                 {
                     ActualizarEsquemaUI();
                 }
@@ -1634,7 +1634,7 @@ namespace Drarevel
             {
                 // Necesidad 49 makes the lower building visible. Any other added material shows
                 // the upper one.
-                if (pcGridPresupuestos.ID_NECESIDAD == 49)
+                if (pcGridPresupuestos.ID_NECESIDAD == Constantes.IDNecesidadEdificioTransformacion)
                 {
                     _esquema.SetLowerBuildingVisible(true);
                     _esquema.edificioInferiorVisible = true;

@@ -172,7 +172,7 @@ namespace LanvoTor
                                 // "@Material<id>@elemento". Characteristic 61 is tried next, and
                                 // if neither is found, the OR terms for this material are cut out
                                 // of the rule.
-                                materialCaracteristica = materialDL.LstMaterialCaracteristicaDL.Where(item => item.ID_Caracteristica == 66).FirstOrDefault();
+                                materialCaracteristica = materialDL.LstMaterialCaracteristicaDL.Where(item => item.ID_Caracteristica == Constantes.ID_Caracteristica_Transformador).FirstOrDefault();
                             }
 
                             if (materialCaracteristica != null)
@@ -182,10 +182,10 @@ namespace LanvoTor
                             }
                             else if (materialCaracteristica == null)
                             {
-                                errores.Append("    ERROR: Falta Caracteristica " + 66.ToString() + " del material " + idMaterial.ToString() + Environment.NewLine);
+                                errores.Append("    ERROR: Falta Caracteristica " + Constantes.ID_Caracteristica_Transformador.ToString() + " del material " + idMaterial.ToString() + Environment.NewLine);
                                 if (materialDL.LstMaterialCaracteristicaDL != null)
                                 {
-                                    materialCaracteristica = materialDL.LstMaterialCaracteristicaDL.Where(item => item.ID_Caracteristica == 61).FirstOrDefault();
+                                    materialCaracteristica = materialDL.LstMaterialCaracteristicaDL.Where(item => item.ID_Caracteristica == Constantes.ID_Caracteristica_TensionNominal).FirstOrDefault();
                                 }
 
                                 //Esto no debería suceder
@@ -197,7 +197,7 @@ namespace LanvoTor
                                 else
                                 {
                                     salta = true;
-                                    errores.Append("    ERROR: Falta Caracteristica " + 61.ToString()  + " del material " + idMaterial.ToString() + Environment.NewLine);
+                                    errores.Append("    ERROR: Falta Caracteristica " + Constantes.ID_Caracteristica_TensionNominal.ToString()  + " del material " + idMaterial.ToString() + Environment.NewLine);
                                 }
                             }
                         }

@@ -843,7 +843,7 @@ namespace LanvoTor
                         // If another budget row holds the building material named in a need 49
                         // rule, under need 49 itself, no candidate is offered. Clear is used
                         // instead of a new list so the caller sees the empty list.
-                        if (lstNoSustituiblesporEdificio.Where(w => w.ID_Necesidad == 49).ToList().Where(w => w.ID_Necesidad == 49).Any(a => pRestoMaterialesPresupuesto.Any(pResto => pResto.ID_MATERIAL == a.ID_MaterialEdificio && pResto.ID_NECESIDAD == 49)))
+                        if (lstNoSustituiblesporEdificio.Where(w => w.ID_Necesidad == TorsaLia.Constantes.IDNecesidadEdificioTransformacion).Any(a => pRestoMaterialesPresupuesto.Any(pResto => pResto.ID_MATERIAL == a.ID_MaterialEdificio && pResto.ID_NECESIDAD == TorsaLia.Constantes.IDNecesidadEdificioTransformacion)))
                         {
                             pListaMateriales.Clear();
                             return;
@@ -863,7 +863,7 @@ namespace LanvoTor
                     // Matching needs both the material id equal to ID_MaterialEdificio and the
                     // row's need equal to 46. A row with that material under another need does not
                     // block.
-                    if (lstNoSustituiblesporEdificio.Where(w => w.ID_Necesidad == 46).ToList().Where(w => w.ID_Necesidad == 46).Any(a => pRestoMaterialesPresupuesto.Any(pResto => pResto.ID_MATERIAL == a.ID_MaterialEdificio && pResto.ID_NECESIDAD == 46)))
+                    if (lstNoSustituiblesporEdificio.Where(w => w.ID_Necesidad == TorsaLia.Constantes.IDNecesidadEdificioSeccionamiento).Any(a => pRestoMaterialesPresupuesto.Any(pResto => pResto.ID_MATERIAL == a.ID_MaterialEdificio && pResto.ID_NECESIDAD == TorsaLia.Constantes.IDNecesidadEdificioSeccionamiento)))
                     {
                         pListaMateriales.Clear();
                         return;
@@ -1179,7 +1179,7 @@ namespace LanvoTor
                 // pMaterial.Material.LstMaterialCaracteristicaDL.
                 if (pMaterial.LstMaterialCaracteristica != null)
                 {
-                    MaterialCaracteristicaDL lMaterialCaracteristica = pMaterial.Material.LstMaterialCaracteristicaDL.Where(item => item.ID_Caracteristica == 66).FirstOrDefault();
+                    MaterialCaracteristicaDL lMaterialCaracteristica = pMaterial.Material.LstMaterialCaracteristicaDL.Where(item => item.ID_Caracteristica == TorsaLia.Constantes.ID_Caracteristica_Transformador).FirstOrDefault();
                     int Elemento;
                     if (lMaterialCaracteristica != null)
                     {
@@ -1191,7 +1191,7 @@ namespace LanvoTor
                     }
                     else if (lMaterialCaracteristica == null)
                     {
-                        lMaterialCaracteristica = pMaterial.Material.LstMaterialCaracteristicaDL.Where(item => item.ID_Caracteristica == 61).FirstOrDefault();
+                        lMaterialCaracteristica = pMaterial.Material.LstMaterialCaracteristicaDL.Where(item => item.ID_Caracteristica == TorsaLia.Constantes.ID_Caracteristica_TensionNominal).FirstOrDefault();
                         if (lMaterialCaracteristica != null)
                         {
                             Elemento = lMaterialCaracteristica.Caracteristica.ElementoAsignado.ID_Elemento;

@@ -636,7 +636,7 @@ namespace Drarevel.Controles.Presupuesto
                 {
                     // Need id 49 updates the lower price label; any other need updates the upper
                     // one.
-                    if (cGridPresupuestos.ID_NECESIDAD == 49)
+                    if (cGridPresupuestos.ID_NECESIDAD == TorsaLia.Constantes.IDNecesidadEdificioTransformacion)
                     {
                         this.DefinicionProyecto._esquema.lblPrecioValueAbajo.Text = decoValue.ToString("N2");
                     }
@@ -928,7 +928,7 @@ namespace Drarevel.Controles.Presupuesto
             // Checks run in order and stop at the first one that blocks, each with its own
             // message. A line with need id 46 can only be deleted when
             // EsBorrableEdificioSeccionamiento allows it for the given preferences.
-            if (objNecesidad.ID_NECESIDAD == 46 && !materialesBL.EsBorrableEdificioSeccionamiento(pPreferentes))
+            if (objNecesidad.ID_NECESIDAD == TorsaLia.Constantes.IDNecesidadEdificioSeccionamiento && !materialesBL.EsBorrableEdificioSeccionamiento(pPreferentes))
             {
                 VentanaFallo objVentanaFallo = new VentanaFallo(Mensajes.Diccionario["txtBorrarEdifSeccionamiento"]);
                 objVentanaFallo.ShowDialog(this);
@@ -958,7 +958,7 @@ namespace Drarevel.Controles.Presupuesto
                 // For these three families, the check looks for a row with need id 49 anywhere in
                 // the budget, not only in this chapter. A true EsBorrableMaterial on that row's
                 // material blocks the deletion.
-                cGridPresupuestos objNecesidadMaquinaria = CGridPresupuestos.Where(item => item.ID_NECESIDAD == 49).FirstOrDefault();
+                cGridPresupuestos objNecesidadMaquinaria = CGridPresupuestos.Where(item => item.ID_NECESIDAD == TorsaLia.Constantes.IDNecesidadEdificioTransformacion).FirstOrDefault();
 
                 if (objNecesidadMaquinaria != null)
                 {
