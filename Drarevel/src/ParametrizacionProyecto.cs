@@ -1302,9 +1302,9 @@ namespace Drarevel
 				            // Evento que avisa a la ventana principal de las entidades que han cambiado
 				            Cambio_Parametrización(sender, e);
 
-				            // Runs only for entity 12. It shows the message whose Campo equals the
+				            // Runs only for the centre type entity. It shows the message whose Campo equals the
 				            // text now displayed in the combo, if any.
-				            if (idEntidadSeleccion == 12)
+				            if (idEntidadSeleccion == TorsaLia.Constantes.idTipodeCentro)
 				            {
 					            Mensajes_DL msg = Global.listMensajes.FirstOrDefault(x => x.Campo == comboBoxCell.FormattedValue.ToString());
 					            if (msg != null)
