@@ -68,6 +68,8 @@ namespace Enterprise.Tests
 
             SqlException ex = Assert.Throws<SqlException>(() => Ejecutar(dal, "INSERT INTO Errores (ID, Error) VALUES (@p0, @p1)", 9003, "dos"));
             Assert.Equal(2627, ex.Number);
+            // Un escalar que falla no se confunde con una consulta sin filas.
+            Assert.Throws<SqlException>(() => dal.ExecuteScalar("SELECT Error FROM Errores WHERE"));
         }
 
         [Fact]
@@ -142,6 +144,23 @@ namespace Enterprise.Tests
 
             Assert.Equal(antes, errores.SelectErrores().Rows.Count);
             Assert.Single(errores.SelectErrores().Select("ID = 9007"));
+        }
+
+        [Fact]
+        public void CrearProcFunc_DevuelveMenosUnoSiUnaDefinicionFalla()
+        {
+            var dal = new Actualizacion_DAL();
+            var datos = new DataTable();
+            datos.Columns.Add("Type");
+            datos.Columns.Add("Name");
+            datos.Columns.Add("Definition");
+            datos.Rows.Add("V ", "vPrueba9008", "CREATE VIEW vPrueba9008 AS SELECT 1 AS Uno");
+
+            Assert.Equal(0, dal.CrearProcFunc(datos));
+            Assert.Equal(1, dal.GetDataTable(Comando("SELECT Uno FROM vPrueba9008")).Rows[0]["Uno"]);
+            datos.Rows.Add("V ", "vPrueba9009", "CREATE VIEW vPrueba9009 AS SELEC 1");
+            Assert.Equal(-1, dal.CrearProcFunc(datos));
+            dal.ExecuteNoneQuery(Comando("DROP VIEW vPrueba9008"));
         }
     }
 }

@@ -5,6 +5,7 @@ using System.Reflection;
 using System.Windows.Forms;
 using Drarevel;
 using Drarevel.Controles;
+using LanvoTor;
 using NorveVia;
 using NorveVia.InterfazUsuario;
 using Xunit;
@@ -91,6 +92,12 @@ namespace Enterprise.Tests
             Assert.Equal(new[] { "41:101:5600", "43:103:9400", "45:141:12400", "47:151:1900", "53:181:650", "49:201:11800", "50:302:890" },
                 Materiales().Select(f => f.ID_NECESIDAD + ":" + f.ID_MATERIAL + ":" + f.IMPORTE.ToString("0")));
             Assert.Equal(42640m, Materiales().Sum(f => f.IMPORTE));
+        }
+
+        [Fact]
+        public void ObtenerNecesidadesProyecto_SinReglaQueComprobar_NoDaNinguna()
+        {
+            Assert.Empty(new EntidadRelacionesQueryBL().ObtenerNecesidadesProyecto(new List<NecesidadDL>(), new List<TVPEntidadValorDL>(), new List<NecesidadDL>()));
         }
 
         [Fact]

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -130,10 +131,10 @@ namespace Enterprise.Tests
             {
                 Assert.Contains("~C|" + c.ToString("00") + "#||" + capitulos[c - 1].NOMBRECAPITULO + "|0|291204|0|", lineas);
                 List<cGridPresupuestos> materiales = Materiales(filas, capitulos[c - 1]);
-                Assert.Contains("~D|" + c.ToString("00") + "#|" + string.Concat(materiales.Select((m, i) => c.ToString("00") + (i + 1) + "\\1\\1\\")) + "|", lineas);
+                Assert.Contains("~D|" + c.ToString("00") + "#|" + string.Concat(materiales.Select((m, i) => c + (i + 1).ToString("00") + "\\1\\1\\")) + "|", lineas);
                 for (int i = 0; i < materiales.Count; i++)
                 {
-                    string codigo = (c * 10 + i + 1).ToString("000") + "#";
+                    string codigo = (c * 100 + i + 1).ToString("000") + "#";
                     Assert.Contains("~C|" + codigo + "||" + materiales[i].NOMBRENECESIDAD + ": " + materiales[i].NOMBREMATERIAL + "|"
                         + materiales[i].IMPORTE.ToString("0.00", CultureInfo.InvariantCulture) + "|291204|0|", lineas);
                     string texto = lineas.Single(l => l.StartsWith("~T|" + codigo + "|"));
@@ -143,8 +144,12 @@ namespace Enterprise.Tests
             }
             Assert.Contains("~D|TOTAL##|" + string.Concat(capitulos.Select((c, i) => (i + 1).ToString("00") + "\\1\\1\\")) + "|", lineas);
             // Las funciones de los textos leen lo que dejó Construir: el transformador elegido y el electrodo calculado.
-            Assert.Contains("~T|021#|Transformador trifásico de distribución en baño de aceite mineral, 630 kVA, tensión primaria 24 kV, secundaria 420 V, grupo de conexión Dyn11.|", lineas);
-            Assert.Contains(lineas, l => l.StartsWith("~T|051#|") && l.Contains("50 mm²") && l.EndsWith("calculada: 40.00 ohm.|"));
+            Assert.Contains("~T|201#|Transformador trifásico de distribución en baño de aceite mineral, 630 kVA, tensión primaria 24 kV, secundaria 420 V, grupo de conexión Dyn11.|", lineas);
+            Assert.Contains(lineas, l => l.StartsWith("~T|501#|") && l.Contains("50 mm²") && l.EndsWith("calculada: 40.00 ohm.|"));
+
+            // Con once capítulos y doce materiales en el primero, cada concepto tiene su código.
+            Definicion._presupuesto.CGridPresupuestos = new BindingList<cGridPresupuestos>(ModelosTests.OnceCapitulos());
+            ModelosTests.CodigosDistintosYDescompuestos(Definicion.EstructuraBC3());
         }
 
         [Fact]

@@ -90,6 +90,54 @@ namespace Enterprise.Tests
         }
 
         [Fact]
+        public void ListasDeMateriales_LlevanSuLineaYUnNombreVacio()
+        {
+            var materiales = new MaterialesBL();
+            var material = new MaterialDL { ID_Material = 9107, ID_Familia = 7, Nombre_Material = "", ID_Modelo = 9107, Importe = 1m, Orden = 1, ModificadoPorMateriales = "test" };
+            Assert.Equal(1, materiales.InsertMaterial(material));
+
+            Assert.Null(materiales.ObtenerListaGridVentanaNecesidadesMateriales().Single(m => m.ID_Material == 9107).Nombre);
+            Assert.Equal(2, materiales.ObtenerListaMateriales().Single(m => m.ID_Material == 201).ID_Linea);
+            Assert.Equal(1, materiales.DeleteMaterial(material));
+        }
+
+        [Fact]
+        public void MaterialNoSustituible_SeModificaConSuAñadir()
+        {
+            var materiales = new MaterialesBL();
+            var regla = new MaterialesNoSustituiblesDL { ID_MaterialesNoSustituibles = 9108, ID_Familia = 7, Añadir = false };
+            Assert.Equal(1, materiales.InsertMaterialNoSustituible(regla));
+
+            regla.Añadir = true;
+            Assert.Equal(1, materiales.UpdateMaterialNoSustituible(regla));
+            Assert.Equal(true, new MaterialesDAL().GetDataTable(AccesoDatosTests.Comando("SELECT Añadir FROM MaterialesNoSustituibles WHERE ID_MaterialesNoSustituibles = @p0", 9108)).Rows[0][0]);
+            Assert.Equal(1, materiales.DeleteMaterialNoSustituible(regla));
+        }
+
+        [Fact]
+        public void ObtenerQueryResultadosMaterial_LasFamiliasDeUnaReglaNoPasanALaSiguiente()
+        {
+            var dal = new ReglasDAL();
+            // El objetivo es una necesidad que Relaciones lee junto a la entidad con su mismo id.
+            AccesoDatosTests.Ejecutar(dal, "INSERT INTO Entidades (ID_Entidad, Entidad) VALUES (9109, 'prueba')");
+            AccesoDatosTests.Ejecutar(dal, "INSERT INTO Necesidades (ID_Necesidad, Nombre) VALUES (9109, 'prueba')");
+            AccesoDatosTests.Ejecutar(dal, "INSERT INTO Relaciones (ID, Nombre, ID_Entidad_Objetivo, ID_Tipo_Relacion) VALUES (@p0, @p1, @p2, @p3)", 9109, "prueba", 9109, 6);
+            AccesoDatosTests.Ejecutar(dal, "INSERT INTO Reglas (ID, ID_Relacion, Activo, NegarRegla) VALUES (9109, 9109, 1, 0), (9110, 9109, 1, 0)");
+            AccesoDatosTests.Ejecutar(dal, "INSERT INTO Reglas_Condiciones (ID, ID_Regla, ID_Familia, Operando, ID_Valor, Activo) VALUES (@p0, @p0, @p1, @p2, @p3, 1)", 9109, 7, "=", 201);
+            AccesoDatosTests.Ejecutar(dal, "INSERT INTO Reglas_Condiciones (ID, ID_Regla, ID_Entidad, Operando, ID_Valor, Activo) VALUES (@p0, @p0, @p1, @p2, @p3, 1)", 9110, 12, "=", 651);
+
+            string sql = new EntidadResultadosTempBL().ObtenerQueryResultadosMaterial(9109, 0);
+
+            Assert.Contains("ID_Material in (201)", sql);
+            Assert.DoesNotContain("ID_Material in (201)", sql.Substring(sql.IndexOf("r.ID=9109")));
+            AccesoDatosTests.Ejecutar(dal, "DELETE FROM Reglas_Condiciones WHERE ID_Regla IN (9109, 9110)");
+            AccesoDatosTests.Ejecutar(dal, "DELETE FROM Reglas WHERE ID_Relacion = 9109");
+            AccesoDatosTests.Ejecutar(dal, "DELETE FROM Relaciones WHERE ID = 9109");
+            AccesoDatosTests.Ejecutar(dal, "DELETE FROM Necesidades WHERE ID_Necesidad = 9109");
+            AccesoDatosTests.Ejecutar(dal, "DELETE FROM Entidades WHERE ID_Entidad = 9109");
+        }
+
+        [Fact]
         public void CopiarMaterial_CopiaElMaterialConSusFilasYDevuelveSuId()
         {
             var dal = new MaterialesDAL();

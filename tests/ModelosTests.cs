@@ -36,9 +36,9 @@ namespace Enterprise.Tests
             Assert.Equal(new[]
             {
                 "~C|01#||OBRA CIVIL|0|291204|0|",
-                "~D|01#|011\\1\\1\\|",
-                "~C|011#||Edificio: Edificio PF|120.50|291204|0|",
-                "~T|011#|",
+                "~D|01#|101\\1\\1\\|",
+                "~C|101#||Edificio: Edificio PF|120.50|291204|0|",
+                "~T|101#|",
                 "",
                 "",
                 "~C|02#||VACIO|0|291204|0|",
@@ -46,6 +46,37 @@ namespace Enterprise.Tests
                 "~D|TOTAL##|01\\1\\1\\02\\1\\1\\|",
                 ""
             }, lineas.Skip(2).ToArray());
+        }
+
+        /// <summary>Once capítulos: el primero con doce materiales y los demás con dos.</summary>
+        internal static List<cGridPresupuestos> OnceCapitulos()
+        {
+            var filas = new List<cGridPresupuestos>();
+            for (int c = 1; c <= 11; c++)
+            {
+                var capitulo = new Presupuestos_UI { IDCapitulo = c, Nombre = "CAPITULO " + c };
+                filas.Add(new cGridPresupuestos(capitulo));
+                for (int m = 1; m <= (c == 1 ? 12 : 2); m++)
+                    filas.Add(new cGridPresupuestos(capitulo, new MaterialDL { ID_Material = m, Nombre_Material = "M" + m, Importe = m }, new NecesidadDL(49, 1, "Edificio", "Edificios", false), null));
+            }
+            return filas;
+        }
+
+        /// <summary>Cada concepto tiene su código, y cada hijo de una descomposición es uno de ellos.</summary>
+        internal static void CodigosDistintosYDescompuestos(List<string> lineas)
+        {
+            List<string> conceptos = lineas.Where(l => l.StartsWith("~C|")).Select(l => l.Split('|')[1]).ToList();
+            Assert.Equal(conceptos.Count, conceptos.Distinct().Count());
+            List<string> hijos = lineas.Where(l => l.StartsWith("~D|") && !l.StartsWith("~D|TOTAL"))
+                .SelectMany(l => l.Split('|')[2].Split(new[] { "\\1\\1\\" }, System.StringSplitOptions.RemoveEmptyEntries)).ToList();
+            Assert.Equal(32, hijos.Count);
+            Assert.All(hijos, h => Assert.Contains(h + "#", conceptos));
+        }
+
+        [Fact]
+        public void EstructuraBC3_OnceCapitulosYDoceMateriales_DanUnCodigoPorConcepto()
+        {
+            CodigosDistintosYDescompuestos(new PrestoBL(OnceCapitulos()).EstructuraBC3());
         }
 
         [Fact]

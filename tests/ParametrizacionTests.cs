@@ -202,6 +202,11 @@ namespace Enterprise.Tests
             Assert.False(Validar(pantalla, celda, "500", avisos).Cancel);
             Assert.Empty(avisos);
             Assert.Contains("500", celda.Items.Cast<ValorPosibleDL>().Select(v => v.Valor));
+
+            // Tras otro valor rechazado, elegir en otra lista sigue aplicando sus reglas.
+            Assert.True(Validar(pantalla, celda, "1200", avisos).Cancel);
+            Elegir(pantalla, 12, 652);
+            Assert.Equal(181, Valor(pantalla, 18));
         }
 
         [Fact]

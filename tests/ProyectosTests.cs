@@ -181,6 +181,11 @@ namespace Enterprise.Tests
             Pulsar(abrir, "btnFiltrar_Click");
             Assert.Equal(new[] { beta }, Numeros(abrir));
 
+            // Un texto pegado que no es un número no cuenta como límite.
+            ((TextBox)Campo(abrir, "txtProyecto_Desde")).Text = "12a";
+            Pulsar(abrir, "btnFiltrar_Click");
+            Assert.Equal(todos.Where(n => n <= beta), Numeros(abrir));
+
             ((DateTimePicker)Campo(abrir, "dtFechaDesde")).Value = DateTime.Today.AddDays(-3);
             ((DateTimePicker)Campo(abrir, "dtFechaHasta")).Value = DateTime.Today.AddDays(-1);
             Pulsar(abrir, "btnFiltrar_Click");

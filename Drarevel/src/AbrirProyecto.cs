@@ -72,15 +72,15 @@ namespace Drarevel
                 {
                     expresion = expresion + " AND TituloProyecto LIKE '" + EscaparFiltroLike(txtTitulo.Text) + "*'";
                 }
-                if (!string.IsNullOrEmpty(txtProyecto_Desde.Text))
+                // The KeyPress handlers drop typed characters other than digits and control
+                // keys, but pasted text may not be a number: such a bound is left out.
+                if (int.TryParse(txtProyecto_Desde.Text, out int proyectoDesde))
                 {
-                    // The KeyPress handlers drop typed characters other than digits and control
-                    // keys, so this text is meant to parse as a number.
-                    expresion = expresion + " AND IDProyecto >= '" + Convert.ToInt32(txtProyecto_Desde.Text) + "'";
+                    expresion = expresion + " AND IDProyecto >= '" + proyectoDesde + "'";
                 }
-                if (!string.IsNullOrEmpty(txtProyecto_Hasta.Text))
+                if (int.TryParse(txtProyecto_Hasta.Text, out int proyectoHasta))
                 {
-                    expresion = expresion + " AND IDProyecto <= '" + Convert.ToInt32(txtProyecto_Hasta.Text) + "'";
+                    expresion = expresion + " AND IDProyecto <= '" + proyectoHasta + "'";
                 }
 
                 // CopyToDataTable throws on an empty sequence, so a filter with no matches clears

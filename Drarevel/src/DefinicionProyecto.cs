@@ -1929,13 +1929,13 @@ namespace Drarevel
                         foreach (var itemcGridPresupuestos in lstcGridPresupuestos)
                         {
                             subitemIndice++;
-                            // Material codes join the chapter index and the item index as digits,
-                            // so the third material of chapter 2 gets 23. Convert.ToInt16 throws
+                            // Material codes join the chapter index and the two-digit item index,
+                            // so the third material of chapter 2 gets 203. Convert.ToInt16 throws
                             // OverflowException for joined codes above 32767.
-                            RegTipoConcepto regTDescomposicion = new RegTipoConcepto(System.Convert.ToInt16(itemIndice.ToString() + subitemIndice.ToString()), itemcGridPresupuestos.NOMBRENECESIDAD + ": " + itemcGridPresupuestos.NOMBREMATERIAL, itemcGridPresupuestos.IMPORTE);
+                            RegTipoConcepto regTDescomposicion = new RegTipoConcepto(System.Convert.ToInt16(itemIndice.ToString() + subitemIndice.ToString("00")), itemcGridPresupuestos.NOMBRENECESIDAD + ": " + itemcGridPresupuestos.NOMBREMATERIAL, itemcGridPresupuestos.IMPORTE);
                             lstRegistros.Add(regTDescomposicion.ToString());
                             FuncionesBL funcionesBL = new FuncionesBL();
-                            RegTipoTexto regTipoTexto = new RegTipoTexto(System.Convert.ToInt16(itemIndice.ToString() + subitemIndice.ToString()));
+                            RegTipoTexto regTipoTexto = new RegTipoTexto(System.Convert.ToInt16(itemIndice.ToString() + subitemIndice.ToString("00")));
                             lstRegistros.Add(regTipoTexto.ToString() + PintarTexto(lstDescripciones, itemcGridPresupuestos.ID_MATERIAL));
                             // One blank line follows each material, and a second one follows the
                             // last material of a chapter.

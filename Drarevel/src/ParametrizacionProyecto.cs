@@ -1037,7 +1037,7 @@ namespace Drarevel
         {
             // Writes to EsManual raise this event again, so that column is ignored. While
             // validarResultado is false after a rejected range check, every change is ignored
-            // until a later value passes.
+            // until a later value passes or another cell is edited.
             if (e.ColumnIndex != esManualColumnIndex && validarResultado)
             {
 	            DataGridViewRow fila = parametrosDataGrid.Rows[e.RowIndex];
@@ -1510,6 +1510,8 @@ namespace Drarevel
         /// </summary>
         private void parametrosDataGrid_EditingControlShowing(object sender, DataGridViewEditingControlShowingEventArgs e)
         {
+            // A new edit ends the wait that a rejected range check left.
+            validarResultado = true;
             // The grid reuses one editing ComboBox for every combo cell, so DrawItem is removed
             // before it may be added again.
             if (parametrosDataGrid.CurrentCell is DataGridViewComboBoxCell)

@@ -601,7 +601,7 @@ namespace GalleRel
 
         public int CrearProcFunc(DataTable datos)
         {
-            int resultado = -1;
+            int resultado = 0;
 
             string type = "";
             string name = "";
@@ -662,6 +662,7 @@ namespace GalleRel
 
                 catch (Exception)
                 {
+                    resultado = -1;
                 }
             }
 

@@ -493,9 +493,7 @@ namespace GalleRel
             }
             catch (Exception)
             {
-                // Any failure returns null, the same value a query producing no rows gives, so
-                // callers cannot tell the two apart.
-                return null;
+                throw;
             }
             finally
             {

@@ -1367,18 +1367,18 @@ ptc.ID ptc_ID, ptc.Id_Necesidad ptc_Id_Necesidad, ptc.Posicion ptc_Posicion
             cmd.CommandText = @"SELECT m.ID_Material m_ID_Material, m.ID_Familia m_ID_Familia, m.Nombre m_Nombre, m.ID_Modelo m_ID_Modelo, m.Importe m_Importe, m.Orden m_Orden, 
 m.TipoEsquemaGrafico m_TipoEsquemaGrafico, m.Dibujo m_Dibujo, m.Esquema m_Esquema, m.Plano m_Plano, m.Imagen m_Imagen, 
 mn.ID_Necesidad mn_ID_Necesidad, mn.ID_Material mn_ID_Material, mn.OrdenMaterial mn_OrdenMaterial, mn.Cubierto mn_Cubierto, 
-n.ID_Necesidad n_ID_Necesidad, n.ID_GrupoNecesidades n_ID_GrupoNecesidades, n.Nombre n_Nombre, n.Compuesta n_Compuesta, n.Orden n_Orden
+n.ID_Necesidad n_ID_Necesidad, n.ID_GrupoNecesidades n_ID_GrupoNecesidades, n.Nombre n_Nombre, n.Compuesta n_Compuesta, n.Orden n_Orden, Familias.ID_Linea f_ID_Linea
  FROM Materiales m 
  INNER JOIN MaterialesNecesidades mn on m.ID_Material = mn.ID_Material
  INNER JOIN Necesidades n on mn.ID_Necesidad = n.ID_Necesidad
+ inner join Familias on Familias.ID_Familia = m.ID_Familia
  ORDER BY m_Orden";
 
             try
             {
                 OpenSqlConnection();
                 SqlDataReader sqlReaderResult = cmd.ExecuteReader();
-                // Uses the overload that requires an f_ID_Linea column. This query does not select
-                // that column, so GetOrdinal throws on the first call that returns rows.
+                // Uses the overload that requires an f_ID_Linea column, selected from Familias.
                 lstMateriales = Convert_DT_Materiales_Materiales_Necesidades(ref sqlReaderResult, true);
 
                 sqlReaderResult.Close();
@@ -2358,8 +2358,8 @@ ptc.ID ptc_ID, ptc.Id_Necesidad ptc_Id_Necesidad, ptc.Posicion ptc_Posicion, f.I
         #region Grid Necesidades
 
         /// <summary>
-        /// Every material is returned as a grid row with Estado 1 and not selected. GetString
-        /// throws on a NULL name before the IsNullOrEmpty check can run.
+        /// Every material is returned as a grid row with Estado 1 and not selected. A NULL name
+        /// leaves Nombre unset.
         /// </summary>
         public BindingList<NecesidadMaterialVentanaDL> ObtenerListaGridVentanaNecesidadesMateriales()
         {
@@ -2377,7 +2377,7 @@ ptc.ID ptc_ID, ptc.Id_Necesidad ptc_Id_Necesidad, ptc.Posicion ptc_Posicion, f.I
                     {
                         NecesidadMaterialVentanaDL necesidadMaterialVentanaDL = new NecesidadMaterialVentanaDL();
                         necesidadMaterialVentanaDL.ID_Material = dr.GetInt32(0);
-                        if (!string.IsNullOrEmpty(dr.GetString(1)))
+                        if (!dr.IsDBNull(1))
                             necesidadMaterialVentanaDL.Nombre = dr.GetString(1);
                         necesidadMaterialVentanaDL.Estado = 1;
                         necesidadMaterialVentanaDL.Seleccionado = false;
@@ -3021,9 +3021,7 @@ ptc.ID ptc_ID, ptc.Id_Necesidad ptc_Id_Necesidad, ptc.Posicion ptc_Posicion, f.I
 
         public int UpdateMaterialNoSustituible(MaterialesNoSustituiblesDL objMaterial)
         {
-            // Añadir is bound as a parameter, but the SET does not use it, so this update never
-            // changes it.
-            string strSentencia = @"Update MaterialesNoSustituibles SET ID_Material = @ID_Material,  Id_MaterialEdificio = @ID_MaterialEdificio, TipoAparamenta = @TipoAparamenta, ID_Familia = @ID_Familia, ID_Necesidad = @ID_Necesidad, NoSustituible = @NoSustituible, TipoCentro = @TipoCentro, NumTrafos = @NumTrafos, ID_Linea = @ID_Linea, NoBorrar = @NoBorrar WHERE ID_MaterialesNoSustituibles = @ID_MaterialesNoSustituibles ";
+            string strSentencia = @"Update MaterialesNoSustituibles SET ID_Material = @ID_Material,  Id_MaterialEdificio = @ID_MaterialEdificio, TipoAparamenta = @TipoAparamenta, ID_Familia = @ID_Familia, ID_Necesidad = @ID_Necesidad, NoSustituible = @NoSustituible, TipoCentro = @TipoCentro, NumTrafos = @NumTrafos, ID_Linea = @ID_Linea, NoBorrar = @NoBorrar, Añadir = @Añadir WHERE ID_MaterialesNoSustituibles = @ID_MaterialesNoSustituibles ";
             
             SqlCommand sqlCommand = new SqlCommand();
             sqlCommand.CommandType = CommandType.Text;

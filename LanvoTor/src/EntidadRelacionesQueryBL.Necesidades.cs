@@ -249,10 +249,9 @@ namespace LanvoTor
                 }
             }
 
-            // Trims the trailing " or " (4 characters) left by the last appended condition. Throws
-            // if no rule was appended, since Length - 4 is then negative, so at least one need
-            // must have a plain whereQuery.
-            whereQueryEntidadRelaciones = whereQueryEntidadRelaciones.Substring(0, whereQueryEntidadRelaciones.Length - 4);
+            // Trims the trailing " or " (4 characters) left by the last appended condition. With
+            // no plain rule the condition is 1 = 0, so the query finds no need.
+            whereQueryEntidadRelaciones = whereQueryEntidadRelaciones.Length == 0 ? "1 = 0" : whereQueryEntidadRelaciones.Substring(0, whereQueryEntidadRelaciones.Length - 4);
             /// ReemplazarEntity por el valor pasado por parametro
             foreach (var item in entidadesValorPreferente)
             {

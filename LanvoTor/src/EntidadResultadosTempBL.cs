@@ -1628,6 +1628,12 @@ namespace LanvoTor
                 colIDValores.Clear();
                 colIDValoresNO.Clear();
                 colComparar.Clear();
+                colIDFamilias.Clear();
+                colIDFamiliasNO.Clear();
+                colCompararFam.Clear();
+                colIDGrupoNeces.Clear();
+                colIDGrupoNecesNO.Clear();
+                colCompararGneces.Clear();
                 strWhere = string.Empty;
                 strValoresResultado = string.Empty;
                 strWhereGeneral = string.Empty;

@@ -56,16 +56,16 @@ namespace LanvoTor
                         foreach (cGridPresupuestos itemMaterialesPorCapitulos in lstMaterialesPorCapitulos)
                         {
                             auxNivelDesocmposicion_Materiales++;
-                            // The material code is the chapter number and the material number
-                            // joined as text. For example, chapter 2 and material 3 give 23, and
-                            // chapter 1 and material 12 give 112. Int16 conversion throws once the
-                            // joined text goes past 32767.
-                            RegTipoConcepto objRegTipoConcepto_Materiales = new RegTipoConcepto(System.Convert.ToInt16(auxNivelDescComponentes.ToString() + auxNivelDesocmposicion_Materiales.ToString()), itemMaterialesPorCapitulos.NOMBRENECESIDAD + ": " + itemMaterialesPorCapitulos.NOMBREMATERIAL, itemMaterialesPorCapitulos.IMPORTE);
+                            // The material code is the chapter number and the two-digit material
+                            // number joined as text. For example, chapter 2 and material 3 give
+                            // 203, and chapter 1 and material 12 give 112. Int16 conversion throws
+                            // once the joined text goes past 32767.
+                            RegTipoConcepto objRegTipoConcepto_Materiales = new RegTipoConcepto(System.Convert.ToInt16(auxNivelDescComponentes.ToString() + auxNivelDesocmposicion_Materiales.ToString("00")), itemMaterialesPorCapitulos.NOMBRENECESIDAD + ": " + itemMaterialesPorCapitulos.NOMBREMATERIAL, itemMaterialesPorCapitulos.IMPORTE);
                             lstEstructuraBC3.Add(objRegTipoConcepto_Materiales.ToString());
 
                             // The text record uses the same joined code so it pairs with the
                             // concept line above.
-                            RegTipoTexto objRegTipoTexto_Materiales = new RegTipoTexto(System.Convert.ToInt16(auxNivelDescComponentes.ToString() + auxNivelDesocmposicion_Materiales.ToString()));
+                            RegTipoTexto objRegTipoTexto_Materiales = new RegTipoTexto(System.Convert.ToInt16(auxNivelDescComponentes.ToString() + auxNivelDesocmposicion_Materiales.ToString("00")));
                             lstEstructuraBC3.Add(objRegTipoTexto_Materiales.ToString());
                             lstEstructuraBC3.Add(string.Empty);
 

@@ -36,9 +36,9 @@ namespace NorveVia.Presto
                 }
                 else
                 {
-                    // With a parent, the parent number is padded but the child number is not:
-                    // parent 3, child 12 gives "0312", and child 2 gives "032".
-                    return String.Format("{0}{1}", _indicePadre.ToString("00"), _indice.ToString());        
+                    // With a parent, the child number is padded but the parent number is not:
+                    // parent 3, child 12 gives "312", and child 2 gives "302".
+                    return String.Format("{0}{1}", _indicePadre.ToString(), _indice.ToString("00"));        
                 }
             }
         }
